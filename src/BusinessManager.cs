@@ -1,0 +1,6 @@
+using System.Runtime;
+using System.Security.Cryptography;
+
+namespace NorviMex
+{
+}

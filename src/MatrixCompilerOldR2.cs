@@ -1,0 +1,4 @@
+using LogicNP.CryptoLicensing;
+namespace NorviMex
+{
+}

@@ -1,0 +1,5 @@
+using System.Xml.Serialization;
+using LogicNP.CryptoLicensing;
+namespace NorviMex
+{
+}

@@ -1,0 +1,4 @@
+using System.Security.Cryptography;
+using LogicNP.CryptoLicensing;
+namespace NorviMex {
+}

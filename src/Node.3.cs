@@ -1,0 +1,764 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.Runtime.CompilerServices;
+
+namespace NorviMex
+{
+    public partial class Node
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public override string ToString()
+        {
+            // Builds a report with one entry per line covering settings, hooks, inputs, outputs
+            // and their rules. It only reads the node and changes no state.
+            var res = new StringBuilder();
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40164) + NodeName);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40188) + NodeDescription);
+            // CalculationFunction must be set. If it is null, reading Method throws
+            // NullReferenceException and no text is returned.
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40218) + CalculationFunction.Method.Name);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40250) + NumUnnamedFunctions);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40308));
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40376) + numOutputs);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40402) + numInputs);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40428) + readerFunction);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40456) + Function);
+            // The hook section and its header appear only when at least one of the six hooks has a
+            // handler. Boxing the hooks into a list of object lets one null test cover all of
+            // them.
+            if ((new List<object> { BeforeReadingInputs, AfterReadingInputsBeforeValidation, AfterValidatingInputsBeforeNodeExecution, AfterNodeExecutionBeforeValidatingOutputs, AfterValidatingOutputsBeforeWriting, AfterWritingAllOutputs }).Any(x => x != null))
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40484));
+                for (int i = 0; (BeforeReadingInputs != null) && (i < BeforeReadingInputs.GetInvocationList().Length); i++)
+                {
+                    // A hook's heading is written only before its first handler, so a hook without
+                    // handlers adds no lines. Handlers are numbered from 0 in invocation order.
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40558));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40602) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40608) + BeforeReadingInputs.GetInvocationList()[i].Method.Name);
+                }
+
+                for (int i = 0; (AfterReadingInputsBeforeValidation != null) && (i < AfterReadingInputsBeforeValidation.GetInvocationList().Length); i++)
+                {
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40616));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40690) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40696) + AfterReadingInputsBeforeValidation.GetInvocationList()[i].Method.Name);
+                }
+
+                for (int i = 0; (AfterValidatingInputsBeforeNodeExecution != null) && (i < AfterValidatingInputsBeforeNodeExecution.GetInvocationList().Length); i++)
+                {
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40704));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40790) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40796) + AfterValidatingInputsBeforeNodeExecution.GetInvocationList()[i].Method.Name);
+                }
+
+                for (int i = 0; (AfterNodeExecutionBeforeValidatingOutputs != null) && (i < AfterNodeExecutionBeforeValidatingOutputs.GetInvocationList().Length); i++)
+                {
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40804));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40892) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40898) + AfterNodeExecutionBeforeValidatingOutputs.GetInvocationList()[i].Method.Name);
+                }
+
+                for (int i = 0; (AfterValidatingOutputsBeforeWriting != null) && (i < AfterValidatingOutputsBeforeWriting.GetInvocationList().Length); i++)
+                {
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40906));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40982) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40988) + AfterValidatingOutputsBeforeWriting.GetInvocationList()[i].Method.Name);
+                }
+
+                for (int i = 0; (AfterWritingAllOutputs != null) && (i < AfterWritingAllOutputs.GetInvocationList().Length); i++)
+                {
+                    if (i == 0) res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40996));
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41046) + i + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41052) + AfterWritingAllOutputs.GetInvocationList()[i].Method.Name);
+                }
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41060));
+            if (OnNodeExecution != null)
+            {
+                // Method.ToString() gives the full signature, unlike the bare Method.Name used for
+                // the hooks.
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41150) + OnNodeExecution.Method.ToString());
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41206) + StartTimeOfTimedExecution);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41262) + ExecutionTimeInterval);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41318) + TimeLimitForSingleExecution);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41368) + MaxNumberOfTimedExecutions);
+            if (OnNodeExecutionException != null)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41418));
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41510) + OnNodeExecutionException.Method.Name);
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41570));
+            // Inputs are listed by their position in inputSources and shown from 1. The rules
+            // below use the same position as a key starting at 0, so rule key 0 belongs to the
+            // input shown as 1.
+            for (int i = 0; i < inputSources.Count; i++)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41602) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41618) + inputSources[i].ToString());
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41626));
+            // Only keys 0 to inputSources.Count - 1 are shown, whatever numInputs holds. A missing
+            // key simply adds no line for that rule.
+            for (int i = 0; i < inputSources.Count; i++)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41704) + (1 + i) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41720));
+                if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed != null && inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41726) + inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i].Method.Name);
+                }
+
+                if (inputShouldBeConstant_STA != null && inputShouldBeConstant_STA.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41788) + inputShouldBeConstant_STA[i]);
+                }
+
+                if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed != null && inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41842) + inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i]);
+                }
+
+                if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed != null && inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41884) + inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i]);
+                }
+
+                if (inputRequiredCode_SKIPIfNotUpdated_UO != null && inputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41926) + inputRequiredCode_SKIPIfNotUpdated_UO[i]);
+                }
+
+                if (inputRequiredRowCount != null && inputRequiredRowCount.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41962) + inputRequiredRowCount[i]);
+                }
+
+                // A key that maps to null is skipped as if it were absent.
+                if (inputRequiredValue_TextVector_ != null && inputRequiredValue_TextVector_.ContainsKey(i) && inputRequiredValue_TextVector_[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41998) + inputRequiredValue_TextVector_[i]);
+                }
+
+                if (inputRequiredFields != null && inputRequiredFields.ContainsKey(i) && inputRequiredFields[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42050) + inputRequiredFields[i].ColumnNames);
+                }
+
+                if (inputRequiredKeyValues_TextVector_ != null && inputRequiredKeyValues_TextVector_.ContainsKey(i) && inputRequiredKeyValues_TextVector_[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42092) + inputRequiredKeyValues_TextVector_[i]);
+                }
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42144));
+            if (OnOutputWriting != null)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42234) + OnOutputWriting.Method.ToString());
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42292) + StartTimeOfTimedWriting);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42350) + WritingTimeInterval);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42408) + TimeLimitForSingleWriting);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42460) + MaxNumberOfTimedWritings);
+            if (OnOutputWritingException != null)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42512));
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42606) + OnOutputWritingException.Method.Name);
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42666));
+            // Outputs follow the same pattern: they are shown from 1, and their rules are keyed
+            // from 0 up to outputWriters.Count - 1.
+            for (int i = 0; i < outputWriters.Count; i++)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42696) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42714) + outputWriters[i].ToString());
+            }
+
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42722));
+            for (int i = 0; i < outputWriters.Count; i++)
+            {
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42802) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42820));
+                if (outputValidationFunction_SKIPIfNotOldWriterFunction != null && outputValidationFunction_SKIPIfNotOldWriterFunction.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42826) + outputValidationFunction_SKIPIfNotOldWriterFunction[i].Method.Name);
+                }
+
+                if (outputShouldBeConstant_STA != null && outputShouldBeConstant_STA.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42888) + outputShouldBeConstant_STA[i]);
+                }
+
+                if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed != null && outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42942) + outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i]);
+                }
+
+                if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed != null && outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42984) + outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i]);
+                }
+
+                if (outputRequiredCode_SKIPIfNotUpdated_UO != null && outputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43026) + outputRequiredCode_SKIPIfNotUpdated_UO[i]);
+                }
+
+                if (outputRequiredRowCount != null && outputRequiredRowCount.ContainsKey(i))
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43062) + outputRequiredRowCount[i]);
+                }
+
+                if (outputRequiredValue_TextVector_ != null && outputRequiredValue_TextVector_.ContainsKey(i) && outputRequiredValue_TextVector_[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43098) + outputRequiredValue_TextVector_[i]);
+                }
+
+                if (outputRequiredFields != null && outputRequiredFields.ContainsKey(i) && outputRequiredFields[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43150) + outputRequiredFields[i].ColumnNames);
+                }
+
+                if (outputRequiredKeyValues_TextVector_ != null && outputRequiredKeyValues_TextVector_.ContainsKey(i) && outputRequiredKeyValues_TextVector_[i] != null)
+                {
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43194) + outputRequiredKeyValues_TextVector_[i]);
+                }
+            }
+
+            return res.ToString();
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal Node CloneNW(Network NW = null)
+        {
+            var newNode = new Node();
+            newNode.NodeName = NodeName;
+            newNode.NodeDescription = NodeDescription;
+            newNode.CalculationFunction = CalculationFunction;
+            newNode.readerFunction__DEPRECATED = readerFunction__DEPRECATED;
+            newNode.NumUnnamedFunctions = NumUnnamedFunctions;
+            newNode.numOutputs = numOutputs;
+            newNode.numInputs = numInputs;
+            newNode.readerFunction = readerFunction;
+            newNode.Function = Function;
+            if ((new List<object> { BeforeReadingInputs, AfterReadingInputsBeforeValidation, AfterValidatingInputsBeforeNodeExecution, AfterNodeExecutionBeforeValidatingOutputs, AfterValidatingOutputsBeforeWriting, AfterWritingAllOutputs }).Any(x => x != null))
+            {
+                // Each entry of the source invocation list is added in turn, so the copy calls the
+                // same handlers in the same order. The cast is needed because GetInvocationList
+                // returns Delegate. A handler with a target instance still runs against that same
+                // target, not against the new node.
+                for (int i = 0; (BeforeReadingInputs != null) && (i < BeforeReadingInputs.GetInvocationList().Length); i++)
+                {
+                    newNode.BeforeReadingInputs += (NodeHandler)BeforeReadingInputs.GetInvocationList()[i];
+                }
+
+                for (int i = 0; (AfterReadingInputsBeforeValidation != null) && (i < AfterReadingInputsBeforeValidation.GetInvocationList().Length); i++)
+                {
+                    newNode.AfterReadingInputsBeforeValidation += (NodeHandler)AfterReadingInputsBeforeValidation.GetInvocationList()[i];
+                }
+
+                for (int i = 0; (AfterValidatingInputsBeforeNodeExecution != null) && (i < AfterValidatingInputsBeforeNodeExecution.GetInvocationList().Length); i++)
+                {
+                    newNode.AfterValidatingInputsBeforeNodeExecution += (NodeHandler)AfterValidatingInputsBeforeNodeExecution.GetInvocationList()[i];
+                }
+
+                for (int i = 0; (AfterNodeExecutionBeforeValidatingOutputs != null) && (i < AfterNodeExecutionBeforeValidatingOutputs.GetInvocationList().Length); i++)
+                {
+                    newNode.AfterNodeExecutionBeforeValidatingOutputs += (NodeHandler)AfterNodeExecutionBeforeValidatingOutputs.GetInvocationList()[i];
+                }
+
+                for (int i = 0; (AfterValidatingOutputsBeforeWriting != null) && (i < AfterValidatingOutputsBeforeWriting.GetInvocationList().Length); i++)
+                {
+                    newNode.AfterValidatingOutputsBeforeWriting += (NodeHandler)AfterValidatingOutputsBeforeWriting.GetInvocationList()[i];
+                }
+
+                for (int i = 0; (AfterWritingAllOutputs != null) && (i < AfterWritingAllOutputs.GetInvocationList().Length); i++)
+                {
+                    newNode.AfterWritingAllOutputs += (NodeHandler)AfterWritingAllOutputs.GetInvocationList()[i];
+                }
+            }
+
+            newNode.OnNodeExecution = OnNodeExecution;
+            newNode.StartTimeOfTimedExecution = StartTimeOfTimedExecution;
+            newNode.ExecutionTimeInterval = ExecutionTimeInterval;
+            newNode.TimeLimitForSingleExecution = TimeLimitForSingleExecution;
+            newNode.MaxNumberOfTimedExecutions = MaxNumberOfTimedExecutions;
+            // When the source has no exception handler, nothing is assigned, and the copy keeps
+            // the value it got from the constructor.
+            if (OnNodeExecutionException != null)
+            {
+                newNode.OnNodeExecutionException = OnNodeExecutionException;
+            }
+            // When NW is given, each input source is cloned through NW.Clone_InputSource instead
+            // of its own Clone. The order of inputSources is kept, and the rule dictionaries below
+            // depend on that order.
+            for (int i = 0; i < inputSources.Count; i++)
+            {
+                if (NW != null)
+                {
+                    newNode.inputSources.Add(NW.Clone_InputSource(inputSources[i]));
+                }
+
+                else
+                {
+                    newNode.inputSources.Add(inputSources[i].Clone());
+                }
+            }
+
+            // Rules are copied only for keys 0 to inputSources.Count - 1; an entry stored under
+            // any other key does not reach the copy. With no input sources the loop body never
+            // runs, so no rule dictionary is assigned on the copy, even when the source has one.
+            for (int i = 0; i < inputSources.Count; i++)
+            {
+                if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed != null)
+                {
+                    // The copy's dictionary is created on the first pass only, and only when the
+                    // source dictionary is not null. A source without a rule set therefore leaves
+                    // that field of the copy unassigned.
+                    if (i == 0)
+                    {
+                        newNode.inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed = new Dictionary<int, ValidationFunctionSingle>();
+                    }
+
+                    if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed.ContainsKey(i))
+                    {
+                        // Validation functions are delegates, so both nodes share the same
+                        // function.
+                        newNode.inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i] = inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i];
+                    }
+                }
+
+                if (inputShouldBeConstant_STA != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputShouldBeConstant_STA = new Dictionary<int, bool>();
+                    }
+
+                    if (inputShouldBeConstant_STA.ContainsKey(i))
+                    {
+                        newNode.inputShouldBeConstant_STA[i] = inputShouldBeConstant_STA[i];
+                    }
+                }
+
+                if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                    }
+
+                    if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    {
+                        newNode.inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i] = inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i];
+                    }
+                }
+
+                if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                    }
+
+                    if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    {
+                        newNode.inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i] = inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i];
+                    }
+                }
+
+                if (inputRequiredCode_SKIPIfNotUpdated_UO != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredCode_SKIPIfNotUpdated_UO = new Dictionary<int, int>();
+                    }
+
+                    if (inputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                    {
+                        newNode.inputRequiredCode_SKIPIfNotUpdated_UO[i] = inputRequiredCode_SKIPIfNotUpdated_UO[i];
+                    }
+                }
+
+                if (inputRequiredRowCount != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredRowCount = new Dictionary<int, int>();
+                    }
+
+                    if (inputRequiredRowCount.ContainsKey(i))
+                    {
+                        newNode.inputRequiredRowCount[i] = inputRequiredRowCount[i];
+                    }
+                }
+
+                if (inputRequiredValue_TextVector_ != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredValue_TextVector_ = new Dictionary<int, TextVector>();
+                    }
+
+                    if (inputRequiredValue_TextVector_.ContainsKey(i))
+                    {
+                        // A key that maps to null stays in the copy with a null value, so
+                        // ContainsKey gives the same answer on both nodes. A non-null vector is
+                        // replaced by the object its Clone returns.
+                        if (inputRequiredValue_TextVector_[i] == null)
+                        {
+                            newNode.inputRequiredValue_TextVector_[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.inputRequiredValue_TextVector_[i] = inputRequiredValue_TextVector_[i].Clone();
+                        }
+                    }
+                }
+
+                if (inputRequiredFields != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredFields = new Dictionary<int, TableFields>();
+                    }
+
+                    if (inputRequiredFields.ContainsKey(i))
+                    {
+                        if (inputRequiredFields[i] == null)
+                        {
+                            newNode.inputRequiredFields[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.inputRequiredFields[i] = inputRequiredFields[i].Clone();
+                        }
+                    }
+                }
+
+                if (inputRequiredKeyValues_TextVector_ != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.inputRequiredKeyValues_TextVector_ = new Dictionary<int, TextVector>();
+                    }
+
+                    if (inputRequiredKeyValues_TextVector_.ContainsKey(i))
+                    {
+                        if (inputRequiredKeyValues_TextVector_[i] == null)
+                        {
+                            newNode.inputRequiredKeyValues_TextVector_[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.inputRequiredKeyValues_TextVector_[i] = inputRequiredKeyValues_TextVector_[i].Clone();
+                        }
+                    }
+                }
+            }
+
+            newNode.OnOutputWriting = OnOutputWriting;
+            newNode.StartTimeOfTimedWriting = StartTimeOfTimedWriting;
+            newNode.WritingTimeInterval = WritingTimeInterval;
+            newNode.TimeLimitForSingleWriting = TimeLimitForSingleWriting;
+            newNode.MaxNumberOfTimedWritings = MaxNumberOfTimedWritings;
+            if (OnOutputWritingException != null)
+            {
+                newNode.OnOutputWritingException = OnOutputWritingException;
+            }
+            // Output writers are always cloned through their own Clone; NW is never used for them.
+            for (int i = 0; i < outputWriters.Count; i++)
+            {
+                newNode.outputWriters.Add(outputWriters[i].Clone());
+            }
+
+            // Output rules follow the same key range as the input rules, 0 to outputWriters.Count
+            // - 1. Other keys are not copied.
+            for (int i = 0; i < outputWriters.Count; i++)
+            {
+                if (outputValidationFunction_SKIPIfNotOldWriterFunction != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputValidationFunction_SKIPIfNotOldWriterFunction = new Dictionary<int, ValidationFunctionSingle>();
+                    }
+
+                    if (outputValidationFunction_SKIPIfNotOldWriterFunction.ContainsKey(i))
+                    {
+                        newNode.outputValidationFunction_SKIPIfNotOldWriterFunction[i] = outputValidationFunction_SKIPIfNotOldWriterFunction[i];
+                    }
+                }
+
+                if (outputShouldBeConstant_STA != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputShouldBeConstant_STA = new Dictionary<int, bool>();
+                    }
+
+                    if (outputShouldBeConstant_STA.ContainsKey(i))
+                    {
+                        newNode.outputShouldBeConstant_STA[i] = outputShouldBeConstant_STA[i];
+                    }
+                }
+
+                if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                    }
+
+                    if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    {
+                        newNode.outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i] = outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i];
+                    }
+                }
+
+                if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                    }
+
+                    if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    {
+                        newNode.outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i] = outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i];
+                    }
+                }
+
+                if (outputRequiredCode_SKIPIfNotUpdated_UO != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredCode_SKIPIfNotUpdated_UO = new Dictionary<int, int>();
+                    }
+
+                    if (outputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                    {
+                        newNode.outputRequiredCode_SKIPIfNotUpdated_UO[i] = outputRequiredCode_SKIPIfNotUpdated_UO[i];
+                    }
+                }
+
+                if (outputRequiredRowCount != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredRowCount = new Dictionary<int, int>();
+                    }
+
+                    if (outputRequiredRowCount.ContainsKey(i))
+                    {
+                        newNode.outputRequiredRowCount[i] = outputRequiredRowCount[i];
+                    }
+                }
+
+                if (outputRequiredValue_TextVector_ != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredValue_TextVector_ = new Dictionary<int, TextVector>();
+                    }
+
+                    if (outputRequiredValue_TextVector_.ContainsKey(i))
+                    {
+                        if (outputRequiredValue_TextVector_[i] == null)
+                        {
+                            newNode.outputRequiredValue_TextVector_[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.outputRequiredValue_TextVector_[i] = outputRequiredValue_TextVector_[i].Clone();
+                        }
+                    }
+                }
+
+                if (outputRequiredFields != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredFields = new Dictionary<int, TableFields>();
+                    }
+
+                    if (outputRequiredFields.ContainsKey(i))
+                    {
+                        if (outputRequiredFields[i] == null)
+                        {
+                            newNode.outputRequiredFields[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.outputRequiredFields[i] = outputRequiredFields[i].Clone();
+                        }
+                    }
+                }
+
+                if (outputRequiredKeyValues_TextVector_ != null)
+                {
+                    if (i == 0)
+                    {
+                        newNode.outputRequiredKeyValues_TextVector_ = new Dictionary<int, TextVector>();
+                    }
+
+                    if (outputRequiredKeyValues_TextVector_.ContainsKey(i))
+                    {
+                        if (outputRequiredKeyValues_TextVector_[i] == null)
+                        {
+                            newNode.outputRequiredKeyValues_TextVector_[i] = null;
+                        }
+
+                        else
+                        {
+                            newNode.outputRequiredKeyValues_TextVector_[i] = outputRequiredKeyValues_TextVector_[i].Clone();
+                        }
+                    }
+                }
+            }
+
+            return newNode;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public Node Clone()
+        {
+            // With no network, every input source is copied through its own Clone.
+            return CloneNW(NW: null);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsStale()
+        {
+
+            if (StartTimeOfLastExecution == null)
+            {
+                return (false); // We assume that the node is not stale;
+            }
+
+
+            // A null list is treated like having no run history. An empty list is not: it skips
+            // the loop and reaches the final return true.
+            if (inputSources == null)
+            {
+                return (false); // We assume that the node is not stale;
+            }
+
+            // A node is stale only when every input source has a timestamp strictly earlier than
+            // the start of the last execution. Say the last start was 10:00 and the inputs are
+            // stamped 09:00 and 09:59: the result is true. If any input is stamped 10:00 or later,
+            // or has no timestamp, the result is false.
+            var thresholdTime = StartTimeOfLastExecution.Value;
+            foreach (var inputSource in inputSources)
+            {
+                // One input that has never recorded a timestamp makes the whole node count as not
+                // stale, whatever the other inputs hold.
+                if (!inputSource.InputTimestamp.HasValue)
+                {
+                    return (false);
+                }
+
+                int comparisonResult;
+                comparisonResult = DateTime.Compare(inputSource.InputTimestamp.Value, thresholdTime);
+                // DateTime.Compare returns 0 for equal times, so an input stamped exactly at the
+                // last start time counts as fresh and the node is not stale.
+                if (comparisonResult >= 0)
+                {
+                    return (false);
+                }
+            }
+
+            // This line is also reached when inputSources is empty and a last execution time
+            // exists, so a node with no inputs reports stale once it has run.
+            return (true);
+
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private void ResetRuntimeState()
+        {
+            // Only run-time state is cleared; names, functions, hooks, rules, inputs and outputs
+            // are left as they are. The cached readerFunctionVector and both last run times return
+            // to null, and the two flags return to null rather than false.
+            this.readerFunctionVector = null;
+            startTimeOfLastBlockCalculation = null;
+            startTimeOfLastExecution = null;
+            ReadingInputsFailed = null;
+            IsCalculatingTheNextBlock = null;
+        }
+
+        /// <summary>
+        /// Resets the node by setting the relevant attributes back to their default values. 
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void ResetNode()
+        {
+            // Does nothing beyond ResetRuntimeState, so the node's configuration survives a reset.
+            ResetRuntimeState();
+        }
+
+#pragma warning disable 0612
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [Obsolete]
+        private ReaderFunctionSingleInput GetReaderFunctionByInputIndex(int inputId)
+        {
+            // A valid inputId runs from 0 to numInputs - 1. The bound comes from numInputs, not
+            // from how many readers are stored.
+            if (inputId < 0 || inputId >= numInputs)
+            {
+                {
+                    throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43246));
+                }
+            }
+            // A lookup failure is rethrown as a plain Exception that carries only the original
+            // message. That covers a missing key (KeyNotFoundException) and a null dictionary
+            // (NullReferenceException). The original exception is not kept as the inner exception.
+            try
+            {
+#pragma warning disable 0612
+
+                return (readerFunction__DEPRECATEDByInputIndex[inputId]);
+#pragma warning restore 0612
+            }
+            catch (Exception e)
+            {
+                {
+                    throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43354) + e.Message);
+                }
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        [Obsolete]
+        private void SetReaderFunctionByInputIndex(int inputId, ReaderFunctionSingleInput readerFunction_)
+        {
+            if (inputId < 0 || inputId >= numInputs)
+            {
+                {
+                    throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43420));
+                }
+            }
+
+#pragma warning disable 0612
+
+            // The dictionary is created on first use, so a node that never sets a per-input reader
+            // keeps it null, and the getter then fails through its catch block.
+            if (readerFunction__DEPRECATEDByInputIndex == null)
+            {
+                readerFunction__DEPRECATEDByInputIndex = new Dictionary<int, ReaderFunctionSingleInput>();
+            }
+
+            // Setting an index again replaces the earlier reader instead of throwing.
+            readerFunction__DEPRECATEDByInputIndex[inputId] = readerFunction_;
+#pragma warning restore 0612
+            // Every change to a per-input reader clears run-time state, including
+            // readerFunctionVector and the last execution time.
+            ResetRuntimeState();
+        }
+#pragma warning restore 0612
+    }
+}

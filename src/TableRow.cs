@@ -1,0 +1,965 @@
+using System;
+
+namespace NorviMex
+{
+	/// <summary>
+	/// 	Represents a single row of a table with text attributes, numeric attributes and key figures.
+	/// The types of attributes and key figures in the row are described by the associated TableFields object.
+	/// note: use CreateTableRow, CreateDefaultTableRow, CreateEmptyTableRow or CloneTableRow for instantiating this class
+	///(Ignoring this may result in some or all functions of this class not working.)
+	/// </summary>
+	public sealed partial class TableRow
+	{
+		// Names of the text attributes in this row.
+		private TextVector textAttribNames;
+		// Names of the numeric attributes in this row.
+		private TextVector numAttribNames;
+		// Names of the key figures in this row.
+		private TextVector keyFigNames;
+		// Values of text attributes for this particular row. The name of each text attribute is deduced from the text attribute vector.
+		private TextVector textAttribVals;
+		// Values of numeric attributes for this particular row. The name of each numeric attribute is deduced from the numeric attribute vector.
+		private NumVector numAttribVals;
+		// Values of key figures for this particular row. The name of each key figure is deduced from the key figure vector.
+		private KeyVector keyFigVals;
+		// Reference to a meta data object that describes the types of text attributes, numeric attributes and key figures used in all rows sharing the same meta data.
+		private MetaData rowMetaData;
+
+		/// <summary>
+		/// Every vector starts empty, so no vector field is null. rowMetaData is not set here.
+		/// </summary>
+		internal TableRow()
+		{
+			this.textAttribNames = new TextVector();
+			this.numAttribNames = new TextVector();
+			this.keyFigNames = new TextVector();
+			this.textAttribVals = new TextVector();
+			this.numAttribVals = new NumVector();
+			this.keyFigVals = new KeyVector();
+			HelpCalcs.CheckLicense(true, false);
+		}
+
+		/// <summary>
+		/// 	Creates a Table Row with given table fields and field values
+		/// </summary>
+		/// <param name="tfields">field descriptors for the fields of this table</param>
+		/// <param name="TextAttribValues">values of text attributes of this row</param>
+		/// <param name="NumAttribValues">values of numeric attributes of this row</param>
+		/// <param name="KeyFigValues">values of key figures of this row</param>
+		/// <returns>A table row with the user-formulated field descriptors and field values</returns>
+		public static TableRow CreateTableRow(TableFields tfields, TextVector TextAttribValues, NumVector NumAttribValues, KeyVector KeyFigValues)
+		{
+			return (new TableRow(tfields, TextAttribValues, NumAttribValues, KeyFigValues));
+		}
+
+		/// <summary>
+		/// 	Creates a Table Row with given table fields, with default values for fields
+		/// </summary>
+		/// <param name="tfields">field descriptors for the fields of this table</param>
+		/// <returns>A table row with the user-formulated field descriptors and default values in all fields</returns>
+		public static TableRow CreateDefaultTableRow(TableFields tfields)
+		{
+			return (new TableRow(tfields));
+		}
+
+		/// <summary>
+		/// 	Clone a table row
+		/// </summary>
+		/// <param name="trow">table row to be cloned</param>
+		/// <returns>A table row that is a clone of the input table row</returns>
+		public static TableRow CloneTableRow(TableRow trow)
+		{
+			return (new TableRow(trow));
+		}
+
+		/// <summary>
+		/// 	Create Table Row with given table fields and element values for the row
+		/// </summary>
+		/// <param name="tfields">field descriptors for the fields of this table</param>
+		/// <param name="RowElements">values of row fields provided as text attributes, followed by integer attributes, followed by date attributes, followed by key figures</param>
+		/// <returns>A table row with field descriptors and element values as provided by the user</returns>
+		/// <remarks>It assumes the order of row elements to be text attributes, followed by integer attributes, followed by date attributes, followed by key figures</remarks>
+		public static TableRow CreateTableRowWithElements(TableFields tfields, params object[] RowElements)
+		{
+			return (new TableRow(tfields, RowElements));
+		}
+
+		/// <summary>
+		/// 	Creates a Table Row with no fields in it
+		/// </summary>
+		/// <param name="md">meta data object associated with output table row</param>
+		/// <returns>A table row with no fields in it</returns>
+		public static TableRow CreateEmptyTableRow(MetaData md)
+		{
+			try
+			{
+				return (new TableRow(md));
+			}
+			catch (System.Exception excpn)
+			{
+				// Only the inner message is kept, appended without a separator. The original
+				// exception is not attached.
+				throw (new System.Exception("Error creating empty table row." + excpn.Message));
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the number of fields in the table row
+		/// </summary>
+		public int FieldCount
+		{
+			get
+			{
+				// Text, numeric and key figure fields are counted together.
+				if ((this == null) || (this.ColumnNames == null) || this.ColumnNames.IsEmpty)
+				{
+					return (0);
+				}
+				else
+				{
+					return (this.ColumnNames.nLength);
+				}
+			}
+		}
+
+		/// <summary>
+		/// 	If this table row has no fields
+		/// </summary>
+		public bool IsEmpty
+		{
+			get
+			{
+				if ((this == null) || (this.ColumnNames == null) || this.ColumnNames.IsEmpty)
+				{
+					return (true);
+				}
+				else
+				{
+					return (false);
+				}
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the names of all attributes and key figures in this row
+		/// </summary>
+		public TextVector ColumnNames
+		{
+			get
+			{
+				// A new vector is built on every access, holding text names, then numeric names,
+				// then key figure names. This order defines the column indices used by the get and
+				// set methods.
+				return (TextVector.AppendVectors(new TextVector[] { this.TextAttributes, this.NumericAttributes, this.KeyFigures }));
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the names of all text attributes in this row
+		/// </summary>
+		public TextVector TextAttributes
+		{
+			get
+			{
+				return (this.textAttribNames);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the names of all numeric attributes in this row
+		/// </summary>
+		public TextVector NumericAttributes
+		{
+			get
+			{
+				return (this.numAttribNames);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the names of all key figures in this row
+		/// </summary>
+		public TextVector KeyFigures
+		{
+			get
+			{
+				return (this.keyFigNames);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the values of all text attributes in this row
+		/// </summary>
+		public TextVector TextAttribValues
+		{
+			get
+			{
+				// The internal vector is returned, not a copy, so writing to it changes this row's
+				// values. The other name and value properties behave the same way.
+				return (this.textAttribVals);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the values of all numeric attributes in this row
+		/// </summary>
+		public NumVector NumAttribValues
+		{
+			get
+			{
+				return (this.numAttribVals);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the values of all key figures in this row
+		/// </summary>
+		public KeyVector KeyFigValues
+		{
+			get
+			{
+				return (this.keyFigVals);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the meta data object that describes the types of attributes and key figures in this row
+		/// </summary>
+		public MetaData metaData
+		{
+			get
+			{
+				return (this.rowMetaData);
+			}
+		}
+
+		/// <summary>
+		/// 	Returns the TableFields object describing all fields in this row along with their types
+		/// </summary>
+		public TableFields GetTableFields
+		{
+			get
+			{
+				TextVector textVector;
+				TextVector textVector2;
+				TextVector textVector3;
+				this.GetFieldNames(out textVector, out textVector2, out textVector3);
+				// A new TableFields is built on each access from the row's own name vectors and
+				// meta data.
+				return (new TableFields(textVector, textVector2, textVector3, this.metaData));
+			}
+		}
+
+		/// <returns>a string that has the names and values of all row fields</returns>
+		public override string ToString()
+		{
+			if (this.IsEmpty)
+			{
+				return ("Empty Table Row");
+			}
+			string text = "";
+			string[] array = this.ColumnNames.toArray;
+			int num = 0;
+			while (num < array.Length)
+			{
+				string text2 = array[num];
+				// Every entry, including the last, is followed by ", ".
+				text = text + text2 + " = " + this.GetFieldValue(text2).ToString() + ", ";
+				num++;
+			}
+			return (text);
+		}
+
+		/// <summary>
+		/// 	Determines if this row and the input row are equal.
+		/// </summary>
+		/// <param name="trow2">Row to be compared to this row</param>
+		/// <param name="KeyFigTolerance">Rows in which all corresponding fields are present with same values that are within the input tolerance, are regarded as equal</param>
+		/// <param name="IgnoreFieldOrder">Ignore the order in which fields are present in this row. If you need to do an exact match, passthis input as false.</param>
+		/// <returns>true, if this row and the input row are equal</returns>
+		public bool IsEqual(TableRow trow2, double KeyFigTolerance = (1E-06), bool IgnoreFieldOrder = true)
+		{
+			TableRow tableRow = this;
+			if ((object)tableRow == (object)trow2)
+			{
+				return (true);
+			}
+			if (((object)trow2 == null))
+			{
+				return (false);
+			}
+			// Meta data is compared by reference. Rows with distinct meta data objects are unequal
+			// even if those objects describe the same fields.
+			if ((object)tableRow.metaData != (object)trow2.metaData)
+			{
+				return (false);
+			}
+			// This is reached only after the meta data check, so two empty rows are equal only
+			// when they share one meta data object.
+			if (tableRow.IsEmpty && trow2.IsEmpty)
+			{
+				return (true);
+			}
+			if (tableRow.IsEmpty || trow2.IsEmpty)
+			{
+				return (false);
+			}
+			if (!tableRow.IfIdenticalFields(trow2, IgnoreFieldOrder))
+			{
+				return (false);
+			}
+			// Values are read by name, so once the field check passes, field positions do not
+			// affect the result.
+			TextVector textVector = tableRow.TextAttributes;
+			int num = 0;
+			while (num < textVector.nLength)
+			{
+				if (tableRow.GetTextAttrib(textVector[num]) != trow2.GetTextAttrib(textVector[num]))
+				{
+					return (false);
+				}
+				num++;
+			}
+			TextVector numericAttributes = tableRow.NumericAttributes;
+			int num3 = 0;
+			while (num3 < numericAttributes.nLength)
+			{
+				if (tableRow.GetNumAttrib(numericAttributes[num3]) != trow2.GetNumAttrib(numericAttributes[num3]))
+				{
+					return (false);
+				}
+				num3++;
+			}
+			TextVector textVector2 = tableRow.KeyFigures;
+			int num2 = 0;
+			while (num2 < textVector2.nLength)
+			{
+				// Text and numeric values must match exactly. Only key figures get the tolerance,
+				// and a difference equal to it still counts as equal. Example: with 1E-06, the
+				// values 2.0 and 2.0000005 differ by 5E-07 and are treated as equal.
+				if (System.Math.Abs(tableRow.GetKeyFigure(textVector2[num2]) - trow2.GetKeyFigure(textVector2[num2])) > KeyFigTolerance)
+				{
+					return (false);
+				}
+				num2++;
+			}
+			return (true);
+		}
+
+		/// <summary>
+		/// 	Clone a table row
+		/// </summary>
+		/// <returns>a table row with values in all fields identical to this table row</returns>
+		public TableRow Clone()
+		{
+			try
+			{
+				return (new TableRow(this));
+			}
+			catch (System.Exception excpn)
+			{
+				throw (new System.Exception("Error cloning row." + excpn.Message));
+			}
+		}
+
+		/// <returns>names of fields in this row, classified as text attributes, numeric attributes and key figures</returns>
+		internal void GetFieldNames(out TextVector TextAttribFields, out TextVector NumAttribFields, out TextVector KeyFigFields)
+		{
+			// The row's own name vectors are handed out, so changing them changes this row.
+			TextAttribFields = this.TextAttributes;
+			NumAttribFields = this.NumericAttributes;
+			KeyFigFields = this.KeyFigures;
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <returns>the names of fields in input row, classified as text attributes, numeric attributes and key figures</returns>
+		public static void GetFieldNames(TableRow trow, out TextVector TextAttribFields, out TextVector NumAttribFields, out TextVector KeyFigFields)
+		{
+			trow.GetFieldNames(out TextAttribFields, out NumAttribFields, out KeyFigFields);
+		}
+
+		/// <summary>
+		/// 	Checks if the input table row has the same field names as this table row
+		/// </summary>
+		/// <param name="trow2">input table row to be compared with this row</param>
+		/// <param name="IgnoreFieldOrder">Ignore the order in which fields are present in this row</param>
+		/// <returns>true, if both table rows have fields with the same names</returns>
+		internal bool IfIdenticalFields(TableRow trow2, bool IgnoreFieldOrder = true)
+		{
+			try
+			{
+				if (this.IsEmpty && trow2.IsEmpty)
+				{
+					return (true);
+				}
+				// Differing total counts rule out a match before any section is compared.
+				if (this.ColumnNames.nLength != trow2.ColumnNames.nLength)
+				{
+					return (false);
+				}
+				TextVector textVector;
+				TextVector textVector2;
+				TextVector textVector3;
+				this.GetFieldNames(out textVector, out textVector2, out textVector3);
+				TextVector textVector4;
+				TextVector textVector5;
+				TextVector textVector6;
+				trow2.GetFieldNames(out textVector4, out textVector5, out textVector6);
+				// Names are compared per section, so a name that is a text attribute in one row
+				// and a key figure in the other does not match.
+				if (Vector<string>.IsEqual(textVector, textVector4, IgnoreFieldOrder) && Vector<string>.IsEqual(textVector2, textVector5, IgnoreFieldOrder) && Vector<string>.IsEqual(textVector3, textVector6, IgnoreFieldOrder))
+				{
+					return (true);
+				}
+				return (false);
+			}
+			catch (System.Exception excpn)
+			{
+				throw (new System.Exception("Error verifying identical fields in table row." + excpn.Message));
+			}
+		}
+
+		/// <param name="trow1">first row in the comparison</param>
+		/// <param name="trow2">second row in the comparison</param>
+		/// <param name="IgnoreFieldOrder">Ignore the order in which fields are present in these rows</param>
+		/// <returns>true, if both table rows have fields with the same names</returns>
+		public static bool IfIdenticalFields(TableRow trow1, TableRow trow2, bool IgnoreFieldOrder = true)
+		{
+			// trow1 is dereferenced, so a null first row throws NullReferenceException.
+			return (trow1.IfIdenticalFields(trow2, IgnoreFieldOrder));
+		}
+
+		/// <summary>
+		/// 	Tells whether this row and input row are exactly similar
+		/// </summary>
+		/// <param name="trow2">input table row to compare</param>
+		/// <returns>true, if this row and input row are exactly similar</returns>
+		internal bool IsEqualExact(TableRow trow2, bool IgnoreFieldOrder = true)
+		{
+			try
+			{
+				if ((object)this == (object)trow2)
+				{
+					return (true);
+				}
+				if (((object)trow2 == null))
+				{
+					return (false);
+				}
+				if ((object)this.metaData != (object)trow2.metaData)
+				{
+					return (false);
+				}
+				if (this.IsEmpty && trow2.IsEmpty)
+				{
+					return (true);
+				}
+				if (this.IsEmpty || trow2.IsEmpty)
+				{
+					return (false);
+				}
+				if (this.ColumnNames.nLength != trow2.ColumnNames.nLength)
+				{
+					return (false);
+				}
+				if (!this.IfIdenticalFields(trow2, IgnoreFieldOrder))
+				{
+					return (false);
+				}
+				// At this point the names already match position by position, so the value vectors
+				// are compared positionally. Key figures need exact equality here, with no
+				// tolerance.
+				if (!IgnoreFieldOrder)
+				{
+					if (Vector<string>.IsEqual(this.textAttribVals, trow2.textAttribVals, false) && Vector<int>.IsEqual(this.numAttribVals, trow2.numAttribVals, false) && Vector<double>.IsEqual(this.keyFigVals, trow2.keyFigVals, false))
+					{
+						return (true);
+					}
+					return (false);
+				}
+				TextVector textVector;
+				TextVector textVector2;
+				TextVector textVector3;
+				TextVector textVector4;
+				TextVector textVector6;
+				this.GetFieldNames(out textVector, out textVector3, out textVector6);
+				TextVector textVector7;
+				trow2.GetFieldNames(out textVector2, out textVector4, out textVector7);
+				NumVector numVector;
+				NumVector numVector2;
+				NumVector numVector3;
+				bool flag;
+				TextVector textVector8;
+				// This puts trow2's values into this row's name order. Each index is the position
+				// in trow2's names of the matching name in this row. An empty section has nothing
+				// to reorder, so trow2's vector is used as it is.
+				if (!textVector.IsEmpty)
+				{
+					Vector<string>.FindIndices(textVector, textVector2, out numVector, out flag);
+					textVector8 = TextVector.SelectElements(trow2.textAttribVals, numVector);
+				}
+				else
+				{
+					textVector8 = trow2.textAttribVals;
+				}
+				NumVector numVector4;
+				if (!textVector3.IsEmpty)
+				{
+					Vector<string>.FindIndices(textVector3, textVector4, out numVector2, out flag);
+					numVector4 = NumVector.SelectElements(trow2.numAttribVals, numVector2);
+				}
+				else
+				{
+					numVector4 = trow2.numAttribVals;
+				}
+				KeyVector keyVector;
+				if (!textVector6.IsEmpty)
+				{
+					Vector<string>.FindIndices(textVector6, textVector7, out numVector3, out flag);
+					keyVector = KeyVector.SelectElements(trow2.keyFigVals, numVector3);
+				}
+				else
+				{
+					keyVector = trow2.keyFigVals;
+				}
+				// Unlike IsEqual, key figures must be exactly equal.
+				if (Vector<string>.IsEqual(this.textAttribVals, textVector8, false) && Vector<int>.IsEqual(this.numAttribVals, numVector4, false) && Vector<double>.IsEqual(this.keyFigVals, keyVector, false))
+				{
+					return (true);
+				}
+				return (false);
+			}
+			catch (System.Exception excpn)
+			{
+				throw (new System.Exception("Error in exact match of table row." + excpn.Message));
+			}
+		}
+
+		/// <param name="trow1">first row in the comparison</param>
+		/// <param name="trow2">second row in the comparison</param>
+		/// <returns>true, if trow1 and trow2 are exactly similar</returns>
+		public static bool IsEqualExact(TableRow trow1, TableRow trow2, bool IgnoreFieldOrder = true)
+		{
+			// Two null rows count as exactly equal.
+			if (trow1 == null && trow2 == null)
+			{
+				return (true);
+			}
+			if (trow1 == null || trow2 == null)
+			{
+				return (false);
+			}
+			return (trow1.IsEqualExact(trow2, IgnoreFieldOrder));
+		}
+
+		/// <param name="FieldName">name of the attribute/key figure field to retrieve</param>
+		/// <returns>value of the input attribute/key figure in this table row</returns>
+		public object GetFieldValue(string FieldName)
+		{
+			object obj;
+			FieldType fieldType;
+			if (FieldName == null || FieldName == "")
+			{
+				throw (new System.Exception("Empty field name provided."));
+			}
+			if (this.IsEmpty)
+			{
+				throw (new System.Exception("Error occurred in attempt to access a field of a blank table row. Please check your code."));
+			}
+			// All later lookups receive the lowered name.
+			FieldName = FieldName.ToLower();
+			if (!this.GetTableFields.IfFieldExists(FieldName))
+			{
+				throw (new System.Exception("Field of name " + FieldName + " does not exist in the specified table row."));
+			}
+			obj = null;
+			fieldType = this.metaData.GetFieldType(FieldName);
+			switch (fieldType)
+			{
+				case FieldType.TextAttribute:
+					obj = TableRow.GetTextAttributeValue(this, FieldName);
+					break;
+				// Integer and date attributes share the numeric value vector, so both come back as
+				// a boxed int.
+				case FieldType.IntegerAttribute:
+				case FieldType.DateAttribute:
+					obj = TableRow.GetNumAttributeValue(this, FieldName);
+					break;
+				case FieldType.KeyFigure:
+					obj = TableRow.GetKeyFigureValue(this, FieldName);
+					break;
+			}
+			// The switch has no default branch, so a field type not listed there returns null.
+			return (obj);
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="FieldName">name of the attribute/key figure field to retrieve</param>
+		/// <returns>value of the input attribute/key figure in this table row</returns>
+		public static object GetFieldValue(TableRow trow, string FieldName)
+		{
+			// A null row is reported with the blank row message rather than a
+			// NullReferenceException.
+			if (trow == null || trow.IsEmpty)
+			{
+				throw (new System.Exception("Error occurred in attempt to access a field of a blank table row. Please check your code."));
+			}
+			return (trow.GetFieldValue(FieldName));
+		}
+
+		/// <param name="FieldName">name of the attribute/key figure field to set</param>
+		/// <param name="FieldValue">value of the input attribute/key figure in this table row</param>
+		internal void SetFieldValue(string FieldName, object FieldValue)
+		{
+			if (FieldName == null || FieldName == "")
+			{
+				throw (new System.Exception("Empty field name provided."));
+			}
+			if (this.IsEmpty)
+			{
+				throw (new System.Exception("Error occurred in attempt to access a field of a blank table row. Please check your code."));
+			}
+			FieldName = FieldName.ToLower();
+			if (!this.GetTableFields.IfFieldExists(FieldName))
+			{
+				throw (new System.Exception("Field of name " + FieldName + " does not exist in the specified table row."));
+			}
+			FieldType fieldType = this.metaData.GetFieldType(FieldName);
+			FieldType fieldType2 = fieldType;
+			// FieldValue is dereferenced through GetType, so a null value throws
+			// NullReferenceException for every listed field type.
+			switch (fieldType2)
+			{
+				// Field types not listed below are ignored and raise no error.
+				default:
+					return;
+				case FieldType.TextAttribute:
+					// The runtime type must match exactly and no conversion is done. For example,
+					// a key figure given as the int 5 instead of 5.0 throws.
+					if (FieldValue.GetType() == typeof(string))
+					{
+						this.SetTextAttrib(FieldName, (string)FieldValue);
+						return;
+					}
+					throw (new System.Exception("Value for " + FieldName + " text attribute must be of string type."));
+				case FieldType.IntegerAttribute:
+				case FieldType.DateAttribute:
+					if (FieldValue.GetType() == typeof(int))
+					{
+						this.SetNumAttrib(FieldName, (int)FieldValue);
+						return;
+					}
+					throw (new System.Exception("Value for " + FieldName + " numeric attribute must be of integer type."));
+				case FieldType.KeyFigure:
+					if (FieldValue.GetType() == typeof(double))
+					{
+						this.SetKeyFigure(FieldName, (double)FieldValue);
+						return;
+					}
+					throw (new System.Exception("Value for " + FieldName + " key figure must be of integer type."));
+			}
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="FieldName">name of the attribute/key figure field to set</param>
+		/// <param name="FieldValue">value of the input attribute/key figure in this table row</param>
+		public static void SetFieldValue(TableRow trow, string FieldName, object FieldValue)
+		{
+			// A null row is reported with the blank row message rather than a
+			// NullReferenceException.
+			if (trow == null || trow.IsEmpty)
+			{
+				throw (new System.Exception("Error occurred in attempt to access a field of a blank table row. Please check your code."));
+			}
+			trow.SetFieldValue(FieldName, FieldValue);
+		}
+
+		/// <param name="TextAttribName">name of the text attribute whose value we want</param>
+		/// <returns>value of the input text attribute in this table row</returns>
+		internal string GetTextAttrib(string TextAttribName)
+		{
+			bool flag;
+			// ColumnNames is rebuilt on each access, so every read or write by name joins all
+			// three name vectors before searching.
+			int num = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			// Text attributes come first in ColumnNames, so the column index is used directly. A
+			// numeric or key figure name gives an index past the text values and throws.
+			if (num > this.textAttribVals.nLength - 1)
+			{
+				throw (new System.Exception("Error in function FindTextAttributeValue"));
+			}
+			return (this.textAttribVals[num]);
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="TextAttribName">name of the text attribute whose value we want</param>
+		/// <returns>the value of the input text attribute in this table row</returns>
+		public static string GetTextAttributeValue(TableRow trow, string TextAttribName)
+		{
+			return (trow.GetTextAttrib(TextAttribName));
+		}
+
+		/// <summary>
+		/// 	Sets the value of input text attribute to input value
+		/// </summary>
+		/// <param name="TextAttribName">name of the text attribute whose value we want to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		internal void SetTextAttrib(string TextAttribName, string Val)
+		{
+			bool flag;
+			int num = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			if (num > this.textAttribVals.nLength - 1)
+			{
+				throw (new System.Exception("Error in function FindTextAttributeValue"));
+			}
+			this.textAttribVals[num] = Val;
+		}
+
+		/// <summary>
+		/// 	Sets the value of input text attribute to input value
+		/// </summary>
+		/// <param name="trow">input table row</param>
+		/// <param name="TextAttribName">name of the text attribute whose value we want to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		public static void SetTextAttributeValue(TableRow trow, string TextAttribName, string Val)
+		{
+			trow.SetTextAttrib(TextAttribName, Val);
+		}
+
+		/// <param name="NumAtribName">name of the numeric attribute whose value we want</param>
+		/// <returns>
+		/// 	value of the input numeric attribute in this table row
+		/// </returns>
+		internal int GetNumAttrib(string NumAtribName)
+		{
+			bool flag;
+			int num = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			// The bounds come from the value vectors, so this relies on each value vector being as
+			// long as its name vector. A name found in the text or key figure section falls
+			// outside the range and throws here rather than reading a wrong slot.
+			if (((num < this.textAttribVals.nLength)) || (num > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
+			{
+				throw (new System.Exception("Error in function FindNumAttributeValue"));
+			}
+			// ColumnNames lists text names first, then numeric names, then key figure names, so a
+			// numeric field's column index is shifted down by the text count. Example: with 2 text
+			// and 3 numeric attributes, column index 3 is numAttribVals[1].
+			return (this.numAttribVals[num - this.textAttribVals.nLength]);
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="NumAtribName">name of the numeric attribute whose value we want</param>
+		/// <returns>
+		/// 	value of the input numeric attribute in this table row
+		/// </returns>
+		public static int GetNumAttributeValue(TableRow trow, string NumAtribName)
+		{
+			return (trow.GetNumAttrib(NumAtribName));
+		}
+
+		/// <param name="NumAtribName">name of the numeric attribute whose value we want to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		internal void SetNumAttrib(string NumAtribName, int Val)
+		{
+			bool flag;
+			int num = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			// Same section check as GetNumAttrib, so only a numeric attribute name can be written
+			// here.
+			if ((num < this.textAttribVals.nLength) || (num > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
+			{
+				throw (new System.Exception("Error in function FindNumAttributeValue"));
+			}
+			this.numAttribVals[num - this.textAttribVals.nLength] = Val;
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="NumAtribName">name of the numeric attribute whose value we want to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		public static void SetNumAttributeValue(TableRow trow, string NumAtribName, int Val)
+		{
+			trow.SetNumAttrib(NumAtribName, Val);
+		}
+
+		/// <param name="KeyFigName">name of key figure whose value we need</param>
+		/// <returns>value of the input key figure in this table row</returns>
+		internal double GetKeyFigure(string KeyFigName)
+		{
+			bool flag;
+			int num = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			// A text or numeric name passed here falls below the lower bound and throws.
+			if (num < this.textAttribVals.nLength + this.numAttribVals.nLength || num > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
+			{
+				throw (new System.Exception("Error in function FindKeyFigureValue"));
+			}
+			// Example: with 2 text, 3 numeric and 1 key figure, the key figure has column index 5
+			// and is read from keyFigVals[5 - (2 + 3)] = keyFigVals[0].
+			return (this.keyFigVals[num - (this.textAttribVals.nLength + this.numAttribVals.nLength)]);
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="KeyFigName">name of key figure whose value we need</param>
+		/// <returns>value of the input key figure in this table row</returns>
+		public static double GetKeyFigureValue(TableRow trow, string KeyFigName)
+		{
+			return (trow.GetKeyFigure(KeyFigName));
+		}
+
+		/// <param name="KeyFigName">name of key figure whose value we need to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		internal void SetKeyFigure(string KeyFigName, double Val)
+		{
+			bool flag;
+			int num = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out flag);
+			if (!flag)
+			{
+				throw (new FieldNotFoundInTable());
+			}
+			// Same section check as GetKeyFigure, so only a key figure name can be written here.
+			if (num < this.textAttribVals.nLength + this.numAttribVals.nLength || num > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
+			{
+				throw (new System.Exception("Error in function FindKeyFigureValue"));
+			}
+			this.keyFigVals[num - (this.textAttribVals.nLength + this.numAttribVals.nLength)] = Val;
+		}
+
+		/// <param name="trow">input table row</param>
+		/// <param name="KeyFigName">name of key figure whose value we need to set</param>
+		/// <param name="Val">value that we want to set in this table row</param>
+		public static void SetKeyFigureValue(TableRow trow, string KeyFigName, double Val)
+		{
+			trow.SetKeyFigure(KeyFigName, Val);
+		}
+
+		/// <param name="tfields">new order in which to reorder fields of this row</param>
+		/// <returns>table row with reordered fields based on input table fields.</returns>
+		internal TableRow ReOrderRowFields(TableFields tfields)
+		{
+			try
+			{
+				// The first check requires the same names regardless of order. The second check,
+				// with order, leads to a plain copy.
+				if (!this.GetTableFields.IsEqual(tfields, true))
+				{
+					throw (new System.Exception("The specified set of fields does not match with the fields in the table row."));
+				}
+				if (this.GetTableFields.IsEqual(tfields, false))
+				{
+					// A new row is returned even when no reordering is needed, so the caller never
+					// receives this instance.
+					return (new TableRow(this));
+				}
+				NumVector numVector = null;
+				NumVector numVector2 = null;
+				NumVector numVector3 = null;
+				bool flag;
+				TextVector textVector = new TextVector();
+				NumVector numVector4 = new NumVector();
+				KeyVector keyVector = new KeyVector();
+				// Each index is the position in this row of the name that tfields puts at that
+				// place, so selecting with them gives values in tfields' order. Example: this
+				// row's text names [a, b, c] and tfields [c, a, b] give indices [2, 0, 1]. A
+				// section that is empty in tfields keeps its new empty vector.
+				if (!tfields.TextAttributes.IsEmpty)
+				{
+					Vector<string>.FindIndices(tfields.TextAttributes, this.GetTableFields.TextAttributes, out numVector, out flag);
+					textVector = TextVector.SelectElements(this.textAttribVals, numVector);
+				}
+				if (!tfields.NumAttributes.IsEmpty)
+				{
+					Vector<string>.FindIndices(tfields.NumAttributes, this.GetTableFields.NumAttributes, out numVector2, out flag);
+					numVector4 = NumVector.SelectElements(this.numAttribVals, numVector2);
+				}
+				if (!tfields.KeyFigures.IsEmpty)
+				{
+					Vector<string>.FindIndices(tfields.KeyFigures, this.GetTableFields.KeyFigures, out numVector3, out flag);
+					keyVector = KeyVector.SelectElements(this.keyFigVals, numVector3);
+				}
+				return (new TableRow(tfields, textVector, numVector4, keyVector));
+			}
+			catch (System.Exception excpn)
+			{
+				throw (new System.Exception("Error reordering fields in table row." + excpn.Message));
+			}
+		}
+
+		/// <summary>
+		/// 	Appends the input rows horizontally in the order specified
+		/// </summary>
+		/// <param name="row1">first row to append</param>
+		/// <param name="row2">second row to append</param>
+		/// <returns>a row created by appending the two input rows horizontally</returns>
+		internal static TableRow AppendRowsHorizontally_sec(TableRow row1, TableRow row2)
+		{
+			try
+			{
+				if (row1 == null || row2 == null)
+				{
+					throw (new System.Exception("One or both of the input rows to be appended is null."));
+				}
+				// Both rows must share one meta data object, which the joined row also uses.
+				if ((object)row1.metaData != (object)row2.metaData)
+				{
+					throw (new System.Exception("The two rows being appended have different meta data."));
+				}
+				// When one side has no fields, the other row itself is returned, not a copy.
+				// Changes to the result then also change that input.
+				if (row1.ColumnNames.IsEmpty)
+				{
+					return (row2);
+				}
+				if (row2.ColumnNames.IsEmpty)
+				{
+					return (row1);
+				}
+				// Rejecting any shared name keeps every name in the joined row unique.
+				if (!TextVector.Intersection(row1.ColumnNames, row2.ColumnNames).IsEmpty)
+				{
+					throw (new System.Exception("The two input rows have one or more fields with the same name."));
+				}
+				// Fields are joined section by section, not row after row. Example: row1 [t1, k1]
+				// and row2 [t2, k2] give [t1, t2, k1, k2]. The value vectors are joined the same
+				// way, so names and values stay aligned.
+				TextVector textVector = TextVector.Append(row1.TextAttributes, row2.TextAttributes);
+				TextVector textVector2 = TextVector.Append(row1.NumericAttributes, row2.NumericAttributes);
+				TextVector textVector3 = TextVector.Append(row1.KeyFigures, row2.KeyFigures);
+				TableFields tfields = new TableFields(textVector, textVector2, textVector3, row1.metaData);
+				return (new TableRow(tfields, TextVector.Append(row1.TextAttribValues, row2.TextAttribValues), NumVector.Append(row1.NumAttribValues, row2.NumAttribValues), KeyVector.Append(row1.KeyFigValues, row2.KeyFigValues)));
+			}
+			catch (System.Exception excpn)
+			{
+				throw (new System.Exception("Error appending rows horizontally." + excpn.Message));
+			}
+		}
+
+		/// <summary>
+		/// 	Appends the input rows horizontally in the order specified
+		/// </summary>
+		/// <param name="row1">first row to append</param>
+		/// <param name="row2">second row to append</param>
+		/// <returns>a row created by appending the two input rows horizontally</returns>
+		public static TableRow AppendRowsHorizontally(TableRow row1, TableRow row2)
+		{
+			return (TableRow.AppendRowsHorizontally_sec(row1, row2));
+		}
+	}
+}
