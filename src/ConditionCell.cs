@@ -52,6 +52,59 @@ namespace NorviMex
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal ConditionCell(string FieldName, TextVector FieldValues, ConditionCellType CType,
+            ConditionLogic CondLogic, MetaData md) : this()
+        {
+            Initiate(FieldName, FieldValues, CType, CondLogic, md);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal ConditionCell(string FieldName, NumVector FieldValues, ConditionCellType CType,
+            ConditionLogic CondLogic, MetaData md) : this()
+        {
+            Initiate(FieldName, NumVector.ToStringVector(FieldValues), CType, CondLogic, md);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal ConditionCell(string FieldName, KeyVector FieldValues, ConditionCellType CType,
+            ConditionLogic CondLogic, MetaData md) : this()
+        {
+            Initiate(FieldName, KeyVector.ToStringVector(FieldValues), CType, CondLogic, md);
+        }
+
+        /// <summary>
+        /// Parses the condition string: "a, b, c" or "a" gives a ValueList; "[x, y]", "(x, y)",
+        /// "[x, y)" and "(x, y]" the four ranges, a square bracket closing its end; ">= x", "> x",
+        /// "<= x" and "< x" the comparisons.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal ConditionCell(string FieldName, string ConditionStr, ConditionLogic CondLogic, MetaData md) : this()
+        {
+            string str = Utility.TrimWhiteSpaces(ConditionStr);
+            ConditionCellType CType = ConditionCellType.ValueList;
+            string[] prefixes = { ">=", ">", "<=", "<" };
+            ConditionCellType[] comparisons = { ConditionCellType.LargerThanOrEqual, ConditionCellType.LargerThan,
+                ConditionCellType.SmallerThanOrEqual, ConditionCellType.SmallerThan };
+            for (int i = 0; i < prefixes.Length; i++)
+            {
+                if (str.StartsWith(prefixes[i]))
+                {
+                    Initiate(FieldName, new TextVector(Utility.TrimWhiteSpaces(str.Substring(prefixes[i].Length))), comparisons[i], CondLogic, md);
+                    return;
+                }
+            }
+            if (str.Length > 1 && (str[0] == '[' || str[0] == '(') && (str[str.Length - 1] == ']' || str[str.Length - 1] == ')'))
+            {
+                bool lowerClosed = str[0] == '[', upperClosed = str[str.Length - 1] == ']';
+                CType = lowerClosed ? (upperClosed ? ConditionCellType.Range_ClosedClosed : ConditionCellType.Range_ClosedOpen)
+                    : (upperClosed ? ConditionCellType.Range_OpenClosed : ConditionCellType.Range_OpenOpen);
+                str = str.Substring(1, str.Length - 2);
+            }
+            TextVector values = str.Contains(",") ? Utility.ParseDelimitedValues(str) : new TextVector(Utility.TrimWhiteSpaces(str));
+            Initiate(FieldName, values, CType, CondLogic, md);
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         void Initiate(string FieldName, TextVector FieldValues, ConditionCellType CType, 
             ConditionLogic CondLogic, MetaData md)
         {
@@ -724,8 +777,8 @@ namespace NorviMex
 
             List<int> Ind = new List<int>();
             bool IfNumberField = false;
-            if (BaseValues[0].GetType() == typeof(double) || BaseValues[0].GetType() == typeof(KeyValue)
-                || BaseValues[0].GetType() == typeof(int) || BaseValues[0].GetType() == typeof(NumValue))
+            if (BaseValues[0].GetType() == typeof(double)
+                || BaseValues[0].GetType() == typeof(int))
             {
                 IfNumberField = true;
             }

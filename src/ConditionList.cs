@@ -52,6 +52,22 @@ using System.Text.RegularExpressions;
                 }
             }
         }
+        /// <summary>
+        /// One cell a field, made from the condition string at the same position; fields with an
+        /// empty value get no cell.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal ConditionList(TextVector CellFields, TextVector CellValues, MetaData md, ConditionLogic DefaultCondLogic)
+        {
+            this.CondCells = new List<ConditionCell>();
+            for (int C = 0; C < CellFields.nLength; C++)
+            {
+                if (CellValues[C] != null && CellValues[C] != "")
+                {
+                    this.CondCells.Add(ConditionCell.CreateConditionCell_A(md, CellFields[C], CellValues[C], DefaultCondLogic));
+                }
+            }
+        }
         private List<ConditionCell> CondCells;
         public int CellCount { [MethodImpl(MethodImplOptions.NoInlining)] get { return CondCells.Count; } }
         public bool IsEmpty { [MethodImpl(MethodImplOptions.NoInlining)] get { return CondCells == null || CondCells.Count == 0; } }
@@ -238,10 +254,10 @@ using System.Text.RegularExpressions;
                 TextVector CellFields = new TextVector(AttribFieldVector.nLength);
                 for (int i = 0; i < AttribFieldVector.nLength; i++)
                 {
-                    if (Regex.IsMatch(AttribFieldVector[i], st))
+                    if (Regex.IsMatch(AttribFieldVector[i], st, RegexOptions.IgnoreCase))
                     {
                         // "ConFl_Region" becomes "Region".
-                        CellFields[i] = Regex.Replace(AttribFieldVector[i], @"^ConFl_", "");
+                        CellFields[i] = Regex.Replace(AttribFieldVector[i], @"^ConFl_", "", RegexOptions.IgnoreCase);
                     }
                     else
                     {

@@ -1376,7 +1376,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND network = '" + EscapeSql(network.ToLower()) + "'";
+                sqlstr += " AND network = '" + EscapeSql(network) + "'";
             }
 
             if (node == null)
@@ -1385,7 +1385,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND node = '" + EscapeSql(node.ToLower()) + "'";
+                sqlstr += " AND node = '" + EscapeSql(node) + "'";
             }
 
             //Create create command
@@ -1432,7 +1432,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND network = '" + EscapeSql(network.ToLower()) + "'";
+                sqlstr += " AND network = '" + EscapeSql(network) + "'";
             }
 
             if (node == null)
@@ -1441,7 +1441,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND node = '" + EscapeSql(node.ToLower()) + "'";
+                sqlstr += " AND node = '" + EscapeSql(node) + "'";
             }
 
             //Create create command
@@ -1688,7 +1688,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND network = '" + EscapeSql(network.ToLower()) + "'";
+                sqlstr += " AND network = '" + EscapeSql(network) + "'";
             }
 
             if (node == null)
@@ -1697,7 +1697,7 @@ namespace NorviMex
             }
             else
             {
-                sqlstr += " AND node = '" + EscapeSql(node.ToLower()) + "'";
+                sqlstr += " AND node = '" + EscapeSql(node) + "'";
             }
 
             //Create query command
@@ -1779,7 +1779,7 @@ namespace NorviMex
                 }
                 else
                 {
-                    sqlstr += " AND network = '" + EscapeSql(network.ToLower()) + "'";
+                    sqlstr += " AND network = '" + EscapeSql(network) + "'";
                 }
 
                 if (node == null)
@@ -1788,7 +1788,7 @@ namespace NorviMex
                 }
                 else
                 {
-                    sqlstr += " AND node = '" + EscapeSql(node.ToLower()) + "'";
+                    sqlstr += " AND node = '" + EscapeSql(node) + "'";
                 }
 
                 //Create command
@@ -1860,7 +1860,7 @@ namespace NorviMex
                 }
                 else
                 {
-                    sqlstr += " AND network = '" + EscapeSql(network.ToLower()) + "'";
+                    sqlstr += " AND network = '" + EscapeSql(network) + "'";
                 }
 
                 if (node == null)
@@ -1869,7 +1869,7 @@ namespace NorviMex
                 }
                 else
                 {
-                    sqlstr += " AND node = '" + EscapeSql(node.ToLower()) + "'";
+                    sqlstr += " AND node = '" + EscapeSql(node) + "'";
                 }
 
                 //Create command
@@ -2668,7 +2668,7 @@ namespace NorviMex
                     if (!ReturnOnlyExistingInstances || CheckIfTableInstanceExists(TableName, trow, network, node))
                     {
                         // need to Initialize result table
-                        if (i == 0)
+                        if (result == null)
                         {
                             result = ReadTableInstance(TableName, trow, network, node);
                         }
@@ -2742,7 +2742,7 @@ namespace NorviMex
                     if (!ReturnOnlyExistingInstances || CheckIfTableInstanceExists(TableName, trow, network, node))
                     {
                         // need to Initialize result table
-                        if (i == 0)
+                        if (result == null)
                         {
                             result = ReadTableInstance(TableName, trow, network, node);
                         }
@@ -3500,14 +3500,14 @@ namespace NorviMex
                 }
 
                 // Use global date format and make sure that the timestamp is treated as a day only ( 31.12.2000 00:00:00 = 31.12.2000 12:00:00 AM)                                                             
-                sb.Append(" AND creation_date >= '" + LowerLimitTimestamp.Date.ToString("MM/dd/yyyy") + "' ");
+                sb.Append(" AND creation_date >= '" + LowerLimitTimestamp.Date.ToString("dd.MM.yyyy") + "' ");
 
                 // Use global date format and make sure that the timestamp is treated as a day only ( 31.12.2000 00:00:00 = 31.12.2000 12:00:00 AM)                            
-                sb.Append(" AND creation_date <= '" + HigherLimitTimestamp.Date.ToString("MM/dd/yyyy") + "' ");
+                sb.Append(" AND creation_date <= '" + HigherLimitTimestamp.Date.ToString("dd.MM.yyyy") + "' ");
 
                 if (InstanceAttributesContains != null)
                 {
-                    sb.Append(" AND (table_instance) like '%" + EscapeSql(InstanceAttributesContains) + "%'");
+                    sb.Append(" AND instance_attributes like '%" + EscapeSql(InstanceAttributesContains) + "%'");
                 }
 
                 // Lock status is either or

@@ -55,6 +55,32 @@ namespace NorviMex
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FQ_Table( DataTable dt ) {dataTable = dt.Clone(); return;}
         //--------
+
+        /// <summary>
+        /// The inverse of TableToMatrix: ColumnNames lists the text columns, then the date
+        /// columns, then the numeric columns, in the column order of the three matrices.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public FQ_Table( TextVector ColumnNames, TextMatrix AttributeValues, NumMatrix DateValues, KeyMatrix KeyFigValues )
+        {
+            int nText=AttributeValues.IsEmpty ? 0 : AttributeValues.nCols, nDate=DateValues.IsEmpty ? 0 : DateValues.nCols, nKey=KeyFigValues.IsEmpty ? 0 : KeyFigValues.nCols;
+            if(ColumnNames.nLength != nText+nDate+nKey){throw new VectorLengthException();}
+            int nRows=Math.Max(AttributeValues.nRows, Math.Max(DateValues.nRows, KeyFigValues.nRows));
+
+            dataTable = new DataTable();
+            for(int j=0; j<ColumnNames.nLength; ++j)
+            { dataTable.Columns.Add(ColumnNames[j], j<nText ? typeof(String) : j<nText+nDate ? typeof(DateTime) : typeof(double)); }
+            for(int i=0; i<nRows; ++i)
+            {
+                DataRow row=dataTable.NewRow();
+                for(int j=0; j<nText; ++j){ row[j]=AttributeValues[i,j]; }
+                for(int j=0; j<nDate; ++j){ row[nText+j]=NorviMex.DateFunctions.NumberToDate(DateValues[i,j]); }
+                for(int j=0; j<nKey; ++j){ row[nText+nDate+j]=KeyFigValues[i,j]; }
+                dataTable.Rows.Add(row);
+            }
+            return;
+        }
+        //--------
         #endregion
 
         #region Propertiess...

@@ -112,7 +112,7 @@ namespace NorviMex
         public static KeyMatrix CreateMatrixWithElements(int nRows, int nCols,
                                            params double[] Elements)
         {
-            return new KeyMatrix(nRows, nCols, Elements);
+            return OneDimArrayToMatrix(Elements, nRows, nCols, true);
         }
 
         #region Construct From Vector(s)

@@ -224,7 +224,7 @@ namespace NorviMex
                     // belongs to KeyFigVec[i].
                     KeyMat = KeyMatrix.AppendMatrix(KeyMat, KeyVector.VectorToOneDimMatrix(KeyVec, RowColDirection.ColByCol), MatrixAlignment.nHorizontal);
                 }
-                return new MatrixTable(TFields, tblAtt.tnnxkoGsBx, tblAtt.RkyxaELypm, KeyMat);
+                return new MatrixTable(TFields, tblAtt.textAttribMatrix, tblAtt.numAttribMatrix, KeyMat);
             }
             catch (Exception e) { throw new Exception("In MatrixTable.CombinateMatrixRows_B:\n" + e.Message); }
         }
@@ -528,7 +528,7 @@ namespace NorviMex
                     { KeyVec = new KeyVector(nRows, RandomSeed + i, DefaultRangeForAllKeyFigures); }
                     KeyMat = KeyMatrix.AppendMatrix(KeyMat, KeyVector.VectorToOneDimMatrix(KeyVec, RowColDirection.ColByCol), MatrixAlignment.nHorizontal);
                 }
-                return new MatrixTable(TFields, tblAtt.tnnxkoGsBx, tblAtt.RkyxaELypm, KeyMat);
+                return new MatrixTable(TFields, tblAtt.textAttribMatrix, tblAtt.numAttribMatrix, KeyMat);
             }
             catch (Exception e) { throw new Exception("In MatrixTable.CombinateFieldValues_B:\n" + e.Message); }
         }
@@ -720,8 +720,8 @@ namespace NorviMex
                 // attribute values.
                 if (!tbl2.IsUniqueAttributeRows)
                 { throw new Exception("each row in tbl2 should be unique with respect to text and numeric attributes."); }
-                TextVector KeyFigNamesTbl1 = tbl1.mHLxGk5uQb;
-                TextVector KeyFigNamesTbl2 = tbl2.mHLxGk5uQb;
+                TextVector KeyFigNamesTbl1 = tbl1.keyFigFields;
+                TextVector KeyFigNamesTbl2 = tbl2.keyFigFields;
                 TextVector common = TextVector.Intersection(KeyFigNamesTbl1, KeyFigNamesTbl2);
                 // The key figures of both tables must not overlap, since each key figure of tbl2
                 // is inserted as a new column into the result built from tbl1.

@@ -38,12 +38,12 @@ namespace NorviMex
                     throw new Exception("Table field re-name not yet implemented. Tables must have the same metadata instance.");
 
                 // extract meta data
-                TextVector TA_1 = tbl1.W7pxUEp71P;
-                TextVector TA_2 = tbl2.W7pxUEp71P;
+                TextVector TA_1 = tbl1.textAttribFields;
+                TextVector TA_2 = tbl2.textAttribFields;
                 TextVector NA_1 = tbl1.NumAttributeFields;
                 TextVector NA_2 = tbl2.NumAttributeFields;
-                TextVector KF_1 = tbl1.mHLxGk5uQb;
-                TextVector KF_2 = tbl2.mHLxGk5uQb;
+                TextVector KF_1 = tbl1.keyFigFields;
+                TextVector KF_2 = tbl2.keyFigFields;
 
                 // there should be no overlap between key figures of the two tables
                 TextVector overlap = TextVector.Intersection(KF_1, KF_2);
@@ -200,6 +200,26 @@ namespace NorviMex
         static public MatrixTable CombineTables(MatrixTable tbl1, MatrixTable tbl2, Dictionary<string, string> DefaultTextAttribValues, Dictionary<string, int> DefaultNumAttribValues, Dictionary<string, double> DefaultKeyFigValues, out NumVector MatchedRowsTbl1, out NumVector MatchedRowsTbl2, bool JokerMatchesAllvalues = false, string TextJoker = "ALL", int NumJoker = 0)
             {
             return CombineTables_sec(tbl1, tbl2, DefaultTextAttribValues, DefaultNumAttribValues, DefaultKeyFigValues, out MatchedRowsTbl1, out MatchedRowsTbl2, JokerMatchesAllvalues, TextJoker, NumJoker);
+            }
+
+        /// <summary>
+        /// As above; with ThrowErrorOnDuplicateKeys a tbl1 row that matches more than one tbl2 row
+        /// throws. A NewAttribName adds an integer attribute of that name, registered in the
+        /// metadata, holding NewAttribValue in every row.
+        /// </summary>
+        [MethodImplAttribute(MethodImplOptions.NoInlining)]
+        static public MatrixTable CombineTables(MatrixTable tbl1, MatrixTable tbl2, Dictionary<string, string> DefaultTextAttribValues, Dictionary<string, int> DefaultNumAttribValues, Dictionary<string, double> DefaultKeyFigValues, out NumVector MatchedRowsTbl1, out NumVector MatchedRowsTbl2, bool ThrowErrorOnDuplicateKeys, string NewAttribName, int NewAttribValue, bool JokerMatchesAllvalues = false, string TextJoker = "ALL", int NumJoker = 0)
+            {
+            MatrixTable tbl = CombineTables_sec(tbl1, tbl2, DefaultTextAttribValues, DefaultNumAttribValues, DefaultKeyFigValues, out MatchedRowsTbl1, out MatchedRowsTbl2, JokerMatchesAllvalues, TextJoker, NumJoker);
+            // Every tbl1 row gives one result row unless it matched several tbl2 rows.
+            if (ThrowErrorOnDuplicateKeys && tbl.RowCount > tbl1.RowCount)
+                throw new Exception("Combination of tables failed. Cause: the reference table has duplicate keys.");
+            if (NewAttribName != null && NewAttribName != "")
+                {
+                tbl.metaData.AddFieldIfNew(NewAttribName, FieldType.IntegerAttribute);
+                tbl = tbl.InsertNewColumn(NewAttribName, NewAttribValue);
+                }
+            return tbl;
             }
 
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
@@ -448,7 +468,7 @@ namespace NorviMex
                 // every output row built from SubTables[i].
                 TableFields nf = TableFields.CreateEmptyTableFields(meta);
                 nf.AddNewField(SourceDateField);
-                TextVector keyfigs = this.mHLxGk5uQb;
+                TextVector keyfigs = this.keyFigFields;
                 foreach (string fig in keyfigs.toArray)
                     nf.AddNewField(fig);
 
@@ -587,7 +607,7 @@ namespace NorviMex
                 // appended to every output row of SubTables[i].
                 TableFields nf = TableFields.CreateEmptyTableFields(meta);
                 nf.AddNewField(SourceDateField);
-                TextVector keyfigs = this.mHLxGk5uQb;
+                TextVector keyfigs = this.keyFigFields;
                 foreach (string fig in keyfigs.toArray)
                     nf.AddNewField(fig);
 

@@ -58,7 +58,7 @@ namespace NorviMex
 
 				fieldsnodate.AddNewField(SourceDateField);
 				
-				TextVector otherfields = this.mHLxGk5uQb;
+				TextVector otherfields = this.keyFigFields;
 
 				foreach (string str in otherfields.toArray)
 				{
@@ -167,7 +167,7 @@ namespace NorviMex
 		[Obsolete]
 		internal void PrintToConsole()
 		{
-			FQ_Table temptable = new FQ_Table(ColumnNames, tnnxkoGsBx, RkyxaELypm, PfmxjqNd7U);
+			FQ_Table temptable = new FQ_Table(ColumnNames, textAttribMatrix, numAttribMatrix, keyFigMatrix);
 
 			temptable.PrintToConsole();
 			// just a wrapper
@@ -737,7 +737,7 @@ namespace NorviMex
     		throw ex;
     	}
     	
-    	if (!Vector<string>.IsEqual(tbl.ColumnNames, trow.ColumnNames))
+    	if (!Vector<string>.IsEqual(tbl.ColumnNames, trow.ColumnNames, false))
     	{ throw new Exception("TableSolo.MatchToRow failed: Field structures don't match"); }
     	
     	TextVector istxt = trow.TextAttribValues;
@@ -745,8 +745,8 @@ namespace NorviMex
     	KeyVector isffk = trow.KeyFigValues;
     	
     	TextMatrix txmtrx = tbl.TextAttribValues;
-    	NumMatrix intmtrx = tbl.RkyxaELypm;
-    	KeyMatrix ffmtrx = tbl.PfmxjqNd7U;
+    	NumMatrix intmtrx = tbl.numAttribMatrix;
+    	KeyMatrix ffmtrx = tbl.keyFigMatrix;
     	
     	NumVector rtxt = new NumVector();
     	NumVector rnum = new NumVector();
@@ -759,7 +759,7 @@ namespace NorviMex
     	// once, so the later parts are not matched.
     	if (!txmtrx.IsEmpty)
     	{
-	    	rtxt = TextMatrix.MatchRows(txmtrx, istxt);
+	    	rtxt = TextMatrix.MatchRows(txmtrx, istxt, false);
 	    	if (rtxt.IsEmpty) { return new NumVector(); }
 	    	
 	    	
@@ -769,7 +769,7 @@ namespace NorviMex
     	
     	if (!isnum.IsEmpty)
     	{
-	    	rnum = NumMatrix.MatchRows(intmtrx, isnum);
+	    	rnum = NumMatrix.MatchRows(intmtrx, isnum, false);
 	    	if (rnum.IsEmpty) { return new NumVector(); }
 	    	
 	    	res = NumVector.Intersection(res, rnum);
@@ -778,7 +778,7 @@ namespace NorviMex
     	
     	if (!isffk.IsEmpty)
     	{
-	    	rffk = KeyMatrix.MatchRows(ffmtrx, isffk);
+	    	rffk = KeyMatrix.MatchRows(ffmtrx, isffk, false);
 	    	if (rffk.IsEmpty) { return new NumVector(); }
 	    	
 	    	res = NumVector.Intersection(res, rffk);

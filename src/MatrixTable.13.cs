@@ -211,11 +211,11 @@ namespace NorviMex
                 int SrcPointerPosition = TextVector.FindElementInSet(UpperPointerTitle, SourceTextFieldNames, out IfFoundElement);
 
                 //ここで，重要な点は，SourcePointerTable は検索対象列であるという点である．
-                TextMatrix SourcePointerTable = tnnxkoGsBx;
+                TextMatrix SourcePointerTable = textAttribMatrix;
                 TextVector SourcePointerVector = TextMatrix.ToVector(SourcePointerTable, MatrixAlignment.nVertical, SrcPointerPosition);
 
                 //ヒエラルキーテーブルには，2行目以降にデータが格納されていることが保証されている．
-                TextMatrix SearchPointerTable = HierarchyTable.tnnxkoGsBx;
+                TextMatrix SearchPointerTable = HierarchyTable.textAttribMatrix;
                 TextVector SearchingPointerVector = TextMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, SupPointerPosition);
                 TextVector SearchKeyVector = TextMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, PointerColPos);
 
@@ -231,12 +231,12 @@ namespace NorviMex
                 }
 
                 // One related value is picked per source row, so the new column has the same row
-                // count as tnnxkoGsBx.
+                // count as textAttribMatrix.
                 TextVector InsertingKeyVector = TextVector.SelectElements(SearchKeyVector, RefKeyIndices);
 
                 // The new column goes on the right end. The name is appended last at the next
                 // step, so names and columns stay in the same order.
-                TextMatrix NewTextTable = new TextMatrix(TextMatrix.AppendMatrix(tnnxkoGsBx,
+                TextMatrix NewTextTable = new TextMatrix(TextMatrix.AppendMatrix(textAttribMatrix,
                                           TextVector.VectorToOneDimMatrix(InsertingKeyVector, RowColDirection.ColByCol),
                                           MatrixAlignment.nHorizontal).toArray);
 
@@ -244,9 +244,9 @@ namespace NorviMex
 
                 TableFields OutFields = new TableFields(NewTextFieldNames, SrcNumFieldnames, SrcKeyFieldnames, this.metaData);
 
-                // Only the text side changes here. RkyxaELypm and PfmxjqNd7U are passed through as
+                // Only the text side changes here. numAttribMatrix and keyFigMatrix are passed through as
                 // they are.
-                OutTable = new MatrixTable(OutFields, NewTextTable, RkyxaELypm, PfmxjqNd7U);
+                OutTable = new MatrixTable(OutFields, NewTextTable, numAttribMatrix, keyFigMatrix);
             }
 
             //InsertRelatedAttribute_sec（整数値属性列のインサート）
@@ -275,10 +275,10 @@ namespace NorviMex
 
                 int SrcPointerPosition = TextVector.FindElementInSet(UpperPointerTitle, SrcNumFieldnames, out IfFoundElement);
 
-                NumMatrix SourcePointerTable = this.RkyxaELypm;
+                NumMatrix SourcePointerTable = this.numAttribMatrix;
                 NumVector SourcePointerVector = NumMatrix.ToVector(SourcePointerTable, MatrixAlignment.nVertical, SrcPointerPosition);
 
-                NumMatrix SearchPointerTable = HierarchyTable.RkyxaELypm;
+                NumMatrix SearchPointerTable = HierarchyTable.numAttribMatrix;
                 NumVector SearchingPointerVector = NumMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, SupPointerPosition);
                 NumVector SearchKeyVector = NumMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, RefColPos);
 
@@ -293,16 +293,16 @@ namespace NorviMex
 
                 NumVector InsertingKeyVector = NumVector.SelectElements(SearchKeyVector, RefKeyIndices);
 
-                NumMatrix NewNumericTable = new NumMatrix(NumMatrix.AppendMatrix(RkyxaELypm, NumVector.VectorToOneDimMatrix(InsertingKeyVector, RowColDirection.ColByCol),
+                NumMatrix NewNumericTable = new NumMatrix(NumMatrix.AppendMatrix(numAttribMatrix, NumVector.VectorToOneDimMatrix(InsertingKeyVector, RowColDirection.ColByCol),
                                                           MatrixAlignment.nHorizontal).toArray);
 
                 TextVector NewNumFieldNames = TextVector.Append(SrcNumFieldnames, new TextVector(RelatedAttribute));
 
                 TableFields OutFields = new TableFields(SourceTextFieldNames, NewNumFieldNames, SrcKeyFieldnames, this.metaData);
 
-                // Only the numeric side changes here. tnnxkoGsBx and PfmxjqNd7U are passed through
+                // Only the numeric side changes here. textAttribMatrix and keyFigMatrix are passed through
                 // as they are.
-                OutTable = new MatrixTable(OutFields, tnnxkoGsBx, NewNumericTable, PfmxjqNd7U);
+                OutTable = new MatrixTable(OutFields, textAttribMatrix, NewNumericTable, keyFigMatrix);
             }
 
             Warnings = "SUCCEED: 更新されたMatrixTableが戻り値になっています．";
@@ -543,9 +543,9 @@ namespace NorviMex
 
                 // Empty matrices are left empty rather than sliced, so a table without one kind of
                 // column still partitions.
-                if (!this.tnnxkoGsBx.IsEmpty) { PartialTextMatrix = TextMatrix.SelectRows(this.tnnxkoGsBx, RowIndices); }
-                if (!this.RkyxaELypm.IsEmpty) { PartialNumMatrix = NumMatrix.SelectRows(this.RkyxaELypm, RowIndices); }
-                if (!this.PfmxjqNd7U.IsEmpty) { PartialKeyMatrix = KeyMatrix.SelectRows(this.PfmxjqNd7U, RowIndices); }
+                if (!this.textAttribMatrix.IsEmpty) { PartialTextMatrix = TextMatrix.SelectRows(this.textAttribMatrix, RowIndices); }
+                if (!this.numAttribMatrix.IsEmpty) { PartialNumMatrix = NumMatrix.SelectRows(this.numAttribMatrix, RowIndices); }
+                if (!this.keyFigMatrix.IsEmpty) { PartialKeyMatrix = KeyMatrix.SelectRows(this.keyFigMatrix, RowIndices); }
             
                 return new MatrixTable(this.tableFields, PartialTextMatrix, PartialNumMatrix, PartialKeyMatrix);
             }
@@ -603,7 +603,7 @@ namespace NorviMex
                     if (!PartialIndices.IsEmpty)
                     {
                         OutTextFieldNames = TextVector.SelectElements(SourceTextFieldNames, PartialIndices);
-                        PartialTextMatrix = TextMatrix.SelectColumns(this.tnnxkoGsBx, PartialIndices);
+                        PartialTextMatrix = TextMatrix.SelectColumns(this.textAttribMatrix, PartialIndices);
                     }
                 }
 
@@ -613,7 +613,7 @@ namespace NorviMex
                     if (!PartialIndices.IsEmpty)
                     {
                         OutNumFieldnames = TextVector.SelectElements(SourceNumFieldnames, PartialIndices);
-                        PartialNumMatrix = NumMatrix.SelectColumns(this.RkyxaELypm, PartialIndices);
+                        PartialNumMatrix = NumMatrix.SelectColumns(this.numAttribMatrix, PartialIndices);
                     }
                 }
 
@@ -623,7 +623,7 @@ namespace NorviMex
                     if (!PartialIndices.IsEmpty)
                     {
                         OutKeyFieldnames = TextVector.SelectElements(SourceKeyFieldnames, PartialIndices);
-                        PartialKeyMatrix = KeyMatrix.SelectColumns(this.PfmxjqNd7U, PartialIndices);
+                        PartialKeyMatrix = KeyMatrix.SelectColumns(this.keyFigMatrix, PartialIndices);
                     }
 
                 }

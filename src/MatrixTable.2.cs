@@ -103,7 +103,7 @@ namespace NorviMex
                 if (found == false) 
                     throw new Exception("GetTextAttribValue: текстовый атрибут не найден в текстовых атрибутах таблицы.");
 
-                return tnnxkoGsBx[RowInd, ind];
+                return textAttribMatrix[RowInd, ind];
             }
             catch (Exception ex)
             {
@@ -123,9 +123,9 @@ namespace NorviMex
             {
                 if (TextAttribName == null || TextAttribName == "") throw new Exception("SetTextAttribValue: имя текстового атрибута (тип String) не задано.");
 
-                // The position found in W7pxUEp71P is used directly as the column of tnnxkoGsBx,
+                // The position found in textAttribFields is used directly as the column of textAttribMatrix,
                 // so both must list text attributes in the same order.
-                AllFields = W7pxUEp71P;
+                AllFields = textAttribFields;
                 if (AllFields.IsEmpty) throw new Exception("GetTextAttribValue: таблица данных не содержит ни одного поля.");
 
                 TextAttribName = TextAttribName.ToLower();
@@ -134,7 +134,7 @@ namespace NorviMex
                 if (found == false) 
                     throw new Exception("GetTextAttribValue: текстового атрибута нет в таблице, или атрибут является числовым.");
 
-                tnnxkoGsBx[RowInd, ind] = TextAttribValue;
+                textAttribMatrix[RowInd, ind] = TextAttribValue;
             }
             catch (Exception ex)
             {
@@ -173,13 +173,13 @@ namespace NorviMex
 
                 if (NumFields.IsEmpty) throw new Exception("NumAttribNameValue: таблица данных не содержит числовых атрибутов.");
 
-                // Same two-step lookup as for text attributes: the index into RkyxaELypm is the
+                // Same two-step lookup as for text attributes: the index into numAttribMatrix is the
                 // position within NumFields, not within ColumnNames.
                 ind = TextVector.FindElementInSet(NumAttribName, NumFields, out found);
                 if (found == false)
                     throw new Exception("NumAttribNameValue: числовой атрибут не найден в числовых атрибутах таблицы.");
 
-                return RkyxaELypm[RowInd, ind];
+                return numAttribMatrix[RowInd, ind];
             }
             catch (Exception ex)
             {
@@ -189,7 +189,7 @@ namespace NorviMex
 
         /// <summary>
         /// Expects RowInd already in range. SetFieldValue checks it before calling. The position in
-        /// NumAttributeFields is used as the column of RkyxaELypm.
+        /// NumAttributeFields is used as the column of numAttribMatrix.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SetNumAttribValue(string NumAttribName, int RowInd, int NumAttribValue)
@@ -206,7 +206,7 @@ namespace NorviMex
                 if (found == false) 
                     throw new Exception("GetTextAttribValue: числового атрибута нет в числовых атрибутах с именами полей (NA) .");
 
-                RkyxaELypm[RowInd, ind] = NumAttribValue;
+                numAttribMatrix[RowInd, ind] = NumAttribValue;
             }
             catch (Exception ex)
             {
@@ -241,14 +241,14 @@ namespace NorviMex
                 GetFieldNames(out TextFields, out NumFields, out KeyFields);
                 if (KeyFields.IsEmpty) throw new Exception("GetKeyFigValue: таблица данных не содержит числовых показателей.");
 
-                // The index into PfmxjqNd7U is the position within KeyFields, not within
+                // The index into keyFigMatrix is the position within KeyFields, not within
                 // ColumnNames. Unlike the other getters, KeyFigName is not lower-cased here, so it
                 // must match the stored name exactly.
                 ind = TextVector.FindElementInSet(KeyFigName, KeyFields, out found);
                 if (found == false)
                     throw new Exception("GetKeyFigValue: числовой показатель не найден в числовых показателях таблицы.");
 
-                return PfmxjqNd7U[RowInd, ind];
+                return keyFigMatrix[RowInd, ind];
             }
             catch (Exception ex)
             {
@@ -258,7 +258,7 @@ namespace NorviMex
 
         /// <summary>
         /// Expects RowInd already in range. SetFieldValue checks it before calling. The position in
-        /// KeyFigureFields is used as the column of PfmxjqNd7U.
+        /// KeyFigureFields is used as the column of keyFigMatrix.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal void SetKeyFigValue(string KeyFigName, int RowInd, double KeyFigValue)
@@ -277,7 +277,7 @@ namespace NorviMex
                 if (found == false) 
                     throw new Exception("SetKeyFigValue: числового показателя нет в таблице с именами полей (KF).");
 
-                PfmxjqNd7U[RowInd, ind] = KeyFigValue;
+                keyFigMatrix[RowInd, ind] = KeyFigValue;
             }
             catch (Exception ex)
             {
@@ -358,12 +358,12 @@ namespace NorviMex
 
             // A type group with no columns leaves its output empty instead of calling ToVector on
             // an empty matrix.
-            if (tnnxkoGsBx.IsEmpty == false)
-                TextAttribValues = TextMatrix.ToVector(tnnxkoGsBx, MatrixAlignment.nHorizontal, RowInd);
-            if (RkyxaELypm.IsEmpty == false)
-                NumAttribValues = NumMatrix.ToVector(RkyxaELypm, MatrixAlignment.nHorizontal, RowInd);
-            if (PfmxjqNd7U.IsEmpty == false)
-                KeyFigValues = KeyMatrix.ToVector(PfmxjqNd7U, MatrixAlignment.nHorizontal, RowInd);
+            if (textAttribMatrix.IsEmpty == false)
+                TextAttribValues = TextMatrix.ToVector(textAttribMatrix, MatrixAlignment.nHorizontal, RowInd);
+            if (numAttribMatrix.IsEmpty == false)
+                NumAttribValues = NumMatrix.ToVector(numAttribMatrix, MatrixAlignment.nHorizontal, RowInd);
+            if (keyFigMatrix.IsEmpty == false)
+                KeyFigValues = KeyMatrix.ToVector(keyFigMatrix, MatrixAlignment.nHorizontal, RowInd);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -390,14 +390,14 @@ namespace NorviMex
             // one-dimensional conversions below rely on.
             tbl = Partition(ColumnNames, new NumVector(new int[] { RowInd }));
 
-            if (tbl.tnnxkoGsBx.IsEmpty == true) TextAttribValues = new TextVector();
-            else TextAttribValues = TextMatrix.OneDimMatrixToVector(tbl.tnnxkoGsBx);
+            if (tbl.textAttribMatrix.IsEmpty == true) TextAttribValues = new TextVector();
+            else TextAttribValues = TextMatrix.OneDimMatrixToVector(tbl.textAttribMatrix);
 
-            if (tbl.RkyxaELypm.IsEmpty == true) NumAttribValues = new NumVector();
-            else NumAttribValues = NumMatrix.OneDimMatrixToVector(tbl.RkyxaELypm);
+            if (tbl.numAttribMatrix.IsEmpty == true) NumAttribValues = new NumVector();
+            else NumAttribValues = NumMatrix.OneDimMatrixToVector(tbl.numAttribMatrix);
 
-            if (tbl.PfmxjqNd7U.IsEmpty == true) KeyFigValues = new KeyVector();
-            else KeyFigValues = KeyMatrix.OneDimMatrixToVector(tbl.PfmxjqNd7U);
+            if (tbl.keyFigMatrix.IsEmpty == true) KeyFigValues = new KeyVector();
+            else KeyFigValues = KeyMatrix.OneDimMatrixToVector(tbl.keyFigMatrix);
         }
 
         /// <summary>
@@ -443,7 +443,7 @@ namespace NorviMex
                     if (Indices.IsEmpty == false)
                     {
                         ClmTxtV = TextVector.SelectElements(TextFields, Indices);
-                        TextValues = TextMatrix.SelectColumns(tnnxkoGsBx, Indices);
+                        TextValues = TextMatrix.SelectColumns(textAttribMatrix, Indices);
                     }
                 }
 
@@ -453,7 +453,7 @@ namespace NorviMex
                     if (Indices.IsEmpty == false)
                     {
                         ClmNumV = TextVector.SelectElements(NumFields, Indices);
-                        NumValues = NumMatrix.SelectColumns(RkyxaELypm, Indices);
+                        NumValues = NumMatrix.SelectColumns(numAttribMatrix, Indices);
                     }
                 }
 
@@ -463,7 +463,7 @@ namespace NorviMex
                     if (Indices.IsEmpty == false)
                     {
                         ClmKeyV = TextVector.SelectElements(KeyFields, Indices);
-                        KeyValues = KeyMatrix.SelectColumns(PfmxjqNd7U, Indices);
+                        KeyValues = KeyMatrix.SelectColumns(keyFigMatrix, Indices);
                     }
                 }
 
@@ -543,9 +543,9 @@ namespace NorviMex
 
                 // Each type group is cut separately. Groups without columns stay as empty
                 // matrices.
-                if (tnnxkoGsBx.IsEmpty == false) TextAttribValues = TextMatrix.SelectRows(tnnxkoGsBx, RowIndices);
-                if (RkyxaELypm.IsEmpty == false) NumAttribValues = NumMatrix.SelectRows(RkyxaELypm, RowIndices);
-                if (PfmxjqNd7U.IsEmpty == false) KeyValues = KeyMatrix.SelectRows(PfmxjqNd7U, RowIndices);
+                if (textAttribMatrix.IsEmpty == false) TextAttribValues = TextMatrix.SelectRows(textAttribMatrix, RowIndices);
+                if (numAttribMatrix.IsEmpty == false) NumAttribValues = NumMatrix.SelectRows(numAttribMatrix, RowIndices);
+                if (keyFigMatrix.IsEmpty == false) KeyValues = KeyMatrix.SelectRows(keyFigMatrix, RowIndices);
 
                 return new MatrixTable(tableFields, TextAttribValues, NumAttribValues, KeyValues);
             }
@@ -605,11 +605,11 @@ namespace NorviMex
 
             colInd = TextVector.FindElementInSet(ColumnName, ClmTxtAtr, out found);
             if (found == false) throw new Exception("GetColumnTextAttribute: имя колонки не найдено в таблице данных.");
-            // The length follows the row count of tnnxkoGsBx.
-            result = new TextVector(tnnxkoGsBx.nRows);
+            // The length follows the row count of textAttribMatrix.
+            result = new TextVector(textAttribMatrix.nRows);
 
-            for (int i = 0; i < tnnxkoGsBx.nRows; i++)
-                result[i] = tnnxkoGsBx[i, colInd];
+            for (int i = 0; i < textAttribMatrix.nRows; i++)
+                result[i] = textAttribMatrix[i, colInd];
             return result;
         }
 
@@ -637,10 +637,10 @@ namespace NorviMex
 
             colInd = TextVector.FindElementInSet(ColumnName, ClmNumAtr, out found);
             if (found == false) throw new Exception("GetColumnNumericAttribute: имя колонки не найдено в таблице данных.");
-            result = new NumVector(RkyxaELypm.nRows);
+            result = new NumVector(numAttribMatrix.nRows);
 
-            for (int i = 0; i < RkyxaELypm.nRows; i++)
-                result[i] = RkyxaELypm[i, colInd];
+            for (int i = 0; i < numAttribMatrix.nRows; i++)
+                result[i] = numAttribMatrix[i, colInd];
             return result;
         }
 
@@ -669,10 +669,10 @@ namespace NorviMex
 
             colInd = TextVector.FindElementInSet(ColumnName, ClmKeyFig, out found);
             if (found == false) throw new Exception("GetColumnKeyFigure: имя колонки не найдено в таблице данных.");
-            result = new KeyVector(PfmxjqNd7U.nRows);
+            result = new KeyVector(keyFigMatrix.nRows);
 
-            for (int i = 0; i < PfmxjqNd7U.nRows; i++)
-                result[i] = PfmxjqNd7U[i, colInd];
+            for (int i = 0; i < keyFigMatrix.nRows; i++)
+                result[i] = keyFigMatrix[i, colInd];
             return result;
         }
 

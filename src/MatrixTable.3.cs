@@ -62,15 +62,15 @@ namespace NorviMex
 					// Tbl2's columns are picked by name in this table's field order, so the
 					// stacked rows line up column by column and the result can take this table's
 					// tableFields. A kind with no fields keeps an empty matrix.
-					NewTextMatrix = new TextMatrix(Matrix<string>.Append(tnnxkoGsBx, TextMatrix.SelectColumns(Tbl2.tnnxkoGsBx, Tbl2TextAttribIndices), MatrixAlignment.nVertical).toArray);
+					NewTextMatrix = new TextMatrix(Matrix<string>.Append(textAttribMatrix, TextMatrix.SelectColumns(Tbl2.textAttribMatrix, Tbl2TextAttribIndices), MatrixAlignment.nVertical).toArray);
 				}
 				if(!Tbl1_NumFields.IsEmpty) {
 					Vector<string>.FindIndices(Tbl1_NumFields, Tbl2_NumFields, out Tbl2NumAttribIndices, out Tbl2_sameOrder);
-					NewNumMatrix = new NumMatrix(Matrix<int>.Append(RkyxaELypm, NumMatrix.SelectColumns(Tbl2.RkyxaELypm, Tbl2NumAttribIndices), MatrixAlignment.nVertical).toArray);
+					NewNumMatrix = new NumMatrix(Matrix<int>.Append(numAttribMatrix, NumMatrix.SelectColumns(Tbl2.numAttribMatrix, Tbl2NumAttribIndices), MatrixAlignment.nVertical).toArray);
 				}
 				if(!Tbl1_KeyFigF.IsEmpty) {
 					Vector<string>.FindIndices(Tbl1_KeyFigF, Tbl2_KeyFigF, out Tbl2KeyFigIndices, out Tbl2_sameOrder);
-					NewKeyMatrix = new KeyMatrix(Matrix<double>.Append(PfmxjqNd7U, KeyMatrix.SelectColumns(Tbl2.PfmxjqNd7U, Tbl2KeyFigIndices), MatrixAlignment.nVertical).toArray);
+					NewKeyMatrix = new KeyMatrix(Matrix<double>.Append(keyFigMatrix, KeyMatrix.SelectColumns(Tbl2.keyFigMatrix, Tbl2KeyFigIndices), MatrixAlignment.nVertical).toArray);
 				}
 				return new MatrixTable(tableFields, NewTextMatrix, NewNumMatrix, NewKeyMatrix);
 
@@ -126,9 +126,9 @@ namespace NorviMex
 			TextVector OutNumAttribs = TextVector.Append(Tbl1_NumFields, Tbl2_NumFields);
 			TextVector OutKeyFigs = TextVector.Append(Tbl1_KeyFigF, Tbl2_KeyFigF);
 
-			TextMatrix NewTextMatrix = new TextMatrix(Matrix<string>.Append(tnnxkoGsBx, Tbl2.tnnxkoGsBx, MatrixAlignment.nHorizontal).toArray);
-			NumMatrix NewNumMatrix = new NumMatrix(Matrix<int>.Append(RkyxaELypm, Tbl2.RkyxaELypm, MatrixAlignment.nHorizontal).toArray);
-			KeyMatrix NewKeyMatrix = new KeyMatrix(Matrix<double>.Append(PfmxjqNd7U, Tbl2.PfmxjqNd7U, MatrixAlignment.nHorizontal).toArray);
+			TextMatrix NewTextMatrix = new TextMatrix(Matrix<string>.Append(textAttribMatrix, Tbl2.textAttribMatrix, MatrixAlignment.nHorizontal).toArray);
+			NumMatrix NewNumMatrix = new NumMatrix(Matrix<int>.Append(numAttribMatrix, Tbl2.numAttribMatrix, MatrixAlignment.nHorizontal).toArray);
+			KeyMatrix NewKeyMatrix = new KeyMatrix(Matrix<double>.Append(keyFigMatrix, Tbl2.keyFigMatrix, MatrixAlignment.nHorizontal).toArray);
 
 				TableFields newfields = new TableFields(OutTextAttribs, OutNumAttribs, OutKeyFigs, metaData);
 			return new MatrixTable(newfields, NewTextMatrix, NewNumMatrix, NewKeyMatrix); 
@@ -167,8 +167,8 @@ namespace NorviMex
 
 			// The index vectors give, for each field of tfields, its column in this table, so the
 			// new matrices follow the order of tfields.
-			return new MatrixTable(tfields, TextMatrix.SelectColumns(tnnxkoGsBx, TextAttribIndices), NumMatrix.SelectColumns(RkyxaELypm, NumAttribIndices),
-				KeyMatrix.SelectColumns(PfmxjqNd7U, KeyFigIndices));
+			return new MatrixTable(tfields, TextMatrix.SelectColumns(textAttribMatrix, TextAttribIndices), NumMatrix.SelectColumns(numAttribMatrix, NumAttribIndices),
+				KeyMatrix.SelectColumns(keyFigMatrix, KeyFigIndices));
 
 			} catch (Exception e) {
 				throw new Exception(HelpCalcs_Resources.Get("stidReOrderColumns_1") + e.Message + HelpCalcs_Resources.Get("stidReOrderColumns_2"));
@@ -195,7 +195,7 @@ namespace NorviMex
 			if (IsEmpty) return new MatrixTable();
 			// A table with only key-figure columns has no attribute rows to compare. It yields an
 			// empty table and empty index vectors.
-			if (tnnxkoGsBx.IsEmpty && RkyxaELypm.IsEmpty) return new MatrixTable();
+			if (textAttribMatrix.IsEmpty && numAttribMatrix.IsEmpty) return new MatrixTable();
 			TextVector Tbl_TextFields;
 			TextVector Tbl_NumFields;
 			TextVector Tbl_KeyFigF;
@@ -211,9 +211,9 @@ namespace NorviMex
 				RowIndU = new NumVector(new int[] { 0 });
 				return this.SelectColumns(tf);
 			}
-			else if (tnnxkoGsBx.IsEmpty) outoutMatrix = NumMatrix.NumbersToStringDigits(RkyxaELypm, 0);
-			else if (RkyxaELypm.IsEmpty) outoutMatrix = tnnxkoGsBx;
-			else outoutMatrix = new TextMatrix(Matrix<string>.Append(tnnxkoGsBx, NumMatrix.NumbersToStringDigits(RkyxaELypm, 0), MatrixAlignment.nHorizontal).toArray);
+			else if (textAttribMatrix.IsEmpty) outoutMatrix = NumMatrix.NumbersToStringDigits(numAttribMatrix, 0);
+			else if (numAttribMatrix.IsEmpty) outoutMatrix = textAttribMatrix;
+			else outoutMatrix = new TextMatrix(Matrix<string>.Append(textAttribMatrix, NumMatrix.NumbersToStringDigits(numAttribMatrix, 0), MatrixAlignment.nHorizontal).toArray);
 
 			TextMatrix uts;
 			TextMatrix.UniqueRows(outoutMatrix, out uts, out RowInd1, out RowIndU);
@@ -413,14 +413,14 @@ namespace NorviMex
 				// Integer and date attributes share one name vector.
 				switch(FT) {
 					case FieldType.TextAttribute:
-						FieldColumnNames = W7pxUEp71P;
+						FieldColumnNames = textAttribFields;
 						break;
 					case FieldType.IntegerAttribute:
 					case FieldType.DateAttribute:
-						FieldColumnNames = ahWxJ4carS;
+						FieldColumnNames = numAttribFields;
 						break;
 					case FieldType.KeyFigure:
-						FieldColumnNames = mHLxGk5uQb;
+						FieldColumnNames = keyFigFields;
 						break;
 				}
 				bool tmp;
@@ -429,14 +429,14 @@ namespace NorviMex
 				FieldColumnNames[FieldIndex] = NewFieldName;
 				switch(FT) {
 					case FieldType.TextAttribute:
-						W7pxUEp71P = FieldColumnNames;
+						textAttribFields = FieldColumnNames;
 						break;
 					case FieldType.IntegerAttribute:
 					case FieldType.DateAttribute:
-						ahWxJ4carS = FieldColumnNames;
+						numAttribFields = FieldColumnNames;
 						break;
 					case FieldType.KeyFigure:
-						mHLxGk5uQb = FieldColumnNames;
+						keyFigFields = FieldColumnNames;
 						break;
 				}
 			} catch (Exception e)

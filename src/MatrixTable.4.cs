@@ -407,7 +407,7 @@ namespace NorviMex
 
                 // All three routers end up in this overload, which takes precomputed row
                 // selections.
-                return FunctionRouterA_sec(BaseTbl, SubTableFields,  
+                return TransformSubTablesByIndex_sec(BaseTbl, SubTableFields,  
                     RowSelectionList, MyTableFuncList, AssocTbl,
                     FirstMatchOnly, OtherParametersList);
             }
@@ -534,7 +534,7 @@ namespace NorviMex
                     RowSelectionList[iCC] = new List<int>(mySelectedRows.toArray);
                 }
 
-                return FunctionRouterA_sec(BaseTbl, SubTableFields,
+                return TransformSubTablesByIndex_sec(BaseTbl, SubTableFields,
                     RowSelectionList, MyTableFuncList, AssocTbl,
                     FirstMatchOnly, OtherParametersList);
             }

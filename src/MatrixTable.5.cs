@@ -263,7 +263,7 @@ namespace NorviMex
 
                 // FirstMatchOnly is passed through, so overlap between matched row lists is
                 // settled inside the transform, not here.
-                MatrixTable resultTable = MatrixTable.TransformSubMatricesB_sec(
+                MatrixTable resultTable = MatrixTable.TransformSubMatricesPerRowGroup(
                     BaseTbl,
                     NumAttributesIn,
                     KeyFiguresIn,
@@ -577,7 +577,7 @@ namespace NorviMex
                     #endregion 9
 
                     #region 10. Driving the sub-matrix operation with index list
-                    MatrixTable x = MatrixTable.TransformSubMatricesB_sec(BaseTbl, NumAttributesIn, KeyFiguresIn, NumAttributesOut, KeyFiguresOut, ConditionIndxListArray,
+                    MatrixTable x = MatrixTable.TransformSubMatricesPerRowGroup(BaseTbl, NumAttributesIn, KeyFiguresIn, NumAttributesOut, KeyFiguresOut, ConditionIndxListArray,
                         MyMatrixFuncList, AssocTbl, FirstMatchOnly, OtherParametersList);
                     return x;
 

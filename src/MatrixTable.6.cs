@@ -386,7 +386,7 @@ namespace NorviMex {
                         aggrOpts[k] = DefaultAggregateOpt;
                     }
                 }
-                KeyMatrix keyFigs = PfmxjqNd7U;
+                KeyMatrix keyFigs = keyFigMatrix;
                 // rowGroups from UniqueAttributeRows drives the grouping. The aggregated rows are
                 // appended beside uniqueTbl, so both must hold one row per unique combination in
                 // the same order.
@@ -445,7 +445,7 @@ namespace NorviMex {
                         aggrFuncs[k] = DefaultAggrFunc;
                     }
                 }
-                KeyMatrix keyFigs = PfmxjqNd7U;
+                KeyMatrix keyFigs = keyFigMatrix;
                 KeyMatrix aggrKeyFigs = KeyMatrix.AggregateSubMatricesUserFunc(keyFigs, rowGroups, aggrFuncs);
                 TableFields keyFigTblFields = new TableFields(new TextVector(), new TextVector(), keyFigFields, metaData);
                 MatrixTable keyFigTbl = new MatrixTable(keyFigTblFields, new TextMatrix(), new NumMatrix(), aggrKeyFigs);

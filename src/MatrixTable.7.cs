@@ -454,7 +454,7 @@ namespace NorviMex
                     throw new Exception("Invalid parameter RelatedAttribute" + "\r\n" +
                                         RelatedAttribute + " is not an Attribute field");
 
-                if (W7pxUEp71P.IsEmpty && NumAttributeFields.IsEmpty)
+                if (textAttribFields.IsEmpty && NumAttributeFields.IsEmpty)
                     throw new Exception("Matrix table contains no hierarchically related attributes");
 
                 TextVector[] HierarchyFields = metaData.HierarchyFields;
@@ -690,7 +690,7 @@ namespace NorviMex
                     bool IsElem;
                     int Idx_Text_Field = Vector<string>.FindElementInSet<string>(FieldName, TextHeader, out IsElem);
                     for (int i = 0; i < NewMtx.RowCount; i++)
-                        NewMtx.tnnxkoGsBx[i, Idx_Text_Field] = (FieldValues as TextVector)[i];
+                        NewMtx.textAttribMatrix[i, Idx_Text_Field] = (FieldValues as TextVector)[i];
                 }
                 // A Vector<T> that is none of the three vector types matches no branch, and the
                 // copy is returned with no value changed.
@@ -699,14 +699,14 @@ namespace NorviMex
                     bool IsElem;
                     int Idx_Num_Field = Vector<int>.FindElementInSet<string>(FieldName, NumHeader, out IsElem);
                     for (int i = 0; i < NewMtx.RowCount; i++)
-                        NewMtx.RkyxaELypm[i, Idx_Num_Field] = (FieldValues as NumVector)[i];
+                        NewMtx.numAttribMatrix[i, Idx_Num_Field] = (FieldValues as NumVector)[i];
                 }
                 if (FieldValues is KeyVector)
                 {
                     bool IsElem;
                     int Idx_Obv_Field = Vector<double>.FindElementInSet<string>(FieldName, KeyHeader, out IsElem);
                     for (int i = 0; i < NewMtx.RowCount; i++)
-                        NewMtx.PfmxjqNd7U[i, Idx_Obv_Field] = (FieldValues as KeyVector)[i];
+                        NewMtx.keyFigMatrix[i, Idx_Obv_Field] = (FieldValues as KeyVector)[i];
                 }
                 return NewMtx;
             }

@@ -431,11 +431,11 @@ namespace NorviMex
 
 			// Each of the three groups grows by one row at the bottom. The field list is reused
 			// and the result is a new table.
-			TextMatrix Tmat = TextMatrix.AppendMatrix(this.tnnxkoGsBx,
+			TextMatrix Tmat = TextMatrix.AppendMatrix(this.textAttribMatrix,
 																TextVector.VectorToOneDimMatrix(rowModified.TextAttribValues, RowColDirection.RowByRow), MatrixAlignment.nVertical);
-			NumMatrix Nmat = NumMatrix.AppendMatrix(this.RkyxaELypm, NumVector.VectorToOneDimMatrix(rowModified.NumAttribValues, RowColDirection.RowByRow),
+			NumMatrix Nmat = NumMatrix.AppendMatrix(this.numAttribMatrix, NumVector.VectorToOneDimMatrix(rowModified.NumAttribValues, RowColDirection.RowByRow),
 																MatrixAlignment.nVertical);
-			KeyMatrix Kmat = KeyMatrix.AppendMatrix(this.PfmxjqNd7U, KeyVector.VectorToOneDimMatrix(rowModified.KeyFigValues, RowColDirection.RowByRow),
+			KeyMatrix Kmat = KeyMatrix.AppendMatrix(this.keyFigMatrix, KeyVector.VectorToOneDimMatrix(rowModified.KeyFigValues, RowColDirection.RowByRow),
 																MatrixAlignment.nVertical);
 			return new MatrixTable(this.tableFields, Tmat, Nmat, Kmat);
 		}
@@ -480,7 +480,7 @@ namespace NorviMex
 				}
 				else tbl1 = this;
 
-				if (!TextVector.IsEqual(tbl1.ColumnNames, trow.ColumnNames))
+				if (!TextVector.IsEqual(tbl1.ColumnNames, trow.ColumnNames, false))
 				{
 					throw new Exception("Trying to match table to row with different table fields");
 				}
@@ -490,8 +490,8 @@ namespace NorviMex
 				KeyVector Keyfigs = trow.KeyFigValues;
 
 				TextMatrix textAttrib1 = tbl1.TextAttribValues;
-				NumMatrix numAttrib1 = tbl1.RkyxaELypm;
-				KeyMatrix Keyfigs1 = tbl1.PfmxjqNd7U;
+				NumMatrix numAttrib1 = tbl1.numAttribMatrix;
+				KeyMatrix Keyfigs1 = tbl1.keyFigMatrix;
 
 				NumVector res1 = new NumVector();
 				NumVector res2 = new NumVector();

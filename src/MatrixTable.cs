@@ -1,7 +1,7 @@
 namespace NorviMex {
     using System;
     using System.Text;
-    public sealed class MatrixTable {
+    public sealed partial class MatrixTable {
         private TextVector textAttribFields;
         private TextVector numAttribFields;
         private TextVector keyFigFields;
@@ -43,6 +43,85 @@ namespace NorviMex {
                 // attached to the new one.
                 throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(160444) + e.Message + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(160482));
             }
+        }
+        /// <summary>
+        /// Deep copy of names and values. The copy keeps the same MetaData object, since tables
+        /// are compared by their metadata reference.
+        /// </summary>
+        public MatrixTable(MatrixTable tbl) {
+            eBEFSiQ1oNwhUa8Ijh.eEUDWpgeHRwFyCfRQD.B9ypAwuz2jOob();
+            HelpCalcs.CheckLicense(true, false);
+            if (tbl == null) {
+                throw new NullObjectException();
+            }
+            textAttribFields = new TextVector(tbl.textAttribFields);
+            numAttribFields = new TextVector(tbl.numAttribFields);
+            keyFigFields = new TextVector(tbl.keyFigFields);
+            textAttribMatrix = new TextMatrix(tbl.textAttribMatrix);
+            numAttribMatrix = new NumMatrix(tbl.numAttribMatrix);
+            keyFigMatrix = new KeyMatrix(tbl.keyFigMatrix);
+            tableMetaData = tbl.tableMetaData;
+        }
+        /// <summary>
+        /// The full constructor: field names are copied from TFields and the table takes
+        /// TFields.metaData. Each group's matrix has as many columns as the group has names, and
+        /// the non-empty matrices have the same number of rows. Empty matrices give a table with
+        /// fields and no rows.
+        /// </summary>
+        public MatrixTable(TableFields TFields, TextMatrix TextAttribValues, NumMatrix NumAttribValues, KeyMatrix KeyFigValues) {
+            eBEFSiQ1oNwhUa8Ijh.eEUDWpgeHRwFyCfRQD.B9ypAwuz2jOob();
+            HelpCalcs.CheckLicense(true, false);
+            if (TFields == null || TFields.metaData == null) {
+                throw new NullObjectException();
+            }
+            textAttribFields = new TextVector(TFields.TextAttributes);
+            numAttribFields = new TextVector(TFields.NumAttributes);
+            keyFigFields = new TextVector(TFields.KeyFigures);
+            textAttribMatrix = new TextMatrix(TextAttribValues);
+            numAttribMatrix = new NumMatrix(NumAttribValues);
+            keyFigMatrix = new KeyMatrix(KeyFigValues);
+            tableMetaData = TFields.metaData;
+            int nRows = Math.Max(textAttribMatrix.nRows, Math.Max(numAttribMatrix.nRows, keyFigMatrix.nRows));
+            CheckGroupSize(textAttribFields, textAttribMatrix.IsEmpty, textAttribMatrix.nRows, textAttribMatrix.nCols, nRows);
+            CheckGroupSize(numAttribFields, numAttribMatrix.IsEmpty, numAttribMatrix.nRows, numAttribMatrix.nCols, nRows);
+            CheckGroupSize(keyFigFields, keyFigMatrix.IsEmpty, keyFigMatrix.nRows, keyFigMatrix.nCols, nRows);
+        }
+        private static void CheckGroupSize(TextVector Names, bool IsEmpty, int nRows, int nCols, int TableRows) {
+            if (IsEmpty ? (Names.nLength > 0 && TableRows > 0) : (nCols != Names.nLength || nRows != TableRows)) {
+                throw new VectorLengthException();
+            }
+        }
+        /// <summary>
+        /// The column names are sorted into groups by their type in md, keeping their order;
+        /// integer and date attributes both go to the numeric group.
+        /// </summary>
+        public MatrixTable(MetaData md, TextVector ColumnNames, TextMatrix TextAttribValues, NumMatrix NumAttribValues, KeyMatrix KeyFigValues)
+            : this(new TableFields(ColumnNames, md, false), TextAttribValues, NumAttribValues, KeyFigValues) {
+        }
+        /// <summary>
+        /// Elements are given row by row, each row in the order text, integer, date attributes,
+        /// then key figures.
+        /// </summary>
+        public MatrixTable(TableFields TFields, params object[] TableElements) : this(TFields) {
+            if (TableElements == null || ColumnCount == 0 || TableElements.Length % ColumnCount != 0) {
+                throw new ImproperVectorLengthException();
+            }
+            int nRows = TableElements.Length / ColumnCount;
+            string[,] TextValues = new string[nRows, textAttribFields.nLength];
+            int[,] NumValues = new int[nRows, numAttribFields.nLength];
+            double[,] KeyValues = new double[nRows, keyFigFields.nLength];
+            object[] RowElements = new object[ColumnCount];
+            for (int i = 0; i < nRows; i++) {
+                Array.Copy(TableElements, i * ColumnCount, RowElements, 0, ColumnCount);
+                TableRow trow = new TableRow(TFields, RowElements);
+                for (int j = 0; j < textAttribFields.nLength; j++) TextValues[i, j] = trow.TextAttribValues[j];
+                for (int j = 0; j < numAttribFields.nLength; j++) NumValues[i, j] = trow.NumAttribValues[j];
+                for (int j = 0; j < keyFigFields.nLength; j++) KeyValues[i, j] = trow.KeyFigValues[j];
+            }
+            CopyAllFields(new MatrixTable(TFields, new TextMatrix(TextValues), new NumMatrix(NumValues), new KeyMatrix(KeyValues)));
+        }
+        public MatrixTable(MetaData md, TextVector ColumnNames, params object[] TableElements)
+            : this(new TableFields(ColumnNames, md, false), TableElements) {
         }
         /// <summary>
         /// Copies references, not contents, so afterwards both tables share the same field vectors,

@@ -137,7 +137,7 @@ namespace NorviMex
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         public static NumMatrix CreateMatrixWithElements(int nRows, int nCols, params Int32[] Elements)
         {
-            return new NumMatrix(nRows, nCols, Elements);
+            return OneDimArrayToMatrix(Elements, nRows, nCols, true);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

@@ -25,7 +25,53 @@ namespace NorviMex
         {
             textAttributes = new TextVector(); numAttributes = new TextVector(); keyFigures = new TextVector();
         }
-        
+
+        /// <summary>
+        /// Each name must be known to md with a type of its group: text attributes, integer or
+        /// date attributes, key figures. The name vectors are copied.
+        /// </summary>
+        public TableFields(TextVector TextAttributes, TextVector NumAttributes, TextVector KeyFigures, MetaData md)
+        {
+            if (md == null) throw new Exception("Metadata is null");
+            this.md = md;
+            textAttributes = CheckGroup(TextAttributes, FieldType.TextAttribute, FieldType.TextAttribute);
+            numAttributes = CheckGroup(NumAttributes, FieldType.IntegerAttribute, FieldType.DateAttribute);
+            keyFigures = CheckGroup(KeyFigures, FieldType.KeyFigure, FieldType.KeyFigure);
+            if (ColumnCount > 0 && !ColumnNames.IsUnique()) throw new VectorNotUniqueException();
+        }
+
+        private TextVector CheckGroup(TextVector Names, FieldType Type1, FieldType Type2)
+        {
+            TextVector result = new TextVector(Names == null ? new string[0] : Names.toArray.Select(x => x == null ? x : x.ToLower()).ToArray());
+            for (int i = 0; i < result.nLength; i++)
+            {
+                FieldType ftype = md.GetFieldType(result[i]);
+                if (ftype != Type1 && ftype != Type2) throw new Exception("Field " + result[i] + " is not a " + Type1 + " in metadata");
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The column names are split into the three groups by their type in md, keeping their
+        /// order; integer and date attributes both go to the numeric attributes. The flag of the
+        /// callers does not change the result.
+        /// </summary>
+        internal TableFields(TextVector ColumnNames, MetaData md, bool ParamsNames)
+        {
+            if (md == null) throw new Exception("Metadata is null");
+            string[] names = ColumnNames == null ? new string[0] : ColumnNames.toArray;
+            foreach (string name in names)
+            {
+                if (!md.IfFieldExists(name)) throw new Exception("Field " + name + " does not exist in metadata");
+            }
+            TableFields tmp = new TableFields(
+                new TextVector(names.Where(x => md.GetFieldType(x) == FieldType.TextAttribute).ToArray()),
+                new TextVector(names.Where(x => md.GetFieldType(x) == FieldType.IntegerAttribute || md.GetFieldType(x) == FieldType.DateAttribute).ToArray()),
+                new TextVector(names.Where(x => md.GetFieldType(x) == FieldType.KeyFigure).ToArray()), md);
+            this.textAttributes = tmp.textAttributes; this.numAttributes = tmp.numAttributes; this.keyFigures = tmp.keyFigures;
+            this.md = md;
+        }
+
         /// <summary>
         /// This overload takes the metadata first; the overload taking a column-name vector takes
         /// it last.

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace NorviMex
 {
@@ -37,6 +38,89 @@ namespace NorviMex
 			this.numAttribVals = new NumVector();
 			this.keyFigVals = new KeyVector();
 			HelpCalcs.CheckLicense(true, false);
+		}
+
+		/// <summary>
+		/// 	The values follow the order of the names in tfields; each value vector has as many elements as its group has names.
+		/// </summary>
+		internal TableRow(TableFields tfields, TextVector TextAttribValues, NumVector NumAttribValues, KeyVector KeyFigValues) : this()
+		{
+			if (tfields == null || tfields.metaData == null)
+			{
+				throw (new NullObjectException());
+			}
+			TextVector textVals = new TextVector(TextAttribValues);
+			NumVector numVals = new NumVector(NumAttribValues);
+			KeyVector keyVals = new KeyVector(KeyFigValues);
+			if (textVals.nLength != tfields.TextAttributes.nLength || numVals.nLength != tfields.NumAttributes.nLength || keyVals.nLength != tfields.KeyFigures.nLength)
+			{
+				throw (new VectorLengthException());
+			}
+			this.textAttribNames = new TextVector(tfields.TextAttributes);
+			this.numAttribNames = new TextVector(tfields.NumAttributes);
+			this.keyFigNames = new TextVector(tfields.KeyFigures);
+			this.textAttribVals = textVals;
+			this.numAttribVals = numVals;
+			this.keyFigVals = keyVals;
+			this.rowMetaData = tfields.metaData;
+		}
+
+		/// <summary>
+		/// 	A row with the fields of tfields and default values: empty text, 0 and 0.0.
+		/// </summary>
+		internal TableRow(TableFields tfields)
+			: this(tfields, new TextVector(Enumerable.Repeat("", tfields.TextAttributes.nLength).ToArray()), new NumVector(tfields.NumAttributes.nLength), new KeyVector(tfields.KeyFigures.nLength))
+		{
+		}
+
+		/// <summary>
+		/// 	A copy of trow with its own vectors and the same meta data.
+		/// </summary>
+		internal TableRow(TableRow trow) : this()
+		{
+			if (trow == null)
+			{
+				throw (new NullObjectException());
+			}
+			this.textAttribNames = new TextVector(trow.textAttribNames);
+			this.numAttribNames = new TextVector(trow.numAttribNames);
+			this.keyFigNames = new TextVector(trow.keyFigNames);
+			this.textAttribVals = new TextVector(trow.textAttribVals);
+			this.numAttribVals = new NumVector(trow.numAttribVals);
+			this.keyFigVals = new KeyVector(trow.keyFigVals);
+			this.rowMetaData = trow.rowMetaData;
+		}
+
+		/// <summary>
+		/// 	A row with no fields.
+		/// </summary>
+		internal TableRow(MetaData md) : this()
+		{
+			if (md == null)
+			{
+				throw (new NullObjectException());
+			}
+			this.rowMetaData = md;
+		}
+
+		/// <summary>
+		/// 	The elements come in the order text attributes, integer attributes, date attributes, key figures.
+		/// </summary>
+		internal TableRow(TableFields tfields, params object[] RowElements) : this(tfields)
+		{
+			if (RowElements == null || RowElements.Length != this.FieldCount)
+			{
+				throw (new ImproperVectorLengthException());
+			}
+			TextVector numNames = tfields.NumAttributes;
+			string[] names = TextVector.AppendVectors(new TextVector[] { tfields.TextAttributes,
+				new TextVector(numNames.toArray.Where(x => this.rowMetaData.GetFieldType(x) == FieldType.IntegerAttribute).ToArray()),
+				new TextVector(numNames.toArray.Where(x => this.rowMetaData.GetFieldType(x) == FieldType.DateAttribute).ToArray()),
+				tfields.KeyFigures }).toArray;
+			for (int i = 0; i < names.Length; i++)
+			{
+				this.SetFieldValue(names[i], RowElements[i]);
+			}
 		}
 
 		/// <summary>

@@ -129,7 +129,7 @@ namespace NorviMex
         public static TextMatrix CreateMatrixWithElements(int nRows, int nCols, 
                                                           params string[] Elements)
         {
-            return new TextMatrix(nRows,nCols,Elements);
+            return OneDimArrayToMatrix(Elements,nRows,nCols,true);
         }
 
         /// <summary>
