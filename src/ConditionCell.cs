@@ -15,7 +15,8 @@ namespace NorviMex
         string mFieldName;        
         ConditionLogic mLogic;
         /// <summary>
-        /// md is set by Initiate or TranslateCondition; CondFieldType and IfNumberField read it.
+        /// md is set by Initiate, the copy constructor or TranslateCondition; CondFieldType and
+        /// IfNumberField read it.
         /// </summary>
         MetaData md;
 
@@ -41,6 +42,7 @@ namespace NorviMex
                     mStrValues = new TextVector(CondCell.mStrValues);
                     mFieldName = (string)CondCell.mFieldName.Clone();
                     mLogic = CondCell.mLogic;
+                    md = CondCell.md;
                 }
             }
             catch (Exception ex)
@@ -952,7 +954,7 @@ namespace NorviMex
                     case ConditionCellType.ValueList:
                         for (int i = 0; i < BaseValues.nLength; i++)
                         {
-                            if (NumVector.IfValueFoundInSet(BaseValues[i], intCondVal, 0))
+                            if (NumVector.IfVectorContainsValue(intCondVal, BaseValues[i]))
                                 Ind.Add(i);
                         }
                         break;
@@ -1067,7 +1069,7 @@ namespace NorviMex
                     case ConditionCellType.ValueList:
                         for (int i = 0; i < BaseValues.nLength; i++)
                         {
-                            if (KeyVector.IfValueFoundInSet(BaseValues[i], DblCondVal, 0d))
+                            if (KeyVector.IfVectorContainsValue(DblCondVal, BaseValues[i]))
                                 Ind.Add(i);
                         }
                         break;
