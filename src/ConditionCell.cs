@@ -219,7 +219,7 @@ namespace NorviMex
                         break;
                 }
                 // These are set for every cell type, and only after validation succeeds.
-                this.mFieldName = FieldName;
+                this.mFieldName = FieldName.ToLower();
                 this.mLogic = CondLogic;
                 this.md = md;
             }            

@@ -42,7 +42,7 @@ namespace NorviMex.Tests
             var cases = new (string Field, string Cond, ConditionCellType Type, int[] Rows)[]
             {
                 ("region", "north, east", ConditionCellType.ValueList, new[] { 0, 2, 4 }),
-                ("region", " north ", ConditionCellType.ValueList, new[] { 0, 4 }),
+                ("Region", " north ", ConditionCellType.ValueList, new[] { 0, 4 }),
                 ("region", "[east, south]", ConditionCellType.Range_ClosedClosed, new[] { 0, 1, 2, 4 }),
                 ("region", "(east, south)", ConditionCellType.Range_OpenOpen, new[] { 0, 4 }),
                 ("region", "[east, south)", ConditionCellType.Range_ClosedOpen, new[] { 0, 2, 4 }),
