@@ -26,6 +26,22 @@ namespace NorviMex
             inputTimestamp = null;
             mode = InputMode.None;
         }
+        public InputSource(string TableName, string NodeName) {
+            Cryptic.Verify();
+
+            feederNodeInd = null;
+            inputTimestamp = null;
+            // The table name is checked as OutputSink checks it; NodeName names the node that wrote
+            // the table instance, null for an instance stored without a node.
+            if (TableName == null || TableName == "")
+                throw new System.Exception("The input table name is empty.");
+            else if (!DataStore.CheckIfProperTableName(TableName))
+                throw new System.Exception("The input table name is not a proper database table name: " + TableName);
+
+            mode = InputMode.DataStore;
+            tableName = TableName;
+            nodeName = NodeName;
+        }
         public InputSource(ReaderFunctionSingleInput ReaderFunction) {
             Cryptic.Verify();
 
@@ -130,6 +146,16 @@ namespace NorviMex
                                        feederNodeOutput = this.feederNodeOutput,
                                        nodeName = this.nodeName,
                                        feederNodeInd = this.feederNodeInd };
+        }
+    }
+
+    // The licence check at the start of the public constructors of InputSource and OutputSink, as
+    // HelpCalcs.CheckLicense is at the start of every Vector, Matrix and MatrixTable constructor.
+    internal static class Cryptic
+    {
+        internal static void Verify()
+        {
+            HelpCalcs.CheckLicense(true, false);
         }
     }
 }

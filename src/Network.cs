@@ -163,7 +163,7 @@ namespace NorviMex
             finish_time_of_last_exec = null;
             if_last_exec_succ = null;
 
-            if (NetworkName == null && NetworkName == "")
+            if (NetworkName == null || NetworkName == "")
                 throw new Exception("Network Name is empty.");
             else
             {
@@ -281,7 +281,8 @@ namespace NorviMex
         {
             Network obj;
 
-            obj = new Network(this.networkname);
+            // The name is set through the property, which also takes the null name of an unnamed network.
+            obj = new Network() { NetworkName = this.networkname };
             // The data store instance and the connection string are shared with the clone, not
             // copied.
             obj.dataStore = dataStore;
@@ -523,7 +524,7 @@ namespace NorviMex
                 if (InSource.feederNodeInd != null)
                     obj = new InputSource(this[(Int32)InSource.feederNodeInd], InSource.FeederNodeOutput, (Int32)InSource.feederNodeInd);
                 else
-                    obj = new InputSource(this[(Int32)InSource.feederNodeInd], InSource.FeederNodeOutput);
+                    obj = new InputSource(InSource.FeederNode, InSource.FeederNodeOutput);
             }
             else
                 obj = InSource.Clone();
@@ -687,20 +688,21 @@ namespace NorviMex
                 // The start time is taken from the first row, while the end time and the success
                 // text are taken from the last row.
                 String exec_start_tm = (String)LogTable.GetFieldValue("calc_start_time", 0);
-                // The format uses a 12-hour clock with an AM/PM designator, and a null provider
-                // means the current culture. A stored time in any other shape throws, and that
-                // message ends up in ErrorMsg.
-                ExecutionStartTime = DateTime.ParseExact(exec_start_tm, "yyyy-MM-dd h:mm:ss tt", null);
+                // The format is the one ExecuteNetwork writes, the short date plus the long time of
+                // the current culture (a null provider). A stored time in any other shape throws,
+                // and that message ends up in ErrorMsg.
+                String fmt = System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.LongTimePattern;
+                ExecutionStartTime = DateTime.ParseExact(exec_start_tm, fmt, null);
 
                 Int32 last_row = LogTable.RowCount - 1;
 
                 String exec_end_tm = (String)LogTable.GetFieldValue("last_save_time", last_row);
-                ExecutionEndTime = DateTime.ParseExact(exec_end_tm, "yyyy-MM-dd h:mm:ss tt", null);
+                ExecutionEndTime = DateTime.ParseExact(exec_end_tm, fmt, null);
 
                 String err_log = (String)LogTable.GetFieldValue("error_log", last_row);
                 // Success is decided from the error log of the last row alone. The pattern allows
-                // any whitespace between the words of the phrase.
-                String patt = @"(\A|\|^)Network\s*Executed\s*Successfully\s*(\||$)";
+                // any whitespace between the words of the phrase and the dots that end it.
+                String patt = @"(\A|\|^)Network\s*Executed\s*Successfully\.*\s*(\||$)";
 
                 if(System.Text.RegularExpressions.Regex.IsMatch(err_log, patt))
                     IfExecutionSuccessful = true;
@@ -739,15 +741,15 @@ namespace NorviMex
 
             TableFields tf = TableFields.CreateEmptyTableFields(md);
 
-            TableFields.AddNewField(tf, "time_of_log");
-            TableFields.AddNewField(tf, "message");
-            TableFields.AddNewField(tf, "iterator");
+            TableFields.AddNewField(tf, "calc_start_time");
+            TableFields.AddNewField(tf, "last_save_time");
+            TableFields.AddNewField(tf, "error_log");
 
             LogTable = MatrixTable.CreateEmptyTable(tf);
 
-            // msg always holds the network name for every log row. patt is reused for each message
-            // text.
-            String msg = NetworkName, patt = "Executing Network...";
+            // msg always holds the start time of this run (calc_start_time) for every log row. patt
+            // is reused for each message text (error_log).
+            String msg = DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString(), patt = "Executing Network...";
 
             // Start and finish both get the start time here. If opening the connection below
             // throws, the finish time keeps this value, because that throw happens before the
@@ -759,8 +761,8 @@ namespace NorviMex
             // to the caller's row.
             lastCalcInstance = CalcInstance.Clone();
            
-            // Each log row has the network name, a timestamp built from the short date plus the
-            // long time, and the message text.
+            // Each log row has the start time, the time of the row (last_save_time), both built from
+            // the short date plus the long time, and the message text.
             TableRow execlog = TableRow.CreateTableRowWithElements(tf, new Object[] { msg, DateTime.Now.ToShortDateString() + " " + DateTime.Now.ToLongTimeString(), patt});
             LogTable = LogTable.AddRowToTable(execlog);
 

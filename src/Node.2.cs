@@ -15,10 +15,10 @@ namespace NorviMex
       // get output timestamp
       [MethodImpl(MethodImplOptions.NoInlining)]
       public DateTime? Get_OutputTimestamp(int OutputIndex)
-      {   if (OutputIndex < 0  ||  OutputIndex >= RPIliyhDZA.Count)
+      {   if (OutputIndex < 0  ||  OutputIndex >= outputSinks.Count)
              throw new Exception( Protection.ProtectedStrings.Get(11154) );
           // The bound is the count of the output list itself; the returned timestamp may be null.
-          return this.RPIliyhDZA[OutputIndex].OutputTimestamp ;
+          return this.outputSinks[OutputIndex].OutputTimestamp ;
       }
 
 
@@ -31,13 +31,13 @@ namespace NorviMex
       // get if null permitted
       [MethodImpl(MethodImplOptions.NoInlining)]
       public bool Get_Input_IfNullPermitted(int InputIndex)
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(11300) );
           // A missing key means no entry was ever set, and true is returned. Any failure in the
           // lookup is rethrown as a plain Exception whose text is the prefix followed by the
           // original message; the original exception object is not attached.
           try
-          {   if (this.SNIl9ar5mM.ContainsKey(InputIndex)) return this.SNIl9ar5mM[InputIndex] ;
+          {   if (this.inputMap_ifNullIsPermitted != null && this.inputMap_ifNullIsPermitted.ContainsKey(InputIndex)) return this.inputMap_ifNullIsPermitted[InputIndex] ;
               return true ; // default is true
           }
           catch(Exception ex)
@@ -47,42 +47,42 @@ namespace NorviMex
       // set if null permitted
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Input_IfNullPermitted(int InputIndex, bool IfNullPermitted) 
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(11478) );
           // Any bool is valid, so only the index is checked before storing.
-          if (this.SNIl9ar5mM == null)
-             this.SNIl9ar5mM = new Dictionary<int,bool>() ;
+          if (this.inputMap_ifNullIsPermitted == null)
+             this.inputMap_ifNullIsPermitted = new Dictionary<int,bool>() ;
           // Overwrites any value already set for this input.
-          this.SNIl9ar5mM[InputIndex] = IfNullPermitted ;
+          this.inputMap_ifNullIsPermitted[InputIndex] = IfNullPermitted ;
 
           // Refresh after the store so the node sees the new flag.
-          this.InitializeNodeFromGrandparent() ; 
+          this.All_Specs_to_true() ; 
       } 
 
 
       // set all inputs if null permitted (convenience setter)
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_AllInputs_IfNullPermitted(bool IfNullPermitted) 
-      {   J8YuqOP0f = IfNullPermitted ;
+      {   allInputs_ifNullIsPermitted = IfNullPermitted ;
           // The flag is held apart from the per-input entries. Get_Input_IfNullPermitted does not
           // read it, and this call leaves existing per-input entries unchanged.
-          this.InitializeNodeFromGrandparent() ; 
+          this.All_Specs_to_true() ; 
       }
       // get all inputs if null permitted
       [MethodImpl(MethodImplOptions.NoInlining)]
       public bool Get_AllInputs_IfNullPermitted()
-      {   return J8YuqOP0f ;
+      {   return allInputs_ifNullIsPermitted ;
       }
 
 
       // get if output null is permitted
       [MethodImpl(MethodImplOptions.NoInlining)]
       public bool Get_Output_IfNullPermitted(int OutputIndex)
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(11588) );
           // Same default and rethrow rule as the input getter: a missing key gives true.
           try
-          {   if (this.r2BlEEXpOi.ContainsKey(OutputIndex)) return this.r2BlEEXpOi[OutputIndex] ;
+          {   if (this.outputMap_ifNullIsPermitted != null && this.outputMap_ifNullIsPermitted.ContainsKey(OutputIndex)) return this.outputMap_ifNullIsPermitted[OutputIndex] ;
               return true ; // default is true
           }
           catch(Exception ex)
@@ -92,14 +92,14 @@ namespace NorviMex
       // set if nulls permitted for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Output_IfNullPermitted(int OutputIndex, bool IfNullPermitted) 
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(11772) );
-          // Created on first use; the getter's ContainsKey relies on it existing.
-          if (this.r2BlEEXpOi == null)
-             this.r2BlEEXpOi = new Dictionary<int,bool>() ;
-          this.r2BlEEXpOi[OutputIndex] = IfNullPermitted ;
+          // Created on first use; the getter reads a missing dictionary as no entry set.
+          if (this.outputMap_ifNullIsPermitted == null)
+             this.outputMap_ifNullIsPermitted = new Dictionary<int,bool>() ;
+          this.outputMap_ifNullIsPermitted[OutputIndex] = IfNullPermitted ;
           // Refresh after the store so the node sees the new flag.
-          this.InitializeNodeFromGrandparent() ; 
+          this.All_Specs_to_true() ; 
       } 
 
 
@@ -110,11 +110,11 @@ namespace NorviMex
       // get input 'ContainsFields' property
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TextVector Get_Input_ContainsFields(int InputIndex)      
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(11884) );
           try
-          {   if (apGlxIgMRx.ContainsKey(InputIndex)) 
-                 return apGlxIgMRx[InputIndex] ;
+          {   if (inputMap_containFields != null && inputMap_containFields.ContainsKey(InputIndex)) 
+                 return inputMap_containFields[InputIndex] ;
               return null ;  // default is null
           }
           catch(Exception ex)
@@ -128,7 +128,7 @@ namespace NorviMex
           {
                  // This block runs only when Check(36) is true; otherwise the call returns
                  // silently and the previous value stays.
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(12058) );
                  // null is accepted and stored, so the getter then returns null for this input. An
                  // empty vector, or any null or "" entry, throws before anything is stored,
@@ -144,24 +144,24 @@ namespace NorviMex
                  }
                  // The dictionary is created lazily and only after validation passes, so a
                  // rejected call never allocates it.
-                 if (apGlxIgMRx == null)
-                    apGlxIgMRx = new Dictionary<int,TextVector>() ;
+                 if (inputMap_containFields == null)
+                    inputMap_containFields = new Dictionary<int,TextVector>() ;
                  // Indexer assignment replaces any earlier value for the same index instead of
                  // throwing on a duplicate key.
-                 apGlxIgMRx[InputIndex] = Fields ;
+                 inputMap_containFields[InputIndex] = Fields ;
                  // The refresh runs after the store so the node is rebuilt from the new value; a
                  // throw in the checks above skips it.
-                 InitializeNodeFromGrandparent() ; 
+                 All_Specs_to_true() ; 
           }
       } 
 
       // get output 'ContainsFields' property
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TextVector Get_Output_ContainsFields(int OutputIndex)
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(12414) );
           try
-          {   if (Mk8lZO4Nso.ContainsKey(OutputIndex)) return Mk8lZO4Nso[OutputIndex] ;
+          {   if (outputMap_containFields != null && outputMap_containFields.ContainsKey(OutputIndex)) return outputMap_containFields[OutputIndex] ;
               return null ; // default is null
           }
           catch(Exception ex)
@@ -173,7 +173,7 @@ namespace NorviMex
       public void Set_Output_ContainsFields(int OutputIndex, TextVector Fields) 
       {   if (Protection.ProtectedStrings.Check(40))
           {
-                 if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+                 if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(12594) );
                  // Same rules as the input version: null clears, an empty vector or a blank entry
                  // throws before storing.
@@ -184,10 +184,10 @@ namespace NorviMex
                          if (Fields[n] == null  ||  Fields[n] == "")
                             throw new Exception( Protection.ProtectedStrings.Get(12812) );
                  }
-                 if (Mk8lZO4Nso == null)
-                    Mk8lZO4Nso = new Dictionary<int,TextVector>() ;
-                 Mk8lZO4Nso[OutputIndex] = Fields ;
-                 InitializeNodeFromGrandparent() ;
+                 if (outputMap_containFields == null)
+                    outputMap_containFields = new Dictionary<int,TextVector>() ;
+                 outputMap_containFields[OutputIndex] = Fields ;
+                 All_Specs_to_true() ;
           }
       } 
 
@@ -200,11 +200,11 @@ namespace NorviMex
       // get input 'ExcludesFields' property
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TextVector Get_Input_ExcludesFields(int InputIndex)
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(12956) );
           try
-          {   if (lSCl1cTZTf.ContainsKey(InputIndex))
-                 return lSCl1cTZTf[InputIndex] ;
+          {   if (inputMap_excludeFields != null && inputMap_excludeFields.ContainsKey(InputIndex))
+                 return inputMap_excludeFields[InputIndex] ;
               return null ; // default is null
           }
           catch(Exception ex)
@@ -216,7 +216,7 @@ namespace NorviMex
       public void Set_Input_ExcludesFields(int InputIndex, TextVector Fields) 
       {   if (Protection.ProtectedStrings.Check(44))
           { 
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(13130) );
                  // Same rules as the ContainsFields setters: null clears, an empty vector or a
                  // blank entry throws before storing.
@@ -227,21 +227,21 @@ namespace NorviMex
                          if (Fields[n] == null  ||  Fields[n] == "")
                             throw new Exception( Protection.ProtectedStrings.Get(13344) );
                  }
-                 if (lSCl1cTZTf == null)
-                    lSCl1cTZTf = new Dictionary<int,TextVector>() ;
-                 lSCl1cTZTf[InputIndex] = Fields ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (inputMap_excludeFields == null)
+                    inputMap_excludeFields = new Dictionary<int,TextVector>() ;
+                 inputMap_excludeFields[InputIndex] = Fields ;
+                 All_Specs_to_true() ; 
           }
       } 
 
       // get output 'ExcludesFields' property
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TextVector Get_Output_ExcludesFields(int OutputIndex)
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(13486) );
           try
-          {   if (wdPlnAtGxm.ContainsKey(OutputIndex))
-                 return wdPlnAtGxm[OutputIndex] ;
+          {   if (outputMap_excludeFields != null && outputMap_excludeFields.ContainsKey(OutputIndex))
+                 return outputMap_excludeFields[OutputIndex] ;
               return null ; // default is null, meaning 'no constraints'
           }
           catch(Exception ex)
@@ -252,7 +252,7 @@ namespace NorviMex
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Output_ExcludesFields(int OutputIndex, TextVector Fields) 
       {   if (Protection.ProtectedStrings.Check(48))
-          {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+          {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                  throw new Exception( Protection.ProtectedStrings.Get(13666) );
               // null is stored as "no constraint"; an empty vector or a blank entry throws before
               // storing.
@@ -263,10 +263,10 @@ namespace NorviMex
                       if (Fields[n] == null  ||  Fields[n] == "")
                          throw new Exception( Protection.ProtectedStrings.Get(13884) );
               }
-              if (wdPlnAtGxm == null)
-                 wdPlnAtGxm = new Dictionary<int,TextVector>() ;
-              wdPlnAtGxm[OutputIndex] = Fields ;
-              InitializeNodeFromGrandparent() ; 
+              if (outputMap_excludeFields == null)
+                 outputMap_excludeFields = new Dictionary<int,TextVector>() ;
+              outputMap_excludeFields[OutputIndex] = Fields ;
+              All_Specs_to_true() ; 
           }
       } 
 
@@ -282,11 +282,11 @@ namespace NorviMex
       // get input min column count
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Input_MinColumnCount(int InputIndex)
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(14028) );
           try
-          {   if (Ej8ldmctrF.ContainsKey(InputIndex)) 
-                 return Ej8ldmctrF[InputIndex] ;
+          {   if (inputMap_minColumnCount != null && inputMap_minColumnCount.ContainsKey(InputIndex)) 
+                 return inputMap_minColumnCount[InputIndex] ;
               // 0 is the lowest accepted min, so an unset min imposes nothing.
               return 0 ; // default is no min valued specified
           }
@@ -299,7 +299,7 @@ namespace NorviMex
       public void Set_Input_MinColumnCount(int InputIndex, int MinColCount) 
       {   if (Protection.ProtectedStrings.Check(52))
           {
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(14202) );
                  // Columns are limited to 0..999, the same 999 that the max-column getter returns
                  // when nothing is set.
@@ -308,14 +308,14 @@ namespace NorviMex
                  // Checked against a max already stored for this input. A stored max of 0 skips
                  // the check, and equal values pass: with max 10, a min of 10 is accepted and 11
                  // throws; with max 0, any min up to 999 is accepted.
-                 if (z3gl6JmyAi != null  &&  z3gl6JmyAi.ContainsKey(InputIndex)  &&
-                     z3gl6JmyAi[InputIndex] != 0  &&  MinColCount > z3gl6JmyAi[InputIndex])
+                 if (inputMap_maxColumnCount != null  &&  inputMap_maxColumnCount.ContainsKey(InputIndex)  &&
+                     inputMap_maxColumnCount[InputIndex] != 0  &&  MinColCount > inputMap_maxColumnCount[InputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(14420) );
-                 if (Ej8ldmctrF == null)
-                    Ej8ldmctrF = new Dictionary<int,int>() ;
+                 if (inputMap_minColumnCount == null)
+                    inputMap_minColumnCount = new Dictionary<int,int>() ;
                  // Stored only after both the range check and the cross-check pass.
-                 Ej8ldmctrF[InputIndex] = MinColCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 inputMap_minColumnCount[InputIndex] = MinColCount ;
+                 All_Specs_to_true() ; 
           }
       }
 
@@ -323,11 +323,11 @@ namespace NorviMex
       // get input min row count
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Input_MinRowCount(int InputIndex)                        
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(14614) );
           try
-          {   if (KqrlUUPeUw.ContainsKey(InputIndex)) 
-                 return KqrlUUPeUw[InputIndex] ;
+          {   if (inputMap_minRowCount != null && inputMap_minRowCount.ContainsKey(InputIndex)) 
+                 return inputMap_minRowCount[InputIndex] ;
               return 0 ; // default value is 'no constraint'
           }
           catch(Exception ex)
@@ -337,36 +337,35 @@ namespace NorviMex
       // set min row count for input
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Input_MinRowCount(int InputIndex, int minRowCount) 
-      {   if (Protection.ProtectedStrings.Check(56))
+      {   if (!Protection.ProtectedStrings.Check(56))
              return ;
-                 // When Check(56) is true the call returns with nothing stored and no error; the
-                 // steps below run only when it is false.
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 // As in every setter, the steps below run only when Check(56) holds.
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(14776) );
-                 // Rows are limited to 0..N7GsP0A3A, which the max-row getter also returns as its
+                 // Rows are limited to 0..default_max_row_count, which the max-row getter also returns as its
                  // default.
-                 if (minRowCount < 0  ||  minRowCount > N7GsP0A3A)
+                 if (minRowCount < 0  ||  minRowCount > default_max_row_count)
                     throw new Exception( Protection.ProtectedStrings.Get(14878) );
                  // Same cross-check for rows: a stored nonzero max row count caps the min, and
                  // equal values are accepted.
-                 if (YnslJG65OR != null  &&  YnslJG65OR.ContainsKey(InputIndex)  &&
-                     YnslJG65OR[InputIndex] != 0  &&  minRowCount > YnslJG65OR[InputIndex])
+                 if (inputMap_maxRowCount != null  &&  inputMap_maxRowCount.ContainsKey(InputIndex)  &&
+                     inputMap_maxRowCount[InputIndex] != 0  &&  minRowCount > inputMap_maxRowCount[InputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(14976) );
-                 if (KqrlUUPeUw == null)
-                    KqrlUUPeUw = new Dictionary<int,int>() ;
-                 KqrlUUPeUw[InputIndex] = minRowCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (inputMap_minRowCount == null)
+                    inputMap_minRowCount = new Dictionary<int,int>() ;
+                 inputMap_minRowCount[InputIndex] = minRowCount ;
+                 All_Specs_to_true() ; 
       }
 
 
       // get input max column count
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Input_MaxColumnCount(int InputIndex)
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(15152) );
           try
-          {   if (z3gl6JmyAi.ContainsKey(InputIndex)) 
-                 return z3gl6JmyAi[InputIndex] ;
+          {   if (inputMap_maxColumnCount != null && inputMap_maxColumnCount.ContainsKey(InputIndex)) 
+                 return inputMap_maxColumnCount[InputIndex] ;
               // 999 is also the highest max the setters accept, so an unset max never narrows the
               // allowed range.
               return 999 ; // max limit by default
@@ -378,37 +377,37 @@ namespace NorviMex
       // set max column count for input
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Input_MaxColumnCount(int InputIndex, int MaxColumnCount) 
-      {   if (Protection.ProtectedStrings.Check(60))
+      {   if (!Protection.ProtectedStrings.Check(60))
              return ;
-                 // When Check(60) is true the call returns with nothing stored and no error.
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 // As in every setter, the steps below run only when Check(60) holds.
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(15326) );
                  if (MaxColumnCount < 0  ||  MaxColumnCount > 999)
                     throw new Exception( Protection.ProtectedStrings.Get(15434) );
                  // Mirror of the min check: rejected only when a nonzero min is stored and the new
                  // max is below it. With min 4, a max of 4 passes and 3 throws; with min 0, any
                  // max in range passes.
-                 if (Ej8ldmctrF != null  &&  Ej8ldmctrF.ContainsKey(InputIndex)  &&
-                     Ej8ldmctrF[InputIndex] != 0  &&  MaxColumnCount < Ej8ldmctrF[InputIndex])
+                 if (inputMap_minColumnCount != null  &&  inputMap_minColumnCount.ContainsKey(InputIndex)  &&
+                     inputMap_minColumnCount[InputIndex] != 0  &&  MaxColumnCount < inputMap_minColumnCount[InputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(15544) );
-                 if (z3gl6JmyAi == null)
-                    z3gl6JmyAi = new Dictionary<int,int>() ;
+                 if (inputMap_maxColumnCount == null)
+                    inputMap_maxColumnCount = new Dictionary<int,int>() ;
                  // Stored only after both the range check and the cross-check pass.
-                 z3gl6JmyAi[InputIndex] = MaxColumnCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 inputMap_maxColumnCount[InputIndex] = MaxColumnCount ;
+                 All_Specs_to_true() ; 
       }
 
 
       // get input max row count
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Input_MaxRowCount(int InputIndex)                        
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(15740) );
           try
-          {   if (YnslJG65OR.ContainsKey(InputIndex)) 
-                 return YnslJG65OR[InputIndex] ;
+          {   if (inputMap_maxRowCount != null && inputMap_maxRowCount.ContainsKey(InputIndex)) 
+                 return inputMap_maxRowCount[InputIndex] ;
               // The default equals the upper bound the row setters accept.
-              return N7GsP0A3A ; // max rows default value
+              return default_max_row_count ; // max rows default value
           }
           catch(Exception ex)
           {   throw new Exception( Protection.ProtectedStrings.Get(15842) + ex.Message );
@@ -417,33 +416,33 @@ namespace NorviMex
       // set max row count for input
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Input_MaxRowCount(int InputIndex, int MaxRowCount) 
-      {   if (Protection.ProtectedStrings.Check(64))
+      {   if (!Protection.ProtectedStrings.Check(64))
              return ;
-                 // When Check(64) is true the call returns with nothing stored and no error.
-                 if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+                 // As in every setter, the steps below run only when Check(64) holds.
+                 if (InputIndex < 0  ||  InputIndex >= maxInputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(15902) );
-                 if (MaxRowCount < 0  ||  MaxRowCount > N7GsP0A3A)
+                 if (MaxRowCount < 0  ||  MaxRowCount > default_max_row_count)
                     throw new Exception( Protection.ProtectedStrings.Get(16004) );
                  // Rejected only when a nonzero min row count is stored and the new max is below
                  // it; equal values pass.
-                 if (KqrlUUPeUw != null  &&  KqrlUUPeUw.ContainsKey(InputIndex)  &&
-                     KqrlUUPeUw[InputIndex] != 0  &&  MaxRowCount < KqrlUUPeUw[InputIndex])
+                 if (inputMap_minRowCount != null  &&  inputMap_minRowCount.ContainsKey(InputIndex)  &&
+                     inputMap_minRowCount[InputIndex] != 0  &&  MaxRowCount < inputMap_minRowCount[InputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(16102) );
-                 if (YnslJG65OR == null)
-                    YnslJG65OR = new Dictionary<int,int>() ;
-                 YnslJG65OR[InputIndex] = MaxRowCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (inputMap_maxRowCount == null)
+                    inputMap_maxRowCount = new Dictionary<int,int>() ;
+                 inputMap_maxRowCount[InputIndex] = MaxRowCount ;
+                 All_Specs_to_true() ; 
       }
 
 
       // get min column count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Output_MinColumnCount(int OutputIndex)                        
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(16280) );
           try
-          {   if (jWJlGlxvlf.ContainsKey(OutputIndex)) 
-                 return jWJlGlxvlf[OutputIndex] ;
+          {   if (outputMap_minColumnCount != null && outputMap_minColumnCount.ContainsKey(OutputIndex)) 
+                 return outputMap_minColumnCount[OutputIndex] ;
               return 0 ; // no min column count specified --> desired default behavior
           }
           catch(Exception ex)
@@ -453,33 +452,33 @@ namespace NorviMex
       // set min column count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Output_MinColumnCount(int OutputIndex, int MinColumnCount) 
-      {   if (Protection.ProtectedStrings.Check(68))
+      {   if (!Protection.ProtectedStrings.Check(68))
              return ;
-                 // When Check(68) is true the call returns with nothing stored and no error.
-                 if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+                 // As in every setter, the steps below run only when Check(68) holds.
+                 if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(16460) );
                  if (MinColumnCount < 0  ||  MinColumnCount > 999)
                     throw new Exception( Protection.ProtectedStrings.Get(16570) );
                  // Cross-check against the output's stored max columns; a stored max of 0 is not
                  // compared.
-                 if (MDulkPpTSD != null  &&  MDulkPpTSD.ContainsKey(OutputIndex)  &&
-                     MDulkPpTSD[OutputIndex] != 0  &&  MinColumnCount > MDulkPpTSD[OutputIndex])
+                 if (outputMap_maxColumnCount != null  &&  outputMap_maxColumnCount.ContainsKey(OutputIndex)  &&
+                     outputMap_maxColumnCount[OutputIndex] != 0  &&  MinColumnCount > outputMap_maxColumnCount[OutputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(16682) );
-                 if (jWJlGlxvlf == null)
-                    jWJlGlxvlf = new Dictionary<int,int>() ;
-                 jWJlGlxvlf[OutputIndex] = MinColumnCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (outputMap_minColumnCount == null)
+                    outputMap_minColumnCount = new Dictionary<int,int>() ;
+                 outputMap_minColumnCount[OutputIndex] = MinColumnCount ;
+                 All_Specs_to_true() ; 
       }
 
 
       // get min row count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Output_MinRowCount(int OutputIndex)                        
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(16878) );
           try
-          {   if (QgClarLhav.ContainsKey(OutputIndex)) 
-                 return QgClarLhav[OutputIndex] ;
+          {   if (outputMap_minRowCount != null && outputMap_minRowCount.ContainsKey(OutputIndex)) 
+                 return outputMap_minRowCount[OutputIndex] ;
               return 0 ; // no minimum specified
           }
           catch(Exception ex)
@@ -489,33 +488,33 @@ namespace NorviMex
       // set min row count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Output_MinRowCount(int OutputIndex, int MinRowCount) 
-      {   if (Protection.ProtectedStrings.Check(72))
+      {   if (!Protection.ProtectedStrings.Check(72))
              return ;
-                 // When Check(72) is true the call returns with nothing stored and no error.
-                 if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+                 // As in every setter, the steps below run only when Check(72) holds.
+                 if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(17046) );
-                 if (MinRowCount < 0  ||  MinRowCount > N7GsP0A3A)
+                 if (MinRowCount < 0  ||  MinRowCount > default_max_row_count)
                     throw new Exception( Protection.ProtectedStrings.Get(17150) );
                  // Cross-check against the output's stored max rows; a stored max of 0 is not
                  // compared.
-                 if (qFelj5MZZ9 != null  &&  qFelj5MZZ9.ContainsKey(OutputIndex)  &&
-                     qFelj5MZZ9[OutputIndex] != 0  &&  MinRowCount > qFelj5MZZ9[OutputIndex])
+                 if (outputMap_maxRowCount != null  &&  outputMap_maxRowCount.ContainsKey(OutputIndex)  &&
+                     outputMap_maxRowCount[OutputIndex] != 0  &&  MinRowCount > outputMap_maxRowCount[OutputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(17250) );
-                 if (QgClarLhav == null)
-                    QgClarLhav = new Dictionary<int,int>() ;
-                 QgClarLhav[OutputIndex] = MinRowCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (outputMap_minRowCount == null)
+                    outputMap_minRowCount = new Dictionary<int,int>() ;
+                 outputMap_minRowCount[OutputIndex] = MinRowCount ;
+                 All_Specs_to_true() ; 
       }
 
 
       // get max column count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Output_MaxColumnCount(int OutputIndex)                        
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(17428) );
           try
-          {   if (MDulkPpTSD.ContainsKey(OutputIndex)) 
-                 return MDulkPpTSD[OutputIndex] ;
+          {   if (outputMap_maxColumnCount != null && outputMap_maxColumnCount.ContainsKey(OutputIndex)) 
+                 return outputMap_maxColumnCount[OutputIndex] ;
               return 999 ; // default value for max column count
           }
           catch(Exception ex)
@@ -527,19 +526,19 @@ namespace NorviMex
       public void Set_Output_MaxColumnCount(int OutputIndex, int MaxColumnCount) 
       {   if (Protection.ProtectedStrings.Check(76))
           {
-                 if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+                 if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(17608) );
                  if (MaxColumnCount < 0  ||  MaxColumnCount > 999)
                     throw new Exception( Protection.ProtectedStrings.Get(17718) );
                  // Rejected only when a nonzero min column count is stored for this output and the
                  // new max is below it.
-                 if (jWJlGlxvlf != null  &&  jWJlGlxvlf.ContainsKey(OutputIndex)  &&
-                     jWJlGlxvlf[OutputIndex] != 0  &&  MaxColumnCount < jWJlGlxvlf[OutputIndex])
+                 if (outputMap_minColumnCount != null  &&  outputMap_minColumnCount.ContainsKey(OutputIndex)  &&
+                     outputMap_minColumnCount[OutputIndex] != 0  &&  MaxColumnCount < outputMap_minColumnCount[OutputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(17830) );
-                 if (MDulkPpTSD == null)
-                    MDulkPpTSD = new Dictionary<int,int>() ;
-                 MDulkPpTSD[OutputIndex] = MaxColumnCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (outputMap_maxColumnCount == null)
+                    outputMap_maxColumnCount = new Dictionary<int,int>() ;
+                 outputMap_maxColumnCount[OutputIndex] = MaxColumnCount ;
+                 All_Specs_to_true() ; 
           }
       }
 
@@ -547,12 +546,12 @@ namespace NorviMex
       // get max row count for output
       [MethodImpl(MethodImplOptions.NoInlining)]
       public int Get_Output_MaxRowCount(int OutputIndex)                        
-      {   if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+      {   if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
              throw new Exception( Protection.ProtectedStrings.Get(18028) );
           try
-          {   if (qFelj5MZZ9.ContainsKey(OutputIndex)) 
-                 return qFelj5MZZ9[OutputIndex] ;
-              return N7GsP0A3A ; // max number of rows by default
+          {   if (outputMap_maxRowCount != null && outputMap_maxRowCount.ContainsKey(OutputIndex)) 
+                 return outputMap_maxRowCount[OutputIndex] ;
+              return default_max_row_count ; // max number of rows by default
           }
           catch(Exception ex)
           {   throw new Exception( Protection.ProtectedStrings.Get(18134) + ex.Message );
@@ -563,19 +562,19 @@ namespace NorviMex
       public void Set_Output_MaxRowCount(int OutputIndex, int MaxRowCount) 
       {   if (Protection.ProtectedStrings.Check(80))
           {
-                 if (OutputIndex < 0  ||  OutputIndex >= HL4TSuxoj)
+                 if (OutputIndex < 0  ||  OutputIndex >= maxOutputCount)
                     throw new Exception( Protection.ProtectedStrings.Get(18196) );
-                 if (MaxRowCount < 0  ||  MaxRowCount > N7GsP0A3A)
+                 if (MaxRowCount < 0  ||  MaxRowCount > default_max_row_count)
                     throw new Exception( Protection.ProtectedStrings.Get(18300) );
                  // Rejected only when a nonzero min row count is stored for this output and the
                  // new max is below it.
-                 if (QgClarLhav != null  &&  QgClarLhav.ContainsKey(OutputIndex)  &&
-                     QgClarLhav[OutputIndex] != 0  &&  MaxRowCount < QgClarLhav[OutputIndex])
+                 if (outputMap_minRowCount != null  &&  outputMap_minRowCount.ContainsKey(OutputIndex)  &&
+                     outputMap_minRowCount[OutputIndex] != 0  &&  MaxRowCount < outputMap_minRowCount[OutputIndex])
                     throw new Exception( Protection.ProtectedStrings.Get(18406) );
-                 if (qFelj5MZZ9 == null)
-                    qFelj5MZZ9 = new Dictionary<int,int>() ;
-                 qFelj5MZZ9[OutputIndex] = MaxRowCount ;
-                 InitializeNodeFromGrandparent() ; 
+                 if (outputMap_maxRowCount == null)
+                    outputMap_maxRowCount = new Dictionary<int,int>() ;
+                 outputMap_maxRowCount[OutputIndex] = MaxRowCount ;
+                 All_Specs_to_true() ; 
           }
       }
 
@@ -595,13 +594,13 @@ namespace NorviMex
       [MethodImpl(MethodImplOptions.NoInlining)]
       public TableFields Get_Input_TableFields(int InputIndex)                        
                               // get table fields for one input stream only
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(18586) );
           // Direct indexer rather than ContainsKey: an index never set throws
           // KeyNotFoundException, surfaced as a plain Exception with that message appended. A
           // stored null comes back as null.
           try
-          {   return MtRlPdPsiV[InputIndex] ;
+          {   return inputMap_fieldsFrom[InputIndex] ;
           }
           catch(Exception ex)
           {   throw new Exception( Protection.ProtectedStrings.Get(18688) + ex.Message );
@@ -610,17 +609,17 @@ namespace NorviMex
       // set table field specifications for one input stream only            
       [MethodImpl(MethodImplOptions.NoInlining)]
       public void Set_Input_TableFields(int InputIndex, TableFields TblFields) 
-      {   if (InputIndex < 0  ||  InputIndex >= n0uRwukgP)
+      {   if (InputIndex < 0  ||  InputIndex >= maxInputCount)
              throw new Exception( Protection.ProtectedStrings.Get(18748) );
           // null is allowed and stored; only a non-null field set that is empty is rejected.
           if (TblFields != null  &&  TblFields.IsEmpty)
              throw new Exception( Protection.ProtectedStrings.Get(18850) ); 
-          if (MtRlPdPsiV == null)
-             MtRlPdPsiV = new Dictionary<int, TableFields>() ;
+          if (inputMap_fieldsFrom == null)
+             inputMap_fieldsFrom = new Dictionary<int, TableFields>() ;
           // Replaces the whole field set for this input; other inputs keep theirs.
-          MtRlPdPsiV[InputIndex] = TblFields ;
+          inputMap_fieldsFrom[InputIndex] = TblFields ;
           // Refresh after the store so the node is rebuilt with the new field set.
-          InitializeNodeFromGrandparent() ; 
+          All_Specs_to_true() ; 
       } 
 
    }

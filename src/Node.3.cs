@@ -21,9 +21,9 @@ namespace NorviMex
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40218) + CalculationFunction.Method.Name);
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40250) + NumUnnamedFunctions);
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40308));
-            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40376) + numOutputs);
-            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40402) + numInputs);
-            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40428) + readerFunction);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40376) + maxOutputCount);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40402) + maxInputCount);
+            res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40428) + allInputs_customReaderFunc);
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(40456) + Function);
             // The hook section and its header appear only when at least one of the six hooks has a
             // handler. Boxing the hooks into a list of object lets one null test cover all of
@@ -98,55 +98,55 @@ namespace NorviMex
             }
 
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41626));
-            // Only keys 0 to inputSources.Count - 1 are shown, whatever numInputs holds. A missing
+            // Only keys 0 to inputSources.Count - 1 are shown, whatever maxInputCount holds. A missing
             // key simply adds no line for that rule.
             for (int i = 0; i < inputSources.Count; i++)
             {
                 res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41704) + (1 + i) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41720));
-                if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed != null && inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed.ContainsKey(i))
+                if (inputMap_validationFunc != null && inputMap_validationFunc.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41726) + inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i].Method.Name);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41726) + inputMap_validationFunc[i].Method.Name);
                 }
 
-                if (inputShouldBeConstant_STA != null && inputShouldBeConstant_STA.ContainsKey(i))
+                if (inputMap_ifNullIsPermitted != null && inputMap_ifNullIsPermitted.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41788) + inputShouldBeConstant_STA[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41788) + inputMap_ifNullIsPermitted[i]);
                 }
 
-                if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed != null && inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                if (inputMap_minColumnCount != null && inputMap_minColumnCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41842) + inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41842) + inputMap_minColumnCount[i]);
                 }
 
-                if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed != null && inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                if (inputMap_maxColumnCount != null && inputMap_maxColumnCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41884) + inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41884) + inputMap_maxColumnCount[i]);
                 }
 
-                if (inputRequiredCode_SKIPIfNotUpdated_UO != null && inputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                if (inputMap_minRowCount != null && inputMap_minRowCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41926) + inputRequiredCode_SKIPIfNotUpdated_UO[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41926) + inputMap_minRowCount[i]);
                 }
 
-                if (inputRequiredRowCount != null && inputRequiredRowCount.ContainsKey(i))
+                if (inputMap_maxRowCount != null && inputMap_maxRowCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41962) + inputRequiredRowCount[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41962) + inputMap_maxRowCount[i]);
                 }
 
                 // A key that maps to null is skipped as if it were absent.
-                if (inputRequiredValue_TextVector_ != null && inputRequiredValue_TextVector_.ContainsKey(i) && inputRequiredValue_TextVector_[i] != null)
+                if (inputMap_containFields != null && inputMap_containFields.ContainsKey(i) && inputMap_containFields[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41998) + inputRequiredValue_TextVector_[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(41998) + inputMap_containFields[i]);
                 }
 
-                if (inputRequiredFields != null && inputRequiredFields.ContainsKey(i) && inputRequiredFields[i] != null)
+                if (inputMap_fieldsFrom != null && inputMap_fieldsFrom.ContainsKey(i) && inputMap_fieldsFrom[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42050) + inputRequiredFields[i].ColumnNames);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42050) + inputMap_fieldsFrom[i].ColumnNames);
                 }
 
-                if (inputRequiredKeyValues_TextVector_ != null && inputRequiredKeyValues_TextVector_.ContainsKey(i) && inputRequiredKeyValues_TextVector_[i] != null)
+                if (inputMap_excludeFields != null && inputMap_excludeFields.ContainsKey(i) && inputMap_excludeFields[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42092) + inputRequiredKeyValues_TextVector_[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42092) + inputMap_excludeFields[i]);
                 }
             }
 
@@ -168,59 +168,59 @@ namespace NorviMex
 
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42666));
             // Outputs follow the same pattern: they are shown from 1, and their rules are keyed
-            // from 0 up to outputWriters.Count - 1.
-            for (int i = 0; i < outputWriters.Count; i++)
+            // from 0 up to outputSinks.Count - 1.
+            for (int i = 0; i < outputSinks.Count; i++)
             {
-                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42696) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42714) + outputWriters[i].ToString());
+                res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42696) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42714) + outputSinks[i].ToString());
             }
 
             res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42722));
-            for (int i = 0; i < outputWriters.Count; i++)
+            for (int i = 0; i < outputSinks.Count; i++)
             {
                 res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42802) + (i + 1) + ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42820));
-                if (outputValidationFunction_SKIPIfNotOldWriterFunction != null && outputValidationFunction_SKIPIfNotOldWriterFunction.ContainsKey(i))
+                if (outputMap_validationFunc != null && outputMap_validationFunc.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42826) + outputValidationFunction_SKIPIfNotOldWriterFunction[i].Method.Name);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42826) + outputMap_validationFunc[i].Method.Name);
                 }
 
-                if (outputShouldBeConstant_STA != null && outputShouldBeConstant_STA.ContainsKey(i))
+                if (outputMap_ifNullIsPermitted != null && outputMap_ifNullIsPermitted.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42888) + outputShouldBeConstant_STA[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42888) + outputMap_ifNullIsPermitted[i]);
                 }
 
-                if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed != null && outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                if (outputMap_minColumnCount != null && outputMap_minColumnCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42942) + outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42942) + outputMap_minColumnCount[i]);
                 }
 
-                if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed != null && outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                if (outputMap_maxColumnCount != null && outputMap_maxColumnCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42984) + outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(42984) + outputMap_maxColumnCount[i]);
                 }
 
-                if (outputRequiredCode_SKIPIfNotUpdated_UO != null && outputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                if (outputMap_minRowCount != null && outputMap_minRowCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43026) + outputRequiredCode_SKIPIfNotUpdated_UO[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43026) + outputMap_minRowCount[i]);
                 }
 
-                if (outputRequiredRowCount != null && outputRequiredRowCount.ContainsKey(i))
+                if (outputMap_maxRowCount != null && outputMap_maxRowCount.ContainsKey(i))
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43062) + outputRequiredRowCount[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43062) + outputMap_maxRowCount[i]);
                 }
 
-                if (outputRequiredValue_TextVector_ != null && outputRequiredValue_TextVector_.ContainsKey(i) && outputRequiredValue_TextVector_[i] != null)
+                if (outputMap_containFields != null && outputMap_containFields.ContainsKey(i) && outputMap_containFields[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43098) + outputRequiredValue_TextVector_[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43098) + outputMap_containFields[i]);
                 }
 
-                if (outputRequiredFields != null && outputRequiredFields.ContainsKey(i) && outputRequiredFields[i] != null)
+                if (outputMap_fieldsFrom != null && outputMap_fieldsFrom.ContainsKey(i) && outputMap_fieldsFrom[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43150) + outputRequiredFields[i].ColumnNames);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43150) + outputMap_fieldsFrom[i].ColumnNames);
                 }
 
-                if (outputRequiredKeyValues_TextVector_ != null && outputRequiredKeyValues_TextVector_.ContainsKey(i) && outputRequiredKeyValues_TextVector_[i] != null)
+                if (outputMap_excludeFields != null && outputMap_excludeFields.ContainsKey(i) && outputMap_excludeFields[i] != null)
                 {
-                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43194) + outputRequiredKeyValues_TextVector_[i]);
+                    res.AppendLine(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43194) + outputMap_excludeFields[i]);
                 }
             }
 
@@ -236,9 +236,9 @@ namespace NorviMex
             newNode.CalculationFunction = CalculationFunction;
             newNode.readerFunction__DEPRECATED = readerFunction__DEPRECATED;
             newNode.NumUnnamedFunctions = NumUnnamedFunctions;
-            newNode.numOutputs = numOutputs;
-            newNode.numInputs = numInputs;
-            newNode.readerFunction = readerFunction;
+            newNode.maxOutputCount = maxOutputCount;
+            newNode.maxInputCount = maxInputCount;
+            newNode.allInputs_customReaderFunc = allInputs_customReaderFunc;
             newNode.Function = Function;
             if ((new List<object> { BeforeReadingInputs, AfterReadingInputsBeforeValidation, AfterValidatingInputsBeforeNodeExecution, AfterNodeExecutionBeforeValidatingOutputs, AfterValidatingOutputsBeforeWriting, AfterWritingAllOutputs }).Any(x => x != null))
             {
@@ -309,151 +309,151 @@ namespace NorviMex
             // runs, so no rule dictionary is assigned on the copy, even when the source has one.
             for (int i = 0; i < inputSources.Count; i++)
             {
-                if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed != null)
+                if (inputMap_validationFunc != null)
                 {
                     // The copy's dictionary is created on the first pass only, and only when the
                     // source dictionary is not null. A source without a rule set therefore leaves
                     // that field of the copy unassigned.
                     if (i == 0)
                     {
-                        newNode.inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed = new Dictionary<int, ValidationFunctionSingle>();
+                        newNode.inputMap_validationFunc = new Dictionary<int, ValidationFunctionSingle>();
                     }
 
-                    if (inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed.ContainsKey(i))
+                    if (inputMap_validationFunc.ContainsKey(i))
                     {
                         // Validation functions are delegates, so both nodes share the same
                         // function.
-                        newNode.inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i] = inputValidationFunction_SKIPIfNotNullValidationFunctionIsUsed[i];
+                        newNode.inputMap_validationFunc[i] = inputMap_validationFunc[i];
                     }
                 }
 
-                if (inputShouldBeConstant_STA != null)
+                if (inputMap_ifNullIsPermitted != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputShouldBeConstant_STA = new Dictionary<int, bool>();
+                        newNode.inputMap_ifNullIsPermitted = new Dictionary<int, bool>();
                     }
 
-                    if (inputShouldBeConstant_STA.ContainsKey(i))
+                    if (inputMap_ifNullIsPermitted.ContainsKey(i))
                     {
-                        newNode.inputShouldBeConstant_STA[i] = inputShouldBeConstant_STA[i];
+                        newNode.inputMap_ifNullIsPermitted[i] = inputMap_ifNullIsPermitted[i];
                     }
                 }
 
-                if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed != null)
+                if (inputMap_minColumnCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                        newNode.inputMap_minColumnCount = new Dictionary<int, int>();
                     }
 
-                    if (inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    if (inputMap_minColumnCount.ContainsKey(i))
                     {
-                        newNode.inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i] = inputRequiredGteQ__SKIPIfNotValidationFunctionIsUsed[i];
+                        newNode.inputMap_minColumnCount[i] = inputMap_minColumnCount[i];
                     }
                 }
 
-                if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed != null)
+                if (inputMap_maxColumnCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                        newNode.inputMap_maxColumnCount = new Dictionary<int, int>();
                     }
 
-                    if (inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    if (inputMap_maxColumnCount.ContainsKey(i))
                     {
-                        newNode.inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i] = inputRequiredLteQ__SKIPIfNotValidationFunctionIsUsed[i];
+                        newNode.inputMap_maxColumnCount[i] = inputMap_maxColumnCount[i];
                     }
                 }
 
-                if (inputRequiredCode_SKIPIfNotUpdated_UO != null)
+                if (inputMap_minRowCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredCode_SKIPIfNotUpdated_UO = new Dictionary<int, int>();
+                        newNode.inputMap_minRowCount = new Dictionary<int, int>();
                     }
 
-                    if (inputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                    if (inputMap_minRowCount.ContainsKey(i))
                     {
-                        newNode.inputRequiredCode_SKIPIfNotUpdated_UO[i] = inputRequiredCode_SKIPIfNotUpdated_UO[i];
+                        newNode.inputMap_minRowCount[i] = inputMap_minRowCount[i];
                     }
                 }
 
-                if (inputRequiredRowCount != null)
+                if (inputMap_maxRowCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredRowCount = new Dictionary<int, int>();
+                        newNode.inputMap_maxRowCount = new Dictionary<int, int>();
                     }
 
-                    if (inputRequiredRowCount.ContainsKey(i))
+                    if (inputMap_maxRowCount.ContainsKey(i))
                     {
-                        newNode.inputRequiredRowCount[i] = inputRequiredRowCount[i];
+                        newNode.inputMap_maxRowCount[i] = inputMap_maxRowCount[i];
                     }
                 }
 
-                if (inputRequiredValue_TextVector_ != null)
+                if (inputMap_containFields != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredValue_TextVector_ = new Dictionary<int, TextVector>();
+                        newNode.inputMap_containFields = new Dictionary<int, TextVector>();
                     }
 
-                    if (inputRequiredValue_TextVector_.ContainsKey(i))
+                    if (inputMap_containFields.ContainsKey(i))
                     {
                         // A key that maps to null stays in the copy with a null value, so
                         // ContainsKey gives the same answer on both nodes. A non-null vector is
                         // replaced by the object its Clone returns.
-                        if (inputRequiredValue_TextVector_[i] == null)
+                        if (inputMap_containFields[i] == null)
                         {
-                            newNode.inputRequiredValue_TextVector_[i] = null;
+                            newNode.inputMap_containFields[i] = null;
                         }
 
                         else
                         {
-                            newNode.inputRequiredValue_TextVector_[i] = inputRequiredValue_TextVector_[i].Clone();
+                            newNode.inputMap_containFields[i] = inputMap_containFields[i].Clone();
                         }
                     }
                 }
 
-                if (inputRequiredFields != null)
+                if (inputMap_fieldsFrom != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredFields = new Dictionary<int, TableFields>();
+                        newNode.inputMap_fieldsFrom = new Dictionary<int, TableFields>();
                     }
 
-                    if (inputRequiredFields.ContainsKey(i))
+                    if (inputMap_fieldsFrom.ContainsKey(i))
                     {
-                        if (inputRequiredFields[i] == null)
+                        if (inputMap_fieldsFrom[i] == null)
                         {
-                            newNode.inputRequiredFields[i] = null;
+                            newNode.inputMap_fieldsFrom[i] = null;
                         }
 
                         else
                         {
-                            newNode.inputRequiredFields[i] = inputRequiredFields[i].Clone();
+                            newNode.inputMap_fieldsFrom[i] = inputMap_fieldsFrom[i].Clone();
                         }
                     }
                 }
 
-                if (inputRequiredKeyValues_TextVector_ != null)
+                if (inputMap_excludeFields != null)
                 {
                     if (i == 0)
                     {
-                        newNode.inputRequiredKeyValues_TextVector_ = new Dictionary<int, TextVector>();
+                        newNode.inputMap_excludeFields = new Dictionary<int, TextVector>();
                     }
 
-                    if (inputRequiredKeyValues_TextVector_.ContainsKey(i))
+                    if (inputMap_excludeFields.ContainsKey(i))
                     {
-                        if (inputRequiredKeyValues_TextVector_[i] == null)
+                        if (inputMap_excludeFields[i] == null)
                         {
-                            newNode.inputRequiredKeyValues_TextVector_[i] = null;
+                            newNode.inputMap_excludeFields[i] = null;
                         }
 
                         else
                         {
-                            newNode.inputRequiredKeyValues_TextVector_[i] = inputRequiredKeyValues_TextVector_[i].Clone();
+                            newNode.inputMap_excludeFields[i] = inputMap_excludeFields[i].Clone();
                         }
                     }
                 }
@@ -469,152 +469,152 @@ namespace NorviMex
                 newNode.OnOutputWritingException = OnOutputWritingException;
             }
             // Output writers are always cloned through their own Clone; NW is never used for them.
-            for (int i = 0; i < outputWriters.Count; i++)
+            for (int i = 0; i < outputSinks.Count; i++)
             {
-                newNode.outputWriters.Add(outputWriters[i].Clone());
+                newNode.outputSinks.Add(outputSinks[i].Clone());
             }
 
-            // Output rules follow the same key range as the input rules, 0 to outputWriters.Count
+            // Output rules follow the same key range as the input rules, 0 to outputSinks.Count
             // - 1. Other keys are not copied.
-            for (int i = 0; i < outputWriters.Count; i++)
+            for (int i = 0; i < outputSinks.Count; i++)
             {
-                if (outputValidationFunction_SKIPIfNotOldWriterFunction != null)
+                if (outputMap_validationFunc != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputValidationFunction_SKIPIfNotOldWriterFunction = new Dictionary<int, ValidationFunctionSingle>();
+                        newNode.outputMap_validationFunc = new Dictionary<int, ValidationFunctionSingle>();
                     }
 
-                    if (outputValidationFunction_SKIPIfNotOldWriterFunction.ContainsKey(i))
+                    if (outputMap_validationFunc.ContainsKey(i))
                     {
-                        newNode.outputValidationFunction_SKIPIfNotOldWriterFunction[i] = outputValidationFunction_SKIPIfNotOldWriterFunction[i];
+                        newNode.outputMap_validationFunc[i] = outputMap_validationFunc[i];
                     }
                 }
 
-                if (outputShouldBeConstant_STA != null)
+                if (outputMap_ifNullIsPermitted != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputShouldBeConstant_STA = new Dictionary<int, bool>();
+                        newNode.outputMap_ifNullIsPermitted = new Dictionary<int, bool>();
                     }
 
-                    if (outputShouldBeConstant_STA.ContainsKey(i))
+                    if (outputMap_ifNullIsPermitted.ContainsKey(i))
                     {
-                        newNode.outputShouldBeConstant_STA[i] = outputShouldBeConstant_STA[i];
+                        newNode.outputMap_ifNullIsPermitted[i] = outputMap_ifNullIsPermitted[i];
                     }
                 }
 
-                if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed != null)
+                if (outputMap_minColumnCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                        newNode.outputMap_minColumnCount = new Dictionary<int, int>();
                     }
 
-                    if (outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    if (outputMap_minColumnCount.ContainsKey(i))
                     {
-                        newNode.outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i] = outputRequiredGteQ_SKIPIfNotValidationFunctionIsUsed[i];
+                        newNode.outputMap_minColumnCount[i] = outputMap_minColumnCount[i];
                     }
                 }
 
-                if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed != null)
+                if (outputMap_maxColumnCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed = new Dictionary<int, int>();
+                        newNode.outputMap_maxColumnCount = new Dictionary<int, int>();
                     }
 
-                    if (outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed.ContainsKey(i))
+                    if (outputMap_maxColumnCount.ContainsKey(i))
                     {
-                        newNode.outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i] = outputRequiredLteQ_SKIPIfNotValidationFunctionIsUsed[i];
+                        newNode.outputMap_maxColumnCount[i] = outputMap_maxColumnCount[i];
                     }
                 }
 
-                if (outputRequiredCode_SKIPIfNotUpdated_UO != null)
+                if (outputMap_minRowCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredCode_SKIPIfNotUpdated_UO = new Dictionary<int, int>();
+                        newNode.outputMap_minRowCount = new Dictionary<int, int>();
                     }
 
-                    if (outputRequiredCode_SKIPIfNotUpdated_UO.ContainsKey(i))
+                    if (outputMap_minRowCount.ContainsKey(i))
                     {
-                        newNode.outputRequiredCode_SKIPIfNotUpdated_UO[i] = outputRequiredCode_SKIPIfNotUpdated_UO[i];
+                        newNode.outputMap_minRowCount[i] = outputMap_minRowCount[i];
                     }
                 }
 
-                if (outputRequiredRowCount != null)
+                if (outputMap_maxRowCount != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredRowCount = new Dictionary<int, int>();
+                        newNode.outputMap_maxRowCount = new Dictionary<int, int>();
                     }
 
-                    if (outputRequiredRowCount.ContainsKey(i))
+                    if (outputMap_maxRowCount.ContainsKey(i))
                     {
-                        newNode.outputRequiredRowCount[i] = outputRequiredRowCount[i];
+                        newNode.outputMap_maxRowCount[i] = outputMap_maxRowCount[i];
                     }
                 }
 
-                if (outputRequiredValue_TextVector_ != null)
+                if (outputMap_containFields != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredValue_TextVector_ = new Dictionary<int, TextVector>();
+                        newNode.outputMap_containFields = new Dictionary<int, TextVector>();
                     }
 
-                    if (outputRequiredValue_TextVector_.ContainsKey(i))
+                    if (outputMap_containFields.ContainsKey(i))
                     {
-                        if (outputRequiredValue_TextVector_[i] == null)
+                        if (outputMap_containFields[i] == null)
                         {
-                            newNode.outputRequiredValue_TextVector_[i] = null;
+                            newNode.outputMap_containFields[i] = null;
                         }
 
                         else
                         {
-                            newNode.outputRequiredValue_TextVector_[i] = outputRequiredValue_TextVector_[i].Clone();
+                            newNode.outputMap_containFields[i] = outputMap_containFields[i].Clone();
                         }
                     }
                 }
 
-                if (outputRequiredFields != null)
+                if (outputMap_fieldsFrom != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredFields = new Dictionary<int, TableFields>();
+                        newNode.outputMap_fieldsFrom = new Dictionary<int, TableFields>();
                     }
 
-                    if (outputRequiredFields.ContainsKey(i))
+                    if (outputMap_fieldsFrom.ContainsKey(i))
                     {
-                        if (outputRequiredFields[i] == null)
+                        if (outputMap_fieldsFrom[i] == null)
                         {
-                            newNode.outputRequiredFields[i] = null;
+                            newNode.outputMap_fieldsFrom[i] = null;
                         }
 
                         else
                         {
-                            newNode.outputRequiredFields[i] = outputRequiredFields[i].Clone();
+                            newNode.outputMap_fieldsFrom[i] = outputMap_fieldsFrom[i].Clone();
                         }
                     }
                 }
 
-                if (outputRequiredKeyValues_TextVector_ != null)
+                if (outputMap_excludeFields != null)
                 {
                     if (i == 0)
                     {
-                        newNode.outputRequiredKeyValues_TextVector_ = new Dictionary<int, TextVector>();
+                        newNode.outputMap_excludeFields = new Dictionary<int, TextVector>();
                     }
 
-                    if (outputRequiredKeyValues_TextVector_.ContainsKey(i))
+                    if (outputMap_excludeFields.ContainsKey(i))
                     {
-                        if (outputRequiredKeyValues_TextVector_[i] == null)
+                        if (outputMap_excludeFields[i] == null)
                         {
-                            newNode.outputRequiredKeyValues_TextVector_[i] = null;
+                            newNode.outputMap_excludeFields[i] = null;
                         }
 
                         else
                         {
-                            newNode.outputRequiredKeyValues_TextVector_[i] = outputRequiredKeyValues_TextVector_[i].Clone();
+                            newNode.outputMap_excludeFields[i] = outputMap_excludeFields[i].Clone();
                         }
                     }
                 }
@@ -706,9 +706,9 @@ namespace NorviMex
         [Obsolete]
         private ReaderFunctionSingleInput GetReaderFunctionByInputIndex(int inputId)
         {
-            // A valid inputId runs from 0 to numInputs - 1. The bound comes from numInputs, not
+            // A valid inputId runs from 0 to maxInputCount - 1. The bound comes from maxInputCount, not
             // from how many readers are stored.
-            if (inputId < 0 || inputId >= numInputs)
+            if (inputId < 0 || inputId >= maxInputCount)
             {
                 {
                     throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43246));
@@ -721,7 +721,7 @@ namespace NorviMex
             {
 #pragma warning disable 0612
 
-                return (readerFunction__DEPRECATEDByInputIndex[inputId]);
+                return (inputMap_CustomReaderFunc[inputId]);
 #pragma warning restore 0612
             }
             catch (Exception e)
@@ -736,7 +736,7 @@ namespace NorviMex
         [Obsolete]
         private void SetReaderFunctionByInputIndex(int inputId, ReaderFunctionSingleInput readerFunction_)
         {
-            if (inputId < 0 || inputId >= numInputs)
+            if (inputId < 0 || inputId >= maxInputCount)
             {
                 {
                     throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43420));
@@ -747,13 +747,13 @@ namespace NorviMex
 
             // The dictionary is created on first use, so a node that never sets a per-input reader
             // keeps it null, and the getter then fails through its catch block.
-            if (readerFunction__DEPRECATEDByInputIndex == null)
+            if (inputMap_CustomReaderFunc == null)
             {
-                readerFunction__DEPRECATEDByInputIndex = new Dictionary<int, ReaderFunctionSingleInput>();
+                inputMap_CustomReaderFunc = new Dictionary<int, ReaderFunctionSingleInput>();
             }
 
             // Setting an index again replaces the earlier reader instead of throwing.
-            readerFunction__DEPRECATEDByInputIndex[inputId] = readerFunction_;
+            inputMap_CustomReaderFunc[inputId] = readerFunction_;
 #pragma warning restore 0612
             // Every change to a per-input reader clears run-time state, including
             // readerFunctionVector and the last execution time.

@@ -10,9 +10,9 @@ namespace NorviMex
 		[Obsolete]
 		private WriterFunctionSingleTable GetPrimaryTable(int index)
 		{
-			// The upper bound is the count n0uRwukgP, so valid positions run from 0 to that count
+			// The upper bound is the count maxInputCount, so valid positions run from 0 to that count
 			// minus one; a count of zero rejects every position.
-			if (index < 0 || index >= n0uRwukgP)
+			if (index < 0 || index >= maxInputCount)
 			{
 				throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43540));
 			}
@@ -21,7 +21,7 @@ namespace NorviMex
 				// Nothing creates the dictionary on read, so a get before any set, or at an
 				// in-range position never set, lands here and is rethrown with the inner message
 				// appended.
-				return FFHlLULUVE[index];
+				return outputMap_CustomWriterFunc[index];
 			}
 			catch (System.Exception exception)
 			{
@@ -33,31 +33,31 @@ namespace NorviMex
 		[Obsolete]
 		private void SetPrimaryTable(int index, WriterFunctionSingleTable table)
 		{
-			if (index < 0 || index >= n0uRwukgP)
+			if (index < 0 || index >= maxInputCount)
 			{
 				throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43738));
 			}
 			// The collection is created on first write only; reads before that fail.
-			if (FFHlLULUVE == null)
+			if (outputMap_CustomWriterFunc == null)
 			{
-				FFHlLULUVE = new Dictionary<int, WriterFunctionSingleTable>();
+				outputMap_CustomWriterFunc = new Dictionary<int, WriterFunctionSingleTable>();
 			}
-			FFHlLULUVE[index] = table;
+			outputMap_CustomWriterFunc[index] = table;
 			// Raised after every successful store, including one that stores the same table again.
-			TnRrta92E();
+			All_Specs_to_true();
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[Obsolete]
 		private WriterFunctionSingleTable GetSecondaryTable(int index)
 		{
-			if (index < 0 || index >= HL4TSuxoj)
+			if (index < 0 || index >= maxOutputCount)
 			{
 				throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(43858));
 			}
 			try
 			{
-				return YBulNGSat9[index];
+				return outputMap_leftoverOutputCustomWriterFunc[index];
 			}
 			catch (System.Exception exception)
 			{
@@ -69,20 +69,18 @@ namespace NorviMex
 		[Obsolete]
 		private void SetSecondaryTable(int index, WriterFunctionSingleTable table)
 		{
-			if (index < 0 || index >= HL4TSuxoj)
+			if (index < 0 || index >= maxOutputCount)
 			{
 				throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(44062));
 			}
-			if (YBulNGSat9 == null)
+			if (outputMap_leftoverOutputCustomWriterFunc == null)
 			{
-				YBulNGSat9 = new Dictionary<int, WriterFunctionSingleTable>();
+				outputMap_leftoverOutputCustomWriterFunc = new Dictionary<int, WriterFunctionSingleTable>();
 			}
-			YBulNGSat9[index] = table;
+			outputMap_leftoverOutputCustomWriterFunc[index] = table;
 			// Same rule as the primary set: fires after every store, never after a rejected
 			// position.
-			TnRrta92E();
+			All_Specs_to_true();
 		}
-
-		public delegate void NodeHandler(object sender, EventArgs e);
 	}
 }

@@ -230,6 +230,21 @@ namespace NorviMex
         private Dictionary<int, WriterFunctionSingleTable> outputMap_leftoverOutputCustomWriterFunc;
 
 
+        // This boolean-valued variable denotes whether the node's specifications changed since its last successful execution
+        // While it is true, the node is executed (and its inputs and outputs validated) even if IsStale says there is nothing new
+        private bool all_specifications                                     = true;
+
+        // This string-valued variable denotes the node's description
+        private string nodeDescription;
+
+        // These variables are kept for the earlier reader functions and the calculation in blocks; they are cleared by ResetNode
+        private ReaderFunctionSingleInput readerFunction__DEPRECATED;
+        private ReaderFunctionSingleInput[] readerFunctionVector;
+        private DateTime? startTimeOfLastBlockCalculation;
+        private bool? ReadingInputsFailed;
+        private bool? IsCalculatingTheNextBlock;
+
+
 
         // Delegates
 
@@ -293,6 +308,18 @@ namespace NorviMex
             outputSinks = new List<OutputSink>();
 
         } // End of internal Node ()
+
+
+
+        // This public constructor makes a node whose data processing function is the given NodeFunction
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Node (NodeFunction NodeFunction) : this ()
+        {
+            Cryptic.Verify ();
+
+            node = NodeFunction;
+
+        } // End of public Node (NodeFunction NodeFunction)
 
 
 
@@ -1037,7 +1064,46 @@ namespace NorviMex
 
 
 
+        // This public string property contains the node's description
+        public string NodeDescription
+        {
+            get { return nodeDescription; }
+            set { nodeDescription = value; }
+        }
+
+        // This public property contains the node's data processing function, the NodeFunction given to the constructor
+        public NodeFunction CalculationFunction
+        {
+            get { return node; }
+            private set { node = value; }
+        }
+
+        // These internal properties hold the settings of the timed execution and of the timed writing of outputs; ToString
+        // prints them and Clone copies them
+        internal int NumUnnamedFunctions { get; set; }
+        internal string Function { get; set; }
+        internal NodeHandler OnNodeExecution { get; set; }
+        internal NodeHandler OnNodeExecutionException { get; set; }
+        internal DateTime? StartTimeOfTimedExecution { get; set; }
+        internal TimeSpan? ExecutionTimeInterval { get; set; }
+        internal TimeSpan? TimeLimitForSingleExecution { get; set; }
+        internal int? MaxNumberOfTimedExecutions { get; set; }
+        internal NodeHandler OnOutputWriting { get; set; }
+        internal NodeHandler OnOutputWritingException { get; set; }
+        internal DateTime? StartTimeOfTimedWriting { get; set; }
+        internal TimeSpan? WritingTimeInterval { get; set; }
+        internal TimeSpan? TimeLimitForSingleWriting { get; set; }
+        internal int? MaxNumberOfTimedWritings { get; set; }
+
+
+
         // METHODS
+
+        // This method raises the all_specifications flag; every setter calls it after storing a setting
+        private void All_Specs_to_true ()
+        {
+            all_specifications = true;
+        }
 
         // This method gets the node's single input of interest
         // A method is used & not a property because it has a parameter
@@ -1087,9 +1153,9 @@ namespace NorviMex
 
             InputSource currentInputSource = inputSources [InputIndex];
 
-            // Only FirstInput sources may be assigned directly. Every other source type throws,
-            // even when the index is in range.
-            if (currentInputSource.InputSourceType != InputSourceType.FirstInput)
+            // Only in-memory sources (InputMode.None, added by Add_InputSource ()) may be assigned
+            // directly. Every other source type throws, even when the index is in range.
+            if (currentInputSource.InputSourceType != InputMode.None)
             {
                 throw new Exception ("Use ConnectInput [IntOutputSourceIndex], node network dataStore for input sources that come from the same node network dataStore.\n" + "For specific dataStore/inputSources, use AddInput for input sources.");
             }
@@ -1185,6 +1251,331 @@ namespace NorviMex
             return inputSources[InputIndex].InputTimestamp;
 
         } // End of public DateTime? Get_InputTimestamp (int InputIndex)
+
+
+
+        // These methods add an input source to the node: an in-memory input (set by SetInput), a table instance of the
+        // node's data store, a custom reader function, or an output of a feeder node
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Add_InputSource ()
+        {
+            Add_InputSource (new InputSource ());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Add_InputSource (string TableName, string SourceNodeName)
+        {
+            Add_InputSource (new InputSource (TableName, SourceNodeName));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Add_InputSource (ReaderFunctionSingleInput ReaderFunction)
+        {
+            Add_InputSource (new InputSource (ReaderFunction));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Add_InputSource (Node FeederNode, int OutputIndex)
+        {
+            Add_InputSource (new InputSource (FeederNode, OutputIndex));
+        }
+
+        private void Add_InputSource (InputSource Source)
+        {
+            inputSources.Add (Source);
+
+            // Set all_specifications flag
+            All_Specs_to_true ();
+        }
+
+
+
+        // These methods replace the input source at InputIndex by a new one of the same four kinds; the source it replaces
+        // is no longer read
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Replace_InputSource (int InputIndex)
+        {
+            Replace_InputSource (InputIndex, new InputSource ());
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Replace_InputSource (int InputIndex, string TableName, string SourceNodeName)
+        {
+            Replace_InputSource (InputIndex, new InputSource (TableName, SourceNodeName));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Replace_InputSource (int InputIndex, ReaderFunctionSingleInput ReaderFunction)
+        {
+            Replace_InputSource (InputIndex, new InputSource (ReaderFunction));
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public void Replace_InputSource (int InputIndex, Node FeederNode, int OutputIndex)
+        {
+            Replace_InputSource (InputIndex, new InputSource (FeederNode, OutputIndex));
+        }
+
+        private void Replace_InputSource (int InputIndex, InputSource Source)
+        {
+            if (InputIndex < 0 || InputIndex >= inputSources.Count)
+            {
+                throw new Exception ("Input index cannot be negative, nor beyond the number of inputs of this node.");
+            }
+
+            inputSources[InputIndex] = Source;
+
+            // Set all_specifications flag
+            All_Specs_to_true ();
+        }
+
+
+
+        // This method gets the input source at InputIndex, the stored object itself
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public InputSource Get_InputSource (int InputIndex)
+        {
+            if (InputIndex < 0 || InputIndex >= inputSources.Count)
+            {
+                throw new Exception ("Input index cannot be negative, nor beyond the number of inputs of this node.");
+            }
+
+            return inputSources[InputIndex];
+
+        } // End of public InputSource Get_InputSource (int InputIndex)
+
+
+
+        // This method executes the node once for the calculation instance CalcInstance: it reads the inputs from their
+        // sources, validates them, calls the NodeFunction, validates the outputs and writes them, raising the six events in
+        // between. A node whose last execution succeeded, whose specifications did not change since and whose inputs are
+        // older than that execution (IsStale) is skipped. LogTable receives the log rows of the node, in the fields of
+        // the network's log. Returns false if a step failed; the exception message is then in LogTable.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        internal bool ExecuteNode (TableRow CalcInstance, out MatrixTable LogTable, int NodeIndex)
+        {
+            TableFields tf = TableFields.CreateTableFields (CalcInstance.metaData, "calc_start_time", "last_save_time", "error_log");
+            string node_str = "Node No. " + NodeIndex + " (" + nodeName + ")";
+            string step = "reading inputs";
+
+            LogTable = MatrixTable.CreateEmptyTable (tf);
+
+            calcInstance = CalcInstance;
+
+            // An input fed by another node is as recent as that node's last written output
+            foreach (InputSource src in inputSources)
+            {
+                if (src.InputSourceType == InputMode.FeederNodeOutput)
+                {
+                    List<OutputSink> feederSinks = src.FeederNode.outputSinks;
+
+                    src.inputTimestamp = src.FeederNodeOutput < feederSinks.Count ? feederSinks[src.FeederNodeOutput].outputTimestamp : null;
+                }
+            }
+
+            if (ifLastExecutionSuccessful == true && all_specifications == false && IsStale ())
+            {
+                ifLastExecutionWasSkipped = true;
+
+                LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, node_str + " skipped: its inputs did not change since its last execution...");
+
+                return true;
+            }
+
+            startTimeOfLastExecution = DateTime.Now;
+            endTimeOfLastExecution = null;
+            ifLastExecutionSuccessful = false;
+            ifLastExecutionWasSkipped = false;
+
+            LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, "Executing " + node_str + "...");
+
+            try
+            {
+                string warnings = "", w;
+
+                if (BeforeReadingInputs != null) BeforeReadingInputs (this);
+
+                ReadingInputsFailed = true;
+
+                if (allInputs_customReaderFunc != null)
+                {
+                    MatrixTable[] tables;
+
+                    allInputs_customReaderFunc (CalcInstance, out tables, this);
+
+                    inputMatrices = tables;
+                }
+                else
+                {
+                    MatrixTable[] tables = new MatrixTable[inputSources.Count];
+
+                    for (int i = 0; i < inputSources.Count; i++)
+                    {
+                        InputSource src = inputSources[i];
+
+                        switch (src.InputSourceType)
+                        {
+                            case InputMode.None:
+                                tables[i] = (inputMatrices != null && i < inputMatrices.Length) ? inputMatrices[i] : null;
+                                break;
+                            case InputMode.DataStore:
+                                tables[i] = nodeDataStore.ReadTableInstance (src.TableName, CalcInstance, networkName, src.NodeName);
+                                src.inputTimestamp = DateTime.Now;
+                                break;
+                            case InputMode.CustomReader:
+                                src.CustomReaderFunction (CalcInstance, out tables[i], this);
+                                src.inputTimestamp = DateTime.Now;
+                                break;
+                            case InputMode.FeederNodeOutput:
+                                tables[i] = src.FeederNode.GetOutput (src.FeederNodeOutput);
+                                break;
+                        }
+                    }
+
+                    inputMatrices = tables;
+                }
+
+                ReadingInputsFailed = false;
+
+                if (AfterReadingInputsBeforeValidation != null) AfterReadingInputsBeforeValidation (this);
+
+                step = "validating inputs";
+
+                for (int i = 0; i < inputMatrices.Length; i++)
+                {
+                    if (!Input_IfValid_General (i, out w)) warnings += w;
+
+                    if (!Input_IfValid_InputSpecific (i, out w)) warnings += w;
+
+                    if (inputMap_validationFunc != null && inputMap_validationFunc.ContainsKey (i) && inputMap_validationFunc[i] != null
+                        && !inputMap_validationFunc[i] (inputMatrices[i], CalcInstance, out w, this)) warnings += "\n" + w;
+                }
+
+                if (allInputs_validationFunc != null && !allInputs_validationFunc (inputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
+
+                if (warnings != "") throw new Exception ("The inputs do not meet the node's rules:" + warnings);
+
+                if (AfterValidatingInputsBeforeNodeExecution != null) AfterValidatingInputsBeforeNodeExecution (this);
+
+                step = "executing the node function";
+
+                node (inputMatrices, out outputMatrices);
+
+                if (AfterNodeExecutionBeforeValidatingOutputs != null) AfterNodeExecutionBeforeValidatingOutputs (this);
+
+                step = "validating outputs";
+
+                for (int i = 0; i < outputMatrices.Length; i++)
+                {
+                    if (!Output_IfValid_General (i, out w)) warnings += w;
+
+                    if (!Output_IfValid_OutputSpecific (i, out w)) warnings += w;
+
+                    if (outputMap_validationFunc != null && outputMap_validationFunc.ContainsKey (i) && outputMap_validationFunc[i] != null
+                        && !outputMap_validationFunc[i] (outputMatrices[i], CalcInstance, out w, this)) warnings += "\n" + w;
+                }
+
+                if (allOutputs_validationFunc != null && !allOutputs_validationFunc (outputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
+
+                if (warnings != "") throw new Exception ("The outputs do not meet the node's rules:" + warnings);
+
+                if (AfterValidatingOutputsBeforeWriting != null) AfterValidatingOutputsBeforeWriting (this);
+
+                step = "writing outputs";
+
+                // Each output has its sink, which keeps the time the output was last written
+                while (outputSinks.Count < outputMatrices.Length)
+                {
+                    outputSinks.Add (new OutputSink ());
+                }
+
+                for (int i = 0; i < outputMatrices.Length; i++)
+                {
+                    OutputSink sink = outputSinks[i];
+
+                    if (sink.DatabaseTable != null) nodeDataStore.WriteTableInstance (outputMatrices[i], sink.DatabaseTable, CalcInstance, null, networkName, nodeName);
+
+                    if (sink.CustomWriterFunction != null) sink.CustomWriterFunction (CalcInstance, outputMatrices[i], this);
+
+                    if (outputMap_CustomWriterFunc != null && outputMap_CustomWriterFunc.ContainsKey (i) && outputMap_CustomWriterFunc[i] != null)
+                    {
+                        outputMap_CustomWriterFunc[i] (CalcInstance, outputMatrices[i], this);
+                    }
+
+                    sink.outputTimestamp = DateTime.Now;
+                }
+
+                if (allOutputs_customWriterFunc != null) allOutputs_customWriterFunc (CalcInstance, outputMatrices, this);
+
+                if (AfterWritingAllOutputs != null) AfterWritingAllOutputs (this);
+
+                endTimeOfLastExecution = DateTime.Now;
+                ifLastExecutionSuccessful = true;
+                all_specifications = false;
+
+                LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, node_str + " executed successfully...");
+
+                return true;
+            }
+            catch (Exception e)
+            {
+                endTimeOfLastExecution = DateTime.Now;
+
+                LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, "Exception occured while " + step + " of " + node_str + ". Following is the exception message: " + e.Message);
+
+                return false;
+            }
+
+        } // End of internal bool ExecuteNode (TableRow CalcInstance, out MatrixTable LogTable, int NodeIndex)
+
+
+
+        // This method appends a row to the log table: the start time of the execution, the current time and the message
+        private static MatrixTable AddLogRow (MatrixTable LogTable, TableFields tf, DateTime? StartTime, string Message)
+        {
+            string start = StartTime.HasValue ? StartTime.Value.ToShortDateString () + " " + StartTime.Value.ToLongTimeString () : "";
+
+            return LogTable.AddRowToTable (TableRow.CreateTableRowWithElements (tf, new Object[] { start, DateTime.Now.ToShortDateString () + " " + DateTime.Now.ToLongTimeString (), Message }));
+        }
+
+
+
+        // This method checks the output at OutputIndex against the rules of all outputs (the AllOutputs_ properties and
+        // the output count limits), as Input_IfValid_General does for the inputs. Warnings lists every rule broken.
+        private bool Output_IfValid_General (int OutputIndex, out string Warnings)
+        {
+            MatrixTable tbl = outputMatrices[OutputIndex];
+            string prefix = "\nOutput matrix OutputIndex = " + OutputIndex;
+
+            Warnings = "";
+
+            if (tbl == null && allOutputs_ifNullIsPermitted == false)
+            {
+                Warnings += prefix + " is NULL, but AllOutputs_IfNullIsPermitted is false.";
+            }
+
+            if (tbl != null && (tbl.ColumnCount < allOutputs_minColumnCount || (allOutputs_maxColumnCount != 0 && tbl.ColumnCount > allOutputs_maxColumnCount)))
+            {
+                Warnings += prefix + " has a Column Count outside [" + allOutputs_minColumnCount + ", " + allOutputs_maxColumnCount + "].";
+            }
+
+            if (tbl != null && (tbl.RowCount < allOutputs_minRowCount || tbl.RowCount > allOutputs_maxRowCount))
+            {
+                Warnings += prefix + " has a Row Count outside [" + allOutputs_minRowCount + ", " + allOutputs_maxRowCount + "].";
+            }
+
+            if (allOutputs_containFields != null && (tbl == null || Vector<string>.IfV2containsV1 (allOutputs_containFields, tbl.ColumnNames) == false))
+            {
+                Warnings += prefix + " is null or does not contain required columns\n" + allOutputs_containFields;
+            }
+
+            if (allOutputs_excludeFields != null && (tbl == null || TextVector.Intersection (allOutputs_excludeFields, tbl.ColumnNames).nLength > 0))
+            {
+                Warnings += prefix + " is null or contains forbidden columns\n" + allOutputs_excludeFields;
+            }
+
+            return Warnings == "";
+        }
 
     } // End of public class Node
 

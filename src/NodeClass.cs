@@ -16,7 +16,7 @@ namespace NorviMex
         public TableFields Get_Output_TableFields(int OutputIndex)
         {
             if (OutputIndex < 0 
-                || OutputIndex >= HL4TSuxoj)
+                || OutputIndex >= maxOutputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Get_Output_TableFields(). Error.\n"
@@ -25,7 +25,7 @@ namespace NorviMex
             }
             try
             {
-                return GqUlSrF41p[OutputIndex];
+                return outputMap_fieldsFrom[OutputIndex];
             }
             catch (Exception exc)
             {
@@ -45,7 +45,7 @@ namespace NorviMex
         public void Set_Output_TableFields(int OutputIndex, TableFields TblFields)
         {
             if (OutputIndex < 0 
-                || OutputIndex >= HL4TSuxoj)
+                || OutputIndex >= maxOutputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Set_Output_TableFields(). Error.\n"
@@ -64,15 +64,15 @@ namespace NorviMex
             }
             // The dictionary is created on first store, so it stays null until some output
             // structure has been set.
-            if (GqUlSrF41p == null)
+            if (outputMap_fieldsFrom == null)
             {
-                GqUlSrF41p 
+                outputMap_fieldsFrom 
                     = new Dictionary<int, TableFields>();
             }
-            GqUlSrF41p[OutputIndex] = TblFields;
-            // ConstructLink runs after every stored change, so callers never have to invoke it
+            outputMap_fieldsFrom[OutputIndex] = TblFields;
+            // All_Specs_to_true runs after every stored change, so callers never have to invoke it
             // separately for a single setting.
-            ConstructLink();
+            All_Specs_to_true();
         }
 
 
@@ -84,7 +84,7 @@ namespace NorviMex
         public ValidationFunctionSingle Get_Input_ValidationFunction(int InputIndex)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Get_Input_ValidationFunction(). Error.\n"
@@ -93,7 +93,7 @@ namespace NorviMex
             }
             try
             {
-                return Hr1lyfOG0r[InputIndex];
+                return inputMap_validationFunc[InputIndex];
             }
             catch (Exception exc)
             {
@@ -112,21 +112,21 @@ namespace NorviMex
         public void Set_Input_ValidationFunction(int InputIndex, ValidationFunctionSingle validationFunc)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Set_Input_ValidationFunction(). Error.\n"
                     + "Index of inputs (InputIndex) is outside the permitted range."
                     );
             }
-            if (Hr1lyfOG0r == null)
+            if (inputMap_validationFunc == null)
             {
-                Hr1lyfOG0r
+                inputMap_validationFunc
                     = new Dictionary<int, ValidationFunctionSingle>();
             }
-            Hr1lyfOG0r[InputIndex] = validationFunc;
-            // As with the other setters, ConstructLink runs after each change.
-            ConstructLink();
+            inputMap_validationFunc[InputIndex] = validationFunc;
+            // As with the other setters, All_Specs_to_true runs after each change.
+            All_Specs_to_true();
         }
 
 
@@ -149,7 +149,7 @@ namespace NorviMex
             TableFields FieldsOfTable = null)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Set_Input_ValidationParameters(). Error.\n"
@@ -166,8 +166,8 @@ namespace NorviMex
                 Set_Input_ContainsFields(InputIndex, ContainsFields);
                 Set_Input_ExcludesFields(InputIndex, ExcludesFields);
                 Set_Input_TableFields(InputIndex, FieldsOfTable);
-                //Must call ConstructLink after finished calling methods.
-                ConstructLink();
+                //Must call All_Specs_to_true after finished calling methods.
+                All_Specs_to_true();
             }
             catch (Exception exc)
             {
@@ -196,7 +196,7 @@ namespace NorviMex
                  out   TableFields FieldsOfTable)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Get_Input_ValidationParameters(). Error.\n"
@@ -242,7 +242,7 @@ namespace NorviMex
             TableFields FieldsOfTable = null)
         {
             if (OutputIndex < 0
-                || OutputIndex >= HL4TSuxoj)
+                || OutputIndex >= maxOutputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Set_Output_ValidationParameters(). Error.\n"
@@ -260,10 +260,10 @@ namespace NorviMex
                 Set_Output_ExcludesFields(OutputIndex, ExcludesFields);
                 // This goes through Set_Output_TableFields, which rejects an empty structure and
                 // stores null as given, turning the structure check off. It also runs
-                // ConstructLink itself before the final call below.
+                // All_Specs_to_true itself before the final call below.
                 Set_Output_TableFields(OutputIndex, FieldsOfTable);
-                //Must call ConstructLink after finished calling methods.
-                ConstructLink();
+                //Must call All_Specs_to_true after finished calling methods.
+                All_Specs_to_true();
             }
             catch (Exception exc)
             {
@@ -292,7 +292,7 @@ namespace NorviMex
                  out   TableFields FieldsOfTable)
         {
             if (OutputIndex < 0
-                || OutputIndex >= HL4TSuxoj)
+                || OutputIndex >= maxOutputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Get_Output_ValidationParameters(). Error.\n"
@@ -333,7 +333,7 @@ namespace NorviMex
              out string Warnings)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Input_IfValid_InputSpecific(). Error.\n"
@@ -343,8 +343,8 @@ namespace NorviMex
             // The matrix collection can be shorter than the declared input count, so the index is
             // checked against both. An unset collection is thrown as an error, not reported as a
             // warning.
-            if (M0ZOm3HtG == null
-                || InputIndex >= M0ZOm3HtG.Count())
+            if (inputMatrices == null
+                || InputIndex >= inputMatrices.Count())
             {
                 throw new Exception(
                     "NorviMex.Node.Input_IfValid_InputSpecific(). Error.\n"
@@ -358,14 +358,14 @@ namespace NorviMex
                 Warnings = "";
                 bool bValid = true;
 
-                MatrixTable MatTVal = M0ZOm3HtG[InputIndex];
+                MatrixTable MatTVal = inputMatrices[InputIndex];
 
                 // Only this check reads the null permission. A null matrix still fails every
                 // count, column or structure check configured for this input, even when nulls are
                 // permitted.
-                if (SNIl9ar5mM != null
-                    && SNIl9ar5mM.ContainsKey(InputIndex)
-                    && MatTVal == null && !SNIl9ar5mM[InputIndex])
+                if (inputMap_ifNullIsPermitted != null
+                    && inputMap_ifNullIsPermitted.ContainsKey(InputIndex)
+                    && MatTVal == null && !inputMap_ifNullIsPermitted[InputIndex])
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " = MatrixTable is = NULL. But input parameter\n" +
@@ -374,120 +374,124 @@ namespace NorviMex
                     bValid = false;
                 }
 
-                if (Ej8ldmctrF != null
-                    && Ej8ldmctrF.ContainsKey(InputIndex))
+                if (inputMap_minColumnCount != null
+                    && inputMap_minColumnCount.ContainsKey(InputIndex))
                 {
                     // All four count bounds are inclusive. For example, with MinColumnCount 3, a
                     // matrix of 2 columns fails and one of 3 passes.
                     if (MatTVal == null
-                        || MatTVal.ColumnCount < Ej8ldmctrF[InputIndex])
+                        || MatTVal.ColumnCount < inputMap_minColumnCount[InputIndex])
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or its Column Count is < MinColumnCount = "
-                       + Ej8ldmctrF[InputIndex] +
+                       + inputMap_minColumnCount[InputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (z3gl6JmyAi != null
-                    && z3gl6JmyAi.ContainsKey(InputIndex))
+                // A maximum of 0 is stored by the setters as "no ceiling", so it is not checked.
+                if (inputMap_maxColumnCount != null
+                    && inputMap_maxColumnCount.ContainsKey(InputIndex)
+                    && inputMap_maxColumnCount[InputIndex] != 0)
                 {
                     if (MatTVal == null
-                        || MatTVal.ColumnCount > z3gl6JmyAi[InputIndex])
+                        || MatTVal.ColumnCount > inputMap_maxColumnCount[InputIndex])
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or its Column Count is > MaxColumnCount = "
-                       + z3gl6JmyAi[InputIndex] +
+                       + inputMap_maxColumnCount[InputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (KqrlUUPeUw != null
-                    && KqrlUUPeUw.ContainsKey(InputIndex))
+                if (inputMap_minRowCount != null
+                    && inputMap_minRowCount.ContainsKey(InputIndex))
                 {
                     if (MatTVal == null
-                        || MatTVal.RowCount < KqrlUUPeUw[InputIndex])
+                        || MatTVal.RowCount < inputMap_minRowCount[InputIndex])
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or its Row Count is < MinRowCount = "
-                       + KqrlUUPeUw[InputIndex] +
+                       + inputMap_minRowCount[InputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
-                if (YnslJG65OR != null
-                    && YnslJG65OR.ContainsKey(InputIndex))
+                // A maximum of 0 is stored by the setters as "no ceiling", so it is not checked.
+                if (inputMap_maxRowCount != null
+                    && inputMap_maxRowCount.ContainsKey(InputIndex)
+                    && inputMap_maxRowCount[InputIndex] != 0)
                 {
                     if (MatTVal == null
-                        || MatTVal.RowCount > YnslJG65OR[InputIndex])
+                        || MatTVal.RowCount > inputMap_maxRowCount[InputIndex])
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or its Row Count is > MaxRowCount = "
-                       + YnslJG65OR[InputIndex] +
+                       + inputMap_maxRowCount[InputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (apGlxIgMRx != null
-                    && apGlxIgMRx.ContainsKey(InputIndex)
-                    && apGlxIgMRx[InputIndex] != null)
+                if (inputMap_containFields != null
+                    && inputMap_containFields.ContainsKey(InputIndex)
+                    && inputMap_containFields[InputIndex] != null)
                 {
                     // Every required name must appear among the column names, and extra columns
                     // are allowed. For example, required A,B against columns A,C fails because B
                     // is missing.
                     if (MatTVal == null ||
-                        Vector<string>.IfV2containsV1(apGlxIgMRx[InputIndex], MatTVal.ColumnNames) == false)
+                        Vector<string>.IfV2containsV1(inputMap_containFields[InputIndex], MatTVal.ColumnNames) == false)
                     {
                         Warnings = Warnings + "\n" + 
                             "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or does not contain required columns\n"
-                        + apGlxIgMRx[InputIndex]
+                        + inputMap_containFields[InputIndex]
                         + "Calculation requires all of them. Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (lSCl1cTZTf != null
-                    && lSCl1cTZTf.ContainsKey(InputIndex)
-                    && lSCl1cTZTf[InputIndex] != null)
+                if (inputMap_excludeFields != null
+                    && inputMap_excludeFields.ContainsKey(InputIndex)
+                    && inputMap_excludeFields[InputIndex] != null)
                 {
                     // Any overlap fails. For example, forbidden X against columns A,X gives an
                     // intersection of length 1.
                     if (MatTVal == null
-                       || TextVector.Intersection(lSCl1cTZTf[InputIndex], 
+                       || TextVector.Intersection(inputMap_excludeFields[InputIndex], 
                           MatTVal.ColumnNames).nLength > 0)
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or the matrix contains forbidden columns\n"
-                        + lSCl1cTZTf[InputIndex]
+                        + inputMap_excludeFields[InputIndex]
                         + "Calculation requires to not have them. Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (MtRlPdPsiV != null
-                    && MtRlPdPsiV.ContainsKey(InputIndex)
-                    && MtRlPdPsiV[InputIndex] != null)
+                if (inputMap_fieldsFrom != null
+                    && inputMap_fieldsFrom.ContainsKey(InputIndex)
+                    && inputMap_fieldsFrom[InputIndex] != null)
                 {
                     // A null structure stored for this input turns this check off.
                     if (MatTVal == null ||
                         TableFields.IsEqual(MatTVal.tableFields, 
-                                            MtRlPdPsiV[InputIndex], true) == false)
+                                            inputMap_fieldsFrom[InputIndex], true) == false)
                     {
                         Warnings = Warnings + "\n" +
                     "Input matrix InputIndex = " + InputIndex + "."
                     + " MatrixTable is null or its tableFields are"
                     + " not the same as required column structure = \n"
-                    + MtRlPdPsiV[InputIndex] + "\n."
+                    + inputMap_fieldsFrom[InputIndex] + "\n."
                     + "Calculation cannot be performed.\n";
                         bValid = false;
                     }
@@ -506,8 +510,9 @@ namespace NorviMex
         
         /// <summary>
         /// Checks the matrix at InputIndex against the node-wide limits shared by all inputs. The
-        /// four count bounds have no presence test and are always applied. So a null matrix always
-        /// fails here, even when J8YuqOP0f allows null. This method has no structure check.
+        /// four count bounds have no presence test and are always applied to a non-null matrix; a
+        /// null matrix fails here only when allInputs_ifNullIsPermitted is false or required or
+        /// forbidden columns are set. This method has no structure check.
         /// Warnings follow the same rules as the input-specific check: they are empty on success
         /// and otherwise accumulate, each prefixed by a newline.
         /// </summary>
@@ -517,7 +522,7 @@ namespace NorviMex
             out string Warnings)
         {
             if (InputIndex < 0
-                || InputIndex >= n0uRwukgP)
+                || InputIndex >= maxInputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Input_IfValid_General(). Error.\n"
@@ -526,8 +531,8 @@ namespace NorviMex
             }
             // As in the input-specific check, both the declared count and the actual collection
             // length bound the index.
-            if (M0ZOm3HtG == null
-                || InputIndex >= M0ZOm3HtG.Count())
+            if (inputMatrices == null
+                || InputIndex >= inputMatrices.Count())
             {
                 throw new Exception(
                     "NorviMex.Node.Input_IfValid_General(). Error.\n"
@@ -539,9 +544,9 @@ namespace NorviMex
                 Warnings = "";
                 bool bValid = true;
 
-                MatrixTable MatTVal = M0ZOm3HtG[InputIndex];
+                MatrixTable MatTVal = inputMatrices[InputIndex];
 
-                if (MatTVal == null && J8YuqOP0f == false)
+                if (MatTVal == null && allInputs_ifNullIsPermitted == false)
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " = MatrixTable is = NULL. But input parameter\n" +
@@ -550,68 +555,69 @@ namespace NorviMex
                     bValid = false;
                 }
 
-                // For example, with K1fA4OW0s 0 and tmxmC9fuJ 999, any non-null matrix of 0 to 999
-                // columns passes both column checks.
-                if (MatTVal == null || MatTVal.ColumnCount < K1fA4OW0s)
+                // For example, with allInputs_minColumnCount 0 and allInputs_maxColumnCount 999, any non-null matrix of 0 to 999
+                // columns passes both column checks. A null matrix is judged by the null permission
+                // above alone, and a maximum of 0 is "no ceiling", as the setters store it.
+                if (MatTVal != null && MatTVal.ColumnCount < allInputs_minColumnCount)
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " MatrixTable is null or its Column Count is < MinColumnCount = "
-                   + K1fA4OW0s +
+                   + allInputs_minColumnCount +
                     ". Calculation cannot be performed.";
                     bValid = false;
                 }
 
-                if (MatTVal == null || MatTVal.ColumnCount > tmxmC9fuJ)
+                if (MatTVal != null && allInputs_maxColumnCount != 0 && MatTVal.ColumnCount > allInputs_maxColumnCount)
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " MatrixTable is null or its Column Count is > MaxColumnCount = "
-                   + tmxmC9fuJ +
+                   + allInputs_maxColumnCount +
                     ". Calculation cannot be performed.";
                     bValid = false;
                 }
 
 
-                if (MatTVal == null || MatTVal.RowCount < pQS7leV3y)
+                if (MatTVal != null && MatTVal.RowCount < allInputs_minRowCount)
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " MatrixTable is null or its Row Count is < MinRowCount = "
-                   + pQS7leV3y +
+                   + allInputs_minRowCount +
                     ". Calculation cannot be performed.";
                     bValid = false;
                 }
-                if (MatTVal == null || MatTVal.RowCount > g0wt0QbLi)
+                if (MatTVal != null && MatTVal.RowCount > allInputs_maxRowCount)
                 {
                     Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                     + InputIndex + " MatrixTable is null or its Row Count is > MaxRowCount = "
-                   + g0wt0QbLi +
+                   + allInputs_maxRowCount +
                     ". Calculation cannot be performed.";
                     bValid = false;
                 }
 
                 // A null list means no columns are required. The same rule applies to the
                 // forbidden list below.
-                if (AAHVTGCpb != null)
+                if (allInputs_containFields != null)
                 {
                     if (MatTVal == null ||
-                        Vector<string>.IfV2containsV1(AAHVTGCpb, MatTVal.ColumnNames) == false)
+                        Vector<string>.IfV2containsV1(allInputs_containFields, MatTVal.ColumnNames) == false)
                     {
                         Warnings = Warnings + "\n" + 
                           "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or does not contain required columns\n"
-                        + AAHVTGCpb
+                        + allInputs_containFields
                         + "Calculation requires all of them. Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
-                if (ua64oYF7n != null)
+                if (allInputs_excludeFields != null)
                 {
                     if (MatTVal == null
-                       || TextVector.Intersection(ua64oYF7n, MatTVal.ColumnNames).nLength > 0)
+                       || TextVector.Intersection(allInputs_excludeFields, MatTVal.ColumnNames).nLength > 0)
                     {
                         Warnings = Warnings + "\n" + "Input matrix InputIndex = "
                         + InputIndex + " MatrixTable is null or the matrix contains forbidden columns\n"
-                        + ua64oYF7n
+                        + allInputs_excludeFields
                         + "Calculation requires to not have them. Calculation cannot be performed.";
                         bValid = false;
                     }
@@ -638,17 +644,17 @@ namespace NorviMex
         internal bool Output_IfValid_OutputSpecific(int OutputIndex, out string Warnings)
         {
            if (OutputIndex < 0
-                || OutputIndex >= HL4TSuxoj)
+                || OutputIndex >= maxOutputCount)
             {
                 throw new Exception(
                     "NorviMex.Node.Output_IfValid_OutputSpecific(). Error.\n"
                     + "Index of outputs (OutputIndex) is outside the permitted range."
                     );
             }
-            // The output collection can be shorter than HL4TSuxoj, so the index is checked against
+            // The output collection can be shorter than maxOutputCount, so the index is checked against
             // its actual length as well.
-            if (qPBwGgAwH == null
-                || OutputIndex >= qPBwGgAwH.Count())
+            if (outputMatrices == null
+                || OutputIndex >= outputMatrices.Count())
             {
                 throw new Exception(
                     "NorviMex.Node.Output_IfValid_OutputSpecific(). Error.\n"
@@ -660,11 +666,11 @@ namespace NorviMex
                 Warnings = "";
                 bool bValid = true;
 
-                MatrixTable MatTVal = qPBwGgAwH[OutputIndex];
+                MatrixTable MatTVal = outputMatrices[OutputIndex];
 
-                if (r2BlEEXpOi != null
-                    && r2BlEEXpOi.ContainsKey(OutputIndex)
-                    && MatTVal == null && !r2BlEEXpOi[OutputIndex])
+                if (outputMap_ifNullIsPermitted != null
+                    && outputMap_ifNullIsPermitted.ContainsKey(OutputIndex)
+                    && MatTVal == null && !outputMap_ifNullIsPermitted[OutputIndex])
                 {
                     Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                     + OutputIndex + " = MatrixTable is = NULL. But output parameter\n" +
@@ -673,93 +679,97 @@ namespace NorviMex
                     bValid = false;
                 }
 
-                if (jWJlGlxvlf != null
-                    && jWJlGlxvlf.ContainsKey(OutputIndex))
+                if (outputMap_minColumnCount != null
+                    && outputMap_minColumnCount.ContainsKey(OutputIndex))
                 {
                     if (MatTVal == null
-                        || MatTVal.ColumnCount < jWJlGlxvlf[OutputIndex])
+                        || MatTVal.ColumnCount < outputMap_minColumnCount[OutputIndex])
                     {
                         Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or its Column Count is < MinColumnCount = "
-                       + jWJlGlxvlf[OutputIndex] +
+                       + outputMap_minColumnCount[OutputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (MDulkPpTSD != null
-                    && MDulkPpTSD.ContainsKey(OutputIndex))
+                // A maximum of 0 is stored by the setters as "no ceiling", so it is not checked.
+                if (outputMap_maxColumnCount != null
+                    && outputMap_maxColumnCount.ContainsKey(OutputIndex)
+                    && outputMap_maxColumnCount[OutputIndex] != 0)
                 {
                     if (MatTVal == null
-                        || MatTVal.ColumnCount > MDulkPpTSD[OutputIndex])
+                        || MatTVal.ColumnCount > outputMap_maxColumnCount[OutputIndex])
                     {
                         Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or its Column Count is > MaxColumnCount = "
-                       + MDulkPpTSD[OutputIndex] +
+                       + outputMap_maxColumnCount[OutputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (QgClarLhav != null
-                    && QgClarLhav.ContainsKey(OutputIndex))
+                if (outputMap_minRowCount != null
+                    && outputMap_minRowCount.ContainsKey(OutputIndex))
                 {
                     if (MatTVal == null
-                        || MatTVal.RowCount < QgClarLhav[OutputIndex])
+                        || MatTVal.RowCount < outputMap_minRowCount[OutputIndex])
                     {
                         Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or its Row Count is < MinRowCount = "
-                       + QgClarLhav[OutputIndex] +
+                       + outputMap_minRowCount[OutputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
-                if (qFelj5MZZ9 != null
-                    && qFelj5MZZ9.ContainsKey(OutputIndex))
+                // A maximum of 0 is stored by the setters as "no ceiling", so it is not checked.
+                if (outputMap_maxRowCount != null
+                    && outputMap_maxRowCount.ContainsKey(OutputIndex)
+                    && outputMap_maxRowCount[OutputIndex] != 0)
                 {
                     if (MatTVal == null
-                        || MatTVal.RowCount > qFelj5MZZ9[OutputIndex])
+                        || MatTVal.RowCount > outputMap_maxRowCount[OutputIndex])
                     {
                         Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or its Row Count is > MaxRowCount = "
-                       + qFelj5MZZ9[OutputIndex] +
+                       + outputMap_maxRowCount[OutputIndex] +
                         ". Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (Mk8lZO4Nso != null
-                    && Mk8lZO4Nso.ContainsKey(OutputIndex)
-                    && Mk8lZO4Nso[OutputIndex] != null)
+                if (outputMap_containFields != null
+                    && outputMap_containFields.ContainsKey(OutputIndex)
+                    && outputMap_containFields[OutputIndex] != null)
                 {
                     if (MatTVal == null ||
-                        Vector<string>.IfV2containsV1(Mk8lZO4Nso[OutputIndex], MatTVal.ColumnNames) == false)
+                        Vector<string>.IfV2containsV1(outputMap_containFields[OutputIndex], MatTVal.ColumnNames) == false)
                     {
                         Warnings = Warnings + "\n" + 
                             "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or does not contain required columns\n"
-                        + Mk8lZO4Nso[OutputIndex]
+                        + outputMap_containFields[OutputIndex]
                         + "Calculation requires all of them. Calculation cannot be performed.";
                         bValid = false;
                     }
                 }
 
 
-                if (wdPlnAtGxm != null
-                    && wdPlnAtGxm.ContainsKey(OutputIndex)
-                    && wdPlnAtGxm[OutputIndex] != null)
+                if (outputMap_excludeFields != null
+                    && outputMap_excludeFields.ContainsKey(OutputIndex)
+                    && outputMap_excludeFields[OutputIndex] != null)
                 {
                     if (MatTVal == null
-                       || TextVector.Intersection(wdPlnAtGxm[OutputIndex], 
+                       || TextVector.Intersection(outputMap_excludeFields[OutputIndex], 
                            MatTVal.ColumnNames).nLength > 0)
                     {
                         Warnings = Warnings + "\n" + "Output matrix OutputIndex = "
                         + OutputIndex + " MatrixTable is null or the matrix contains forbidden columns\n"
-                        + wdPlnAtGxm[OutputIndex]
+                        + outputMap_excludeFields[OutputIndex]
                         + "Calculation requires to not have them. Calculation cannot be performed.";
                         bValid = false;
                     }
@@ -768,18 +778,18 @@ namespace NorviMex
 
                 // This reads the same dictionary that Set_Output_TableFields writes, so storing
                 // null there turns this check off for that output.
-                if (GqUlSrF41p != null
-                    && GqUlSrF41p.ContainsKey(OutputIndex)
-                    && GqUlSrF41p[OutputIndex] != null)
+                if (outputMap_fieldsFrom != null
+                    && outputMap_fieldsFrom.ContainsKey(OutputIndex)
+                    && outputMap_fieldsFrom[OutputIndex] != null)
                 {
                     if (MatTVal == null ||
-                        TableFields.IsEqual(MatTVal.tableFields, GqUlSrF41p[OutputIndex], true) == false)
+                        TableFields.IsEqual(MatTVal.tableFields, outputMap_fieldsFrom[OutputIndex], true) == false)
                     {
                         Warnings = Warnings + "\n" +
                     "Output matrix OutputIndex = " + OutputIndex + "."
                     + " MatrixTable is null or its tableFields are"
                     + " not the same as required column structure = \n"
-                    + GqUlSrF41p[OutputIndex] + "\n."
+                    + outputMap_fieldsFrom[OutputIndex] + "\n."
                     + "Calculation cannot be performed.\n";
                         bValid = false;
                     }

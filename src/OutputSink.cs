@@ -52,7 +52,10 @@ namespace NorviMex
             return s;
         }
         public OutputSink Clone() {
-            return new OutputSink(tableName, customWriter);
+            // Copied field by field, as InputSource.Clone does, so that a sink made without a table
+            // name clones too.
+            return new OutputSink() { tableName = this.tableName,
+                                      customWriter = this.customWriter };
         }
     }
 }
