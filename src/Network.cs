@@ -409,7 +409,9 @@ namespace NorviMex
 
             try
             {
-                this[InputNodeIndex].Add_InputSource(this[FeederNodeIndex], FeederOutputIndex);
+                // The feeder index is recorded, as Replace_InputSource_of_Node does, so that
+                // Clone_InputSource points this source at the feeder node of a cloned network.
+                this[InputNodeIndex].Add_InputSource(new InputSource(this[FeederNodeIndex], FeederOutputIndex, FeederNodeIndex));
             }
             catch (Exception e)
             {

@@ -240,6 +240,30 @@ namespace NorviMex
             newNode.maxInputCount = maxInputCount;
             newNode.allInputs_customReaderFunc = allInputs_customReaderFunc;
             newNode.Function = Function;
+            // The rules for all inputs and outputs, their functions, the data store and the inputs
+            // set by SetInput are copied too, so that the copy runs the same way. The array of
+            // inputs is a copy of its own; the tables in it are shared.
+            newNode.allInputs_ifNullIsPermitted = allInputs_ifNullIsPermitted;
+            newNode.allInputs_containFields = allInputs_containFields == null ? null : allInputs_containFields.Clone();
+            newNode.allInputs_excludeFields = allInputs_excludeFields == null ? null : allInputs_excludeFields.Clone();
+            newNode.allInputs_minColumnCount = allInputs_minColumnCount;
+            newNode.allInputs_maxColumnCount = allInputs_maxColumnCount;
+            newNode.allInputs_minRowCount = allInputs_minRowCount;
+            newNode.allInputs_maxRowCount = allInputs_maxRowCount;
+            newNode.allInputs_validationFunc = allInputs_validationFunc;
+            newNode.allOutputs_ifNullIsPermitted = allOutputs_ifNullIsPermitted;
+            newNode.allOutputs_containFields = allOutputs_containFields == null ? null : allOutputs_containFields.Clone();
+            newNode.allOutputs_excludeFields = allOutputs_excludeFields == null ? null : allOutputs_excludeFields.Clone();
+            newNode.allOutputs_minColumnCount = allOutputs_minColumnCount;
+            newNode.allOutputs_maxColumnCount = allOutputs_maxColumnCount;
+            newNode.allOutputs_minRowCount = allOutputs_minRowCount;
+            newNode.allOutputs_maxRowCount = allOutputs_maxRowCount;
+            newNode.allOutputs_validationFunc = allOutputs_validationFunc;
+            newNode.allOutputs_customWriterFunc = allOutputs_customWriterFunc;
+            newNode.nodeDataStore = nodeDataStore;
+            newNode.connectionString = connectionString;
+            newNode.getTimeStampsFromLogTable = getTimeStampsFromLogTable;
+            newNode.inputMatrices = inputMatrices == null ? null : (MatrixTable[])inputMatrices.Clone();
             if ((new List<object> { BeforeReadingInputs, AfterReadingInputsBeforeValidation, AfterValidatingInputsBeforeNodeExecution, AfterNodeExecutionBeforeValidatingOutputs, AfterValidatingOutputsBeforeWriting, AfterWritingAllOutputs }).Any(x => x != null))
             {
                 // Each entry of the source invocation list is added in turn, so the copy calls the

@@ -1280,7 +1280,7 @@ namespace NorviMex
             Add_InputSource (new InputSource (FeederNode, OutputIndex));
         }
 
-        private void Add_InputSource (InputSource Source)
+        internal void Add_InputSource (InputSource Source)
         {
             inputSources.Add (Source);
 

@@ -397,6 +397,50 @@ namespace NorviMex.Tests
             Assert.Null(early[0].StartTimeOfLastExecution);
         }
 
+        // ---- Job 5: clone ----
+
+        [Fact]
+        public void Clone_NodeAndNetworkCopiesRunTheSameAndChangeIndependently()
+        {
+            Network net = Build();
+            net[0].AllInputs_MaxRowCount = 3;
+            Network copy = net.Clone();
+            Assert.Equal("sales_net", copy.NetworkName);
+            Assert.True(copy.NodeCount == 2 && copy[0] != net[0] && copy[1].Get_InputSource(0).FeederNode == copy[0]);
+
+            Assert.True(Run(copy));                                       // the copy runs on its own
+            Assert.Equal(123.0, Sum(copy[1][0]));
+            Assert.Throws<Exception>(() => net[1][0]);                    // the source has not run
+            copy[0].NodeName = "copy_doubler";
+            copy[0][0] = Extra();
+            Assert.True(Run(copy));
+            Assert.Equal(26.0, Sum(copy[1][0]));
+            Assert.True(Run(net));
+            Assert.Equal(123.0, Sum(net[1][0]));
+            Assert.Equal("doubler", net[0].NodeName);
+            net[0][0] = Table("a", 1, 1.0, "b", 1, 1.0, "c", 1, 1.0, "d", 1, 1.0);
+            Assert.False(Run(net));                                       // the source keeps its rules
+            Assert.Equal(3, copy[0].AllInputs_MaxRowCount);
+
+            // A feeder given as a node, not by its index, stays that node in the copy.
+            Network byNode = Build();
+            byNode.Replace_InputSource_of_Node(1, 0, byNode[0], 0);
+            Assert.Same(byNode[0], byNode.Clone()[1].Get_InputSource(0).FeederNode);
+
+            Network unnamed = Build(null).Clone();
+            Assert.Null(unnamed.NetworkName);
+            Assert.True(Run(unnamed));
+            Assert.Equal(123.0, Sum(unnamed[1][0]));
+
+            Node single = copy[0].Clone();
+            var solo = new Network("solo_net");
+            solo.AddNode(single);
+            Assert.True(Run(solo));
+            Assert.Equal(24.0, Sum(single[0]));
+            Assert.Equal("solo_net", single.NetworkName);
+            Assert.Equal("sales_net", copy[0].NetworkName);
+        }
+
         // ---- Job 6: log to the database ----
 
         [Fact]
