@@ -948,7 +948,7 @@ namespace NorviMex
                 // such period (February, a 90-day first quarter, a non-leap year), so for Month,
                 // Quarter and Year a valid index never leaves the period. Day has no entry because
                 // the loop never runs for Day.
-                dictSum.Add(DatePeriod.Month, 30);
+                dictSum.Add(DatePeriod.Month, 28);
                 dictSum.Add(DatePeriod.Quarter, 90);
                 dictSum.Add(DatePeriod.HalfYear, 180);
                 dictSum.Add(DatePeriod.Year, 365);

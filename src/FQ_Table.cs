@@ -53,7 +53,7 @@ namespace NorviMex
         //--------
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public FQ_Table( DataTable dt ) {dataTable = dt.Clone(); return;}
+        public FQ_Table( DataTable dt ) {dataTable = dt.Copy(); return;}
         //--------
 
         /// <summary>

@@ -658,8 +658,8 @@ namespace NorviMex
             if (M1.nRows == 1)
             {
                 Mu = new Matrix<T0>(M1);
-                RowInd1 = new NumVector(new Int32[] { 1 });
-                RowIndU = new NumVector();
+                RowInd1 = new NumVector(new Int32[] { 0 });
+                RowIndU = new NumVector(new Int32[] { 0 });
                 return;
             }
 

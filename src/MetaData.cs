@@ -75,8 +75,8 @@ namespace NorviMex
         /// <summary>
         /// Builds metadata from a two-column string table of field names and type names, one row
         /// per field. The result starts from the parameterless constructor, so it already holds
-        /// competence, activity and day, and a row repeating one of these names throws as a
-        /// duplicate.
+        /// competence, activity and day; a row repeating a known name with its type adds nothing,
+        /// with another type it throws.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static MetaData ReadFieldsFromDataTable(DataTable DTable) 
@@ -127,7 +127,7 @@ namespace NorviMex
                 {
                     try
                     {
-                        ReturnedValue.AddNewField(fieldName, FieldType.TextAttribute);
+                        ReturnedValue.AddFieldIfNew(fieldName, FieldType.TextAttribute);
                     }
                     catch (Exception ex)
                     {
@@ -139,7 +139,7 @@ namespace NorviMex
                 {
                     try
                     {
-                        ReturnedValue.AddNewField(fieldName, FieldType.IntegerAttribute);
+                        ReturnedValue.AddFieldIfNew(fieldName, FieldType.IntegerAttribute);
                     }
                     catch (Exception ex)
                     {
@@ -151,7 +151,7 @@ namespace NorviMex
                 {
                     try
                     {
-                        ReturnedValue.AddNewField(fieldName, FieldType.DateAttribute);
+                        ReturnedValue.AddFieldIfNew(fieldName, FieldType.DateAttribute);
                     }
                     catch (Exception ex)
                     {
@@ -163,7 +163,7 @@ namespace NorviMex
                 {
                     try
                     {
-                        ReturnedValue.AddNewField(fieldName, FieldType.KeyFigure);
+                        ReturnedValue.AddFieldIfNew(fieldName, FieldType.KeyFigure);
                     }
                     catch (Exception ex)
                     {
@@ -210,9 +210,8 @@ namespace NorviMex
                 }
                 MetaData ReturnedValue = MetaData.ReadFieldsFromDataTable(importDSet.Tables[0]);
                 // "values" is added as a text field before the conversions below, which name it.
-                // It stays in the returned metadata, and a field list that already contains
-                // "values" makes this call throw as a duplicate.
-                ReturnedValue.AddNewField("values", FieldType.TextAttribute);
+                // It stays in the returned metadata, so a file written from it holds it already.
+                ReturnedValue.AddFieldIfNew("values", FieldType.TextAttribute);
                 // Tables after the first come in pairs, and an odd count makes Tables[i + 1]
                 // throw. Example: three hierarchies give seven tables, read as (1, 2), (3, 4) and
                 // (5, 6).
@@ -576,7 +575,7 @@ namespace NorviMex
             {
                 throw new Exception("Field name cannot be null or empty.");
             }
-            if (mFields != null && TextVector.IfValueFoundInSet(FieldName, mFields))
+            if (mFields != null && TextVector.IfValueFoundInSet(FieldName.ToLower(), mFields))
             {
                 throw new Exception("Error when adding field (attribute): field (attribute) name: \"" +
                     FieldName + "\" has been already added. Field / attribute names sholud be unique.");
@@ -1693,11 +1692,11 @@ namespace NorviMex
                     ds.Tables.Add(dt2);
                     dt3 = new DataTable();
                     dt3.TableName = "alias_values_" + i;
-                    dt3.Columns.Add("Field_names", typeof(string));
+                    dt3.Columns.Add("values", typeof(string));
                     for (int j = 0; j < HierarchyFields[i].nLength; j++)
                     {
                         DataRow newrow = dt3.NewRow();
-                        newrow["Field_names"] = HierarchyFields[i][j];
+                        newrow["values"] = HierarchyFields[i][j];
                         dt3.Rows.Add(newrow);
                     }
                     ds.Tables.Add(dt3);
@@ -1999,7 +1998,7 @@ namespace NorviMex
                 }
                 TextVector[] s;
                 TextVector baseVec = TextMatrix.ToVector(BaseValues, MatrixAlignment.nHorizontal, i);
-                // bColInd follows CondFields order, so baseColsVec[k] is compared with s[k].
+                // bColInd follows CondFields order, so baseColsVec[k] is compared with s[cColInd[k]].
                 // Example: BaseFields (day, city, cost) and CondFields (city, day) give bColInd
                 // (1, 0), and base row (mon, KRA, 5) becomes (KRA, mon).
                 TextVector baseColsVec = TextVector.SelectElements(baseVec, bColInd);
@@ -2017,7 +2016,7 @@ namespace NorviMex
                     {
                         throw new VectorLengthException();
                     }
-                    if (TextVector.IfValuesFoundInSets(baseColsVec, s, NullReplacement))
+                    if (TextVector.IfValuesFoundInSets(baseColsVec, cColInd.toArray.Select(k => s[k]).ToArray(), NullReplacement))
                     {
                         result.Add(j);
                     }
@@ -2075,7 +2074,7 @@ namespace NorviMex
                 {
                     throw new VectorLengthException();
                 }
-                if (TextVector.IfValuesFoundInSets(baseColsVec, s, NullReplacement))
+                if (TextVector.IfValuesFoundInSets(baseColsVec, cColInd.toArray.Select(k => s[k]).ToArray(), NullReplacement))
                 {
                     result.Add(i);
                 }
@@ -2208,7 +2207,7 @@ namespace NorviMex
                     out _tField, out _tValue, NullReplacement);
                 if (fl_s_DD.ContainsKey(_tField))
                 {
-                    fl_s_DD[_tField] = IntersectVectors(fl_s_DD[_tField], _tValue);
+                    fl_s_DD[_tField] = IntersectVectors(fl_s_DD[_tField], _tValue, NullReplacement);
                 }
                 else
                 {

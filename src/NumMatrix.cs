@@ -1200,8 +1200,8 @@ namespace NorviMex
             if (M1.nRows == 1)
             {
                 Mu = new NumMatrix(M1);
-                RowInd1 = new NumVector(new int[] {1});
-                RowIndU = new NumVector();
+                RowInd1 = new NumVector(new int[] {0});
+                RowIndU = new NumVector(new int[] {0});
                 return;
             }
 
@@ -1331,13 +1331,8 @@ namespace NorviMex
             {
                 NumVector SortingVec = ToVector(Mcol, MatrixAlignment.nVertical, n - i - 1);
                 NumVector IndVec;
-                NumVector.Sort1(SortingVec, out IndVec);
-                // Reversing the sorting permutation yields the descending order for a negative
-                // column number.
-                if (ColInd[n - i - 1] < 0)
-                {
-                    IndVec = NumVector.Reverse(IndVec);
-                }
+                // A negative column number sorts the negated values, so ties keep their order.
+                NumVector.Sort1(ColInd[n - i - 1] < 0 ? SortingVec * -1 : SortingVec, out IndVec);
                 // Both RowInd and Mcol are permuted by the same IndVec, which keeps them aligned
                 // for the next pass.
                 RowInd = NumVector.SelectElements(RowInd, IndVec); // rearrange row indices

@@ -306,9 +306,10 @@ namespace NorviMex
       if (V.V_in == null || V.IsEmpty)
         throw new Exception("String vector can not be null in TextVector.ToNumbers");
 
-      // From here on V is the sorted vector, so Vret[i] belongs to sorted element i, not to the
-      // caller's element i. Example: {"b","a","b"} unsorted gives codes {1,2,1} with b→1, a→2;
-      // sorted it becomes {"a","b","b"} with codes {1,2,2} and a→1, b→2.
+      // With SortFirst the codes follow alphabetical order and are then given to the caller's
+      // elements. Example: {"b","a","b"} unsorted gives codes {1,2,1} with b→1, a→2; sorted it
+      // gives {2,1,2} with a→1, b→2.
+      TextVector Vorg = V;
       if (SortFirst)
         V = V.Sort(SortOrder.Ascending);
 
@@ -340,7 +341,7 @@ namespace NorviMex
         }
       }
 
-      return Vret;
+      return SortFirst ? ToNumbers(Vorg, DicStrToNum, NullReplacement) : Vret;
     }
 
     /// <summary>

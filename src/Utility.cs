@@ -35,7 +35,7 @@ namespace NorviMex
 
 
            i = 0;
-           while(finished == false)
+           while(i < nCombination)
            {
              NumVector.IncrementMDCounter(ref counter, maxmxvect, out finished);
              for (int j = 0; j < Attributes.nLength; j++)
@@ -110,7 +110,7 @@ namespace NorviMex
             }
 
             List<string> list_ans = new List<string>();
-            foreach (var vs in Regex.Split(RawStr, Delimiter))
+            foreach (var vs in Regex.Split(RawStr, @"\" + Delimiter))
             {
                 // Each piece loses spaces, tabs and quotes at both ends. Quoted delimiters still
                 // split: "a,'b,c'" gives a, b, c.
