@@ -220,7 +220,8 @@ namespace NorviMex
                 TextVector SearchKeyVector = TextMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, PointerColPos);
 
                 //最上位のポインタ列を取り出す．
-                NumVector RefKeyIndices = TextVector.FindElementsInSet(SourcePointerVector, SearchingPointerVector, out IfFound);
+                NumVector RefKeyIndices;
+                TextVector.FindIndices(SourcePointerVector, SearchingPointerVector, out RefKeyIndices, out IfFound);
 
                 // IfFound false aborts the insert. A source pointer value with no match in the
                 // hierarchy would leave a row without a related value.
@@ -283,7 +284,8 @@ namespace NorviMex
                 NumVector SearchKeyVector = NumMatrix.ToVector(SearchPointerTable, MatrixAlignment.nVertical, RefColPos);
 
                 //最上位のポインタ列を取り出す．
-                NumVector RefKeyIndices = NumVector.FindElementsInSet(SourcePointerVector, SearchingPointerVector, out IfFound);
+                NumVector RefKeyIndices;
+                NumVector.FindIndices(SourcePointerVector, SearchingPointerVector, out RefKeyIndices, out IfFound);
 
                 if (!IfFound)
                 {

@@ -160,15 +160,27 @@ namespace NorviMex
 			NumVector NumAttribIndices;
 			NumVector KeyFigIndices;
 			bool tmp;
-			// these calls do not fail since tfields are found through one of the two theoretical branches above
-			Vector<string>.FindIndices(tfields.TextAttributes, tableFields.TextAttributes, out TextAttribIndices, out tmp);
-			Vector<string>.FindIndices(tfields.NumAttributes, tableFields.NumAttributes, out NumAttribIndices, out tmp);
-			Vector<string>.FindIndices(tfields.KeyFigures, tableFields.KeyFigures, out KeyFigIndices, out tmp);
+			TextMatrix NewTextMatrix = new TextMatrix();
+			NumMatrix NewNumMatrix = new NumMatrix();
+			KeyMatrix NewKeyMatrix = new KeyMatrix();
+			// these calls do not fail since tfields are found through one of the two theoretical branches above;
+			// a kind with no fields keeps an empty matrix, as in AppendRows
+			if (!tfields.TextAttributes.IsEmpty) {
+				Vector<string>.FindIndices(tfields.TextAttributes, tableFields.TextAttributes, out TextAttribIndices, out tmp);
+				NewTextMatrix = TextMatrix.SelectColumns(textAttribMatrix, TextAttribIndices);
+			}
+			if (!tfields.NumAttributes.IsEmpty) {
+				Vector<string>.FindIndices(tfields.NumAttributes, tableFields.NumAttributes, out NumAttribIndices, out tmp);
+				NewNumMatrix = NumMatrix.SelectColumns(numAttribMatrix, NumAttribIndices);
+			}
+			if (!tfields.KeyFigures.IsEmpty) {
+				Vector<string>.FindIndices(tfields.KeyFigures, tableFields.KeyFigures, out KeyFigIndices, out tmp);
+				NewKeyMatrix = KeyMatrix.SelectColumns(keyFigMatrix, KeyFigIndices);
+			}
 
 			// The index vectors give, for each field of tfields, its column in this table, so the
 			// new matrices follow the order of tfields.
-			return new MatrixTable(tfields, TextMatrix.SelectColumns(textAttribMatrix, TextAttribIndices), NumMatrix.SelectColumns(numAttribMatrix, NumAttribIndices),
-				KeyMatrix.SelectColumns(keyFigMatrix, KeyFigIndices));
+			return new MatrixTable(tfields, NewTextMatrix, NewNumMatrix, NewKeyMatrix);
 
 			} catch (Exception e) {
 				throw new Exception(HelpCalcs_Resources.Get("stidReOrderColumns_1") + e.Message + HelpCalcs_Resources.Get("stidReOrderColumns_2"));
@@ -193,9 +205,13 @@ namespace NorviMex
 			RowInd1 = new NumVector();
 			RowIndU = new NumVector();
 			if (IsEmpty) return new MatrixTable();
-			// A table with only key-figure columns has no attribute rows to compare. It yields an
-			// empty table and empty index vectors.
-			if (textAttribMatrix.IsEmpty && numAttribMatrix.IsEmpty) return new MatrixTable();
+			// A table with only key-figure columns has one attribute row, the empty one: it yields
+			// an empty table, every row in group 0, and the unique row 0.
+			if (textAttribMatrix.IsEmpty && numAttribMatrix.IsEmpty) {
+				RowInd1 = new NumVector(new int[RowCount]);
+				RowIndU = new NumVector(new int[] { 0 });
+				return new MatrixTable();
+			}
 			TextVector Tbl_TextFields;
 			TextVector Tbl_NumFields;
 			TextVector Tbl_KeyFigF;

@@ -474,7 +474,7 @@ namespace NorviMex
 				MatrixTable tbl1;
 				// When the row carries only some of the table's fields, the table is narrowed to
 				// those columns. The names must then be equal or matching fails below.
-				if (!this.IfIdenticalFields(trow))
+				if (!this.IfIdenticalFields(trow, false))
 				{
 					tbl1 = this.SelectColumns(rowcolnames);
 				}
@@ -602,7 +602,7 @@ namespace NorviMex
 					NumVector tempRes;
 					MatrixTable tbl1;
 
-					if (!IfIdenticalFields(tbl2))
+					if (!IfIdenticalFields(tbl2, false))
 					{
 						// Columns of this table that tbl2 lacks are dropped, so each tbl2 row is
 						// compared on its own fields only.
@@ -837,7 +837,7 @@ namespace NorviMex
 						for (int k = 0; k < keyFigures.nLength; k++)
 						{
 							val1 = (double)MyFunc((double)Returntable.GetKeyFigValue(keyFigures[k], i), 
-																			(double)newTbl2.GetKeyFigValue(keyFigures[k], MatchingRowsTbl2[i][0]), new object[0]);
+																			(double)newTbl2.GetKeyFigValue(keyFigures[k], MatchingRowsTbl2[i][0]), OtherParameters);
 							Returntable.SetKeyFigValue(keyFigures[k], i, val1);
 						}
 					}
@@ -845,7 +845,7 @@ namespace NorviMex
 					{
 						for (int k = 0; k < keyFigures.nLength; k++)
 						{
-							val1 = (double)MyFunc((double)Returntable.GetKeyFigValue(keyFigures[k], i), ApplyToRest, new object[0]);
+							val1 = (double)MyFunc((double)Returntable.GetKeyFigValue(keyFigures[k], i), ApplyToRest, OtherParameters);
 							Returntable.SetKeyFigValue(keyFigures[k], i, val1);
 						}
 					}

@@ -77,7 +77,7 @@ namespace NorviMex
                 MatrixTable result = new MatrixTable(tbl1);
                 if (result.IfFieldExists(OutputKeyFig) == false)
                 {
-                    result = result.InsertNewColumn(OutputKeyFig, 0);
+                    result = result.InsertNewColumn(OutputKeyFig, 0.0);
                 }
                 List<int>[] local_match_index_list, exact_match_index_list; // tbl1 indices that match rows in tbl2
                 tbl1.AttributeMatchToTable(tbl2, out local_match_index_list, out exact_match_index_list,
@@ -231,7 +231,7 @@ namespace NorviMex
                     {
                         // The new column starts at 0, but the loop below overwrites it on every
                         // row. No row keeps the initial value.
-                        result = mat.InsertNewColumn(OutputKeyFig, 0);
+                        result = mat.InsertNewColumn(OutputKeyFig, 0.0);
                     }
                     double keyfigval;
                     for (int row = 0; row < mat.RowCount; ++row)
@@ -295,7 +295,7 @@ namespace NorviMex
                 {
                     if (result.IfFieldExists(OutputKeyFig) == false)
                     {
-                        result = mat.InsertNewColumn(OutputKeyFig, 0);
+                        result = mat.InsertNewColumn(OutputKeyFig, 0.0);
                     }
                     double keyfigval;
                     for (int row = 0; row < mat.RowCount; ++row)
@@ -461,7 +461,7 @@ namespace NorviMex
                 {
                     if (result.IfFieldExists(OutputKeyFig) == false)
                     {
-                        result = mat.InsertNewColumn(OutputKeyFig, 0);
+                        result = mat.InsertNewColumn(OutputKeyFig, 0.0);
                     }
                     double keyfigval;
                     for (int row = 0; row < mat.RowCount; ++row)
@@ -533,7 +533,7 @@ namespace NorviMex
                 {
                     if (result.IfFieldExists(OutputKeyFig) == false)
                     {
-                        result = mat.InsertNewColumn(OutputKeyFig, 0);
+                        result = mat.InsertNewColumn(OutputKeyFig, 0.0);
                     }
                     double keyfigval;
                     for (int row = 0; row < mat.RowCount; ++row)
