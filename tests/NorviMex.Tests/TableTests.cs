@@ -254,5 +254,215 @@ namespace NorviMex.Tests
             Assert.All(rnd.GetColumnNumericAttribute("year").toArray, x => Assert.InRange(x, 1990, 1995));
             Assert.Equal(Col(t, "cost"), Col(rnd, "cost"));
         }
+
+        [Fact]
+        public void Aggregate()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            AggregateVector max = v => v.toArray.Max();
+            MatrixTable byRegion = MatrixTable.AggregateAllKeyFigures_UserFunc(t.SelectColumns(TV("region", "sales", "cost")), new Dictionary<string, AggregateVector> { { "cost", max } });
+            MatrixTable maxCost = MatrixTable.AggregateAllKeyFigures(t.SelectColumns(TV("region", "cost")), null, AggregateOption.nMax);
+            for (int i = 0; i < 2; i++)
+            {
+                bool north = byRegion.GetTextAttribValue("region", i) == "north";
+                Assert.Equal(north ? 40.0 : 60.0, byRegion.GetKeyFigValue("sales", i));
+                Assert.Equal(north ? 3.0 : 4.0, byRegion.GetKeyFigValue("cost", i));
+                Assert.Equal(maxCost.GetTextAttribValue("region", i) == "north" ? 3.0 : 4.0, maxCost.GetKeyFigValue("cost", i));
+            }
+
+            // AggregateTable: attributes listed are aggregated away, key figures listed are kept.
+            MatrixTable a1 = MatrixTable.AggregateTable(t, TV("region"), TV("year", "shipped"), TV("sales"), new Dictionary<string, AggregateOption> { { "sales", AggregateOption.nAvg } });
+            MatrixTable a2 = MatrixTable.AggregateTable(t, TableFields.CreateTableFields(md, "region", "year", "shipped", "sales"), null);
+            MatrixTable a3 = MatrixTable.AggregateTable_UserFunc(t, TV("region"), TV("year", "shipped"), TV("sales"), null, max);
+            MatrixTable a4 = MatrixTable.AggregateTable_UserFunc(t, TableFields.CreateTableFields(md, "region", "year", "shipped", "sales"), null);
+            foreach (MatrixTable a in new[] { a1, a2, a3, a4 })
+                Assert.Equal(new[] { "product", "sales" }, a.ColumnNames_arr);
+            Assert.Equal(new[] { 15.0, 35.0 }, Col(a1, "sales"));
+            Assert.Equal(new[] { 30.0, 70.0 }, Col(a2, "sales"));
+            Assert.Equal(new[] { 20.0, 40.0 }, Col(a3, "sales"));
+            Assert.Equal(new[] { 30.0, 70.0 }, Col(a4, "sales"));
+            Assert.Equal(new[] { 40.0, 60.0 }, Col(MatrixTable.AggregateAttribute(t.SelectColumns(TV("region", "product", "sales")), "product"), "sales"));
+
+            // The selected forms add a column that repeats the group result in each row.
+            Assert.Equal(new[] { 40.0, 60.0, 40.0, 60.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_A(t.SelectColumns(TV("region", "sales")), "sales", "total", AggregateOption.nSum), "total"));
+            Assert.Equal(new[] { 2.0, 3.0, 2.0, 3.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_A_UserFunc(t.SelectColumns(TV("region", "cost")), "cost", "total", v => v.toArray.Average()), "total"));
+            Assert.Equal(new[] { 15.0, 15.0, 35.0, 35.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_B(t, TV("product"), "sales", "mean", AggregateOption.nAvg), "mean"));
+            Assert.Equal(new[] { 20.0, 20.0, 40.0, 40.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_B_UserFunc(t, TV("year"), "sales", "top", max), "top"));
+
+            // Over no attribute: one total row.
+            MatrixTable total = MatrixTable.AggregateTable(t, TV("region", "product"), TV("year", "shipped"), TV("sales", "cost"), null);
+            Assert.Equal(new[] { "sales", "cost" }, total.ColumnNames_arr);
+            Assert.Equal(new object[] { 100.0, 10.0 }, new[] { total[0, 0], total[1, 0] });
+            Assert.Equal(new[] { 40.0 }, Col(MatrixTable.AggregateTable_UserFunc(t, TV("region", "product"), TV("year", "shipped"), TV("sales"), null, max), "sales"));
+            Assert.Equal(new[] { 100.0 }, Col(MatrixTable.AggregateAllKeyFigures(t.SelectColumns(TV("sales")), null), "sales"));
+            Assert.Equal(new[] { 100.0, 100.0, 100.0, 100.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_A(t.SelectColumns(TV("sales")), "sales", "total", AggregateOption.nSum), "total"));
+        }
+
+        [Fact]
+        public void JoinAndCombine()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            md.AddNewFields(new[] { "price", "flag", "supplier", "amount", "weight", "share", "wsum" }, new[] { "key", "integer", "text", "key", "key", "key", "key" });
+            TableFields pf = TableFields.CreateTableFields(md, "product", "supplier", "price");
+            MatrixTable prices = MatrixTable.CreateTableWithElements_A(pf, "a", "s1", 2.0, "b", "s2", 3.0);
+            MatrixTable priceA = MatrixTable.CreateTableWithElements_A(pf, "a", "s1", 2.0);
+            MatrixTable dupA = MatrixTable.CreateTableWithElements_A(pf, "a", "s1", 2.0, "a", "s3", 5.0);
+
+            MatrixTable all = MatrixTable.CombineTables(t, prices);
+            Assert.Equal(new[] { 2.0, 2.0, 3.0, 3.0 }, Col(all, "price"));
+            Assert.Equal(new[] { "s1", "s1", "s2", "s2" }, all.GetColumnTextAttribute("supplier").toArray);
+            // Unmatched rows keep the defaults and are reported by the matched indices.
+            MatrixTable part = MatrixTable.CombineTables(t, priceA, new Dictionary<string, string> { { "supplier", "none" } }, null,
+                new Dictionary<string, double> { { "price", -1.0 } }, out NumVector m1, out NumVector m2);
+            Assert.Equal(new[] { 2.0, 2.0, -1.0, -1.0 }, Col(part, "price"));
+            Assert.Equal("none", part.GetTextAttribValue("supplier", 3));
+            Assert.Equal(new[] { 0, 1 }, m1.toArray);
+            Assert.Equal(new[] { 0 }, m2.toArray);
+            Assert.Equal(2, MatrixTable.CombineTables(t, priceA).RowCount);
+            // Repeated keys multiply rows; the first-match form and the duplicate check do not.
+            Assert.Equal(new[] { 2.0, 5.0, 2.0, 5.0 }, Col(MatrixTable.CombineTables(t, dupA), "price"));
+            Assert.Equal(new[] { 2.0, 2.0 }, Col(MatrixTable.CombineTablesFirstMatch(t, dupA), "price"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CombineTables(t, dupA, null, null, null, out m1, out m2, ThrowErrorOnDuplicateKeys: true, NewAttribName: "", NewAttribValue: 0));
+            MatrixTable flagged = MatrixTable.CombineTables(t, prices, null, null, null, out m1, out m2, ThrowErrorOnDuplicateKeys: true, NewAttribName: "Flag", NewAttribValue: 5);
+            Assert.Equal(new[] { 5, 5, 5, 5 }, flagged.GetColumnNumericAttribute("flag").toArray);
+
+            MatrixTable ck = MatrixTable.CombineKeyFigures(t, MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "product", "price"), "b", 3.0),
+                new Dictionary<string, double> { { "price", 9.0 } }, out m1, out m2);
+            Assert.Equal(new[] { 9.0, 9.0, 3.0, 3.0 }, Col(ck, "price"));
+            Assert.Equal(new[] { 2, 3 }, m1.toArray);
+            Assert.Equal(new[] { 0 }, m2.toArray);
+
+            // 900 spread over the weights 1 and 2 of its region; the other region has no source.
+            MatrixTable source = MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "region", "amount"), "north", 900.0);
+            MatrixTable keys = MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "region", "product", "weight"), "north", "a", 1.0, "north", "b", 2.0, "south", "a", 5.0);
+            MatrixTable dist = AppUtility.SimpleDistribution(source, keys, "share", "wsum");
+            Assert.Equal(2, dist.RowCount);
+            Assert.Equal(new[] { 300.0, 600.0 }, Col(dist, "share"));
+            Assert.Equal(new[] { 3.0, 3.0 }, Col(dist, "wsum"));
+        }
+
+        [Fact]
+        public void Arithmetic()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            TableFields ff = TableFields.CreateTableFields(md, "region", "sales", "cost");
+            MatrixTable f = MatrixTable.CreateTableWithElements_A(ff, "north", 2.0, 4.0, "south", 5.0, 8.0);
+            // Rows match on the attributes of the second table; its key figures act on the same names.
+            Assert.Equal(new[] { 12.0, 25.0, 32.0, 45.0 }, Col(t + f, "sales"));
+            Assert.Equal(new[] { 8.0, 15.0, 28.0, 35.0 }, Col(t - f, "sales"));
+            Assert.Equal(new[] { 4.0, 16.0, 12.0, 32.0 }, Col(t * f, "cost"));
+            Assert.Equal(new[] { 5.0, 4.0, 15.0, 8.0 }, Col(t / f, "sales"));
+            MatrixTable northOnly = MatrixTable.CreateTableWithElements_A(ff, "north", 2.0, 4.0);
+            Assert.Equal(new[] { 20.0, 200.0, 60.0, 400.0 }, Col(MatrixTable.MultiplyAllKeyFigures(t, northOnly, 10.0), "sales"));
+            Assert.Equal(new[] { 12.0, 21.0, 32.0, 41.0 }, Col(MatrixTable.AddAllKeyFigures(t, northOnly, 1.0), "sales"));
+            Assert.Equal(new[] { 8.0, 19.0, 28.0, 39.0 }, Col(MatrixTable.SubtractAllKeyFigures(t, northOnly, 1.0), "sales"));
+            Assert.Equal(new[] { 5.0, 10.0, 15.0, 20.0 }, Col(MatrixTable.DivideAllKeyFigures(t, northOnly, 2.0), "sales"));
+
+            Assert.Equal(new[] { 11.0, 21.0, 31.0, 41.0 }, Col(t + 1.0, "sales"));
+            Assert.Equal(new[] { 9.0, 19.0, 29.0, 39.0 }, Col(t - 1.0, "sales"));
+            Assert.Equal(new[] { 2.0, 4.0, 6.0, 8.0 }, Col(t * 2.0, "cost"));
+            Assert.Equal(new[] { 0.5, 1.0, 1.5, 2.0 }, Col(t / 2.0, "cost"));
+            Assert.Equal(new[] { 10.0, 20.0, 30.0, 40.0 }, Col(t, "sales"));
+
+            // Selected forms write a new key figure column; unmatched rows use the rest value.
+            MatrixTable sel = MatrixTable.AddSelectedKeyFigures(t, northOnly, "sales", "cost", "out1");
+            Assert.Contains("out1", sel.KeyFigureFields_arr);
+            Assert.Equal(new[] { 14.0, 20.0, 34.0, 40.0 }, Col(sel, "out1"));
+            Assert.Equal(new[] { 6.0, 20.0, 26.0, 40.0 }, Col(MatrixTable.SubtractSelectedKeyFigures(t, northOnly, "sales", "cost", "out2"), "out2"));
+            Assert.Equal(new[] { 20.0, 0.0, 60.0, 0.0 }, Col(MatrixTable.MultiplySelectedKeyFigures(t, northOnly, "sales", "sales", "out3", 0.0), "out3"));
+            Assert.Equal(new[] { 2.5, 20.0, 7.5, 40.0 }, Col(MatrixTable.DivideSelectedKeyFigures(t, northOnly, "sales", "cost", "out4"), "out4"));
+            Assert.Equal(new[] { 11.0, 21.0, 31.0, 41.0 }, Col(MatrixTable.AddScalarToSelectedKeyFigure(t, 1.0, "sales", "s1"), "s1"));
+            Assert.Equal(new[] { 0.0, 1.0, 2.0, 3.0 }, Col(MatrixTable.SubtractScalarFromSelectedKeyFigure(t, 1.0, "cost", "s2"), "s2"));
+            Assert.Equal(new[] { 3.0, 6.0, 9.0, 12.0 }, Col(MatrixTable.MultiplySelectedKeyFigureByScalar(t, 3.0, "cost", "s3"), "s3"));
+            MatrixTable s4 = MatrixTable.DivideSelectedKeyFigureByScalar(t, 10.0, "sales", "s4");
+            Assert.Equal(new[] { 1.0, 2.0, 3.0, 4.0 }, Col(s4, "s4"));
+            Assert.Equal(new[] { "sales", "cost", "s4" }, s4.KeyFigureFields_arr);
+
+            Assert.Equal(new[] { 1.0, 4.0, 9.0, 16.0 }, Col(MatrixTable.TransformKeyFigures(t, x => x * x), "cost"));
+            Assert.Equal(new[] { 3.0, 6.0, 9.0, 12.0 }, Col(MatrixTable.TransformKeyFigures(t, x => x * 3, "cost", "t1"), "t1"));
+            Assert.Equal(new[] { 4.0, 7.0, 10.0, 13.0 }, Col(MatrixTable.TransformKeyFigures(t, (x, p) => x * (double)p[0] + (double)p[1], "cost", "t2", 3.0, 1.0), "t2"));
+            MatrixTable third = t / 3.0;
+            Assert.Equal(new[] { 3.33, 6.67, 10.0, 13.33 }, Col(MatrixTable.Round(third, 2), "sales"));
+            MatrixTable r1 = MatrixTable.Round(third, 1, "cost");
+            Assert.Equal(new[] { 0.3, 0.7, 1.0, 1.3 }, Col(r1, "cost"));
+            Assert.Equal(Col(third, "sales"), Col(r1, "sales"));
+        }
+
+        // Each key figure of the group as a share of the group's sum, times p[0].
+        static void Share(NumMatrix n, KeyMatrix k, out NumMatrix no, out KeyMatrix ko, params object[] p)
+        {
+            double sum = 0;
+            for (int i = 0; i < k.nRows; i++) sum += k[i, 0];
+            no = null;
+            ko = new KeyMatrix(k.nRows, 1);
+            for (int i = 0; i < k.nRows; i++) ko[i, 0] = k[i, 0] / sum * (double)p[0];
+        }
+
+        static void AddOne(ref Dictionary<string, string> ta, ref Dictionary<string, int> na, ref Dictionary<string, double> kf) { kf["sales"] += 1; }
+        static void AddP(ref Dictionary<string, string> ta, ref Dictionary<string, int> na, ref Dictionary<string, double> kf, params object[] p)
+        {
+            kf["sales"] += (double)p[0];
+            ta["product"] = (string)p[1];
+        }
+
+        [Fact]
+        public void TransformsAndRouters()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            md.AddNewFields(new[] { "share", "confl_region", "note" }, new[] { "key", "text", "text" });
+            Assert.Equal(new[] { 20.0, 40.0, 60.0, 80.0 }, Col(MatrixTable.TransformRows(t, r => { TableRow.SetKeyFigureValue(r, "sales", 2 * TableRow.GetKeyFigureValue(r, "sales")); return r; }), "sales"));
+            Assert.Equal(new[] { 13.0, 23.0, 33.0, 43.0 }, Col(MatrixTable.TransformRows(t, (r, p) => { TableRow.SetKeyFigureValue(r, "sales", (double)p[0] + TableRow.GetKeyFigureValue(r, "sales")); return r; }, 3.0), "sales"));
+            Assert.Equal(new[] { 11.0, 21.0, 31.0, 41.0 }, Col(MatrixTable.TransformRowsDic(t, AddOne), "sales"));
+            MatrixTable dic = MatrixTable.TransformRowsDic(t, AddP, 5.0, "z");
+            Assert.Equal(new[] { 15.0, 25.0, 35.0, 45.0 }, Col(dic, "sales"));
+            Assert.Equal(new[] { "z", "z", "z", "z" }, dic.GetColumnTextAttribute("product").toArray);
+
+            MatrixTable rs = t.SelectColumns(TV("region", "sales"));
+            MatrixTable shares = MatrixTable.TransformSubMatrices(rs, null, TV("sales"), null, TV("share"), Share, 100.0);
+            Assert.Equal(new[] { "region", "share" }, shares.ColumnNames_arr);
+            Assert.Equal(new[] { 25.0, 75.0, 20.0 / 60 * 100, 40.0 / 60 * 100 }, Col(shares, "share"));
+            Assert.Equal(new[] { "north", "north", "south", "south" }, shares.GetColumnTextAttribute("region").toArray);
+
+            MatrixTable rps = t.SelectColumns(TV("region", "product", "sales"));
+            TableFields sub = TableFields.CreateTableFields(md, "product", "sales");
+            TransformTableFunc_OP times = (x, p) => x * (double)p[0];
+            MatrixTable st = MatrixTable.TransformSubTables(rps, sub, times, 10.0);
+            Assert.Equal(new[] { 100.0, 300.0, 200.0, 400.0 }, Col(st, "sales"));
+            Assert.Equal(new[] { "north", "north", "south", "south" }, st.GetColumnTextAttribute("region").toArray);
+
+            // Routers: each condition row (or condition list) picks rows, its function and its parameters.
+            MatrixTable cond = MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "region"), "north", "south");
+            MatrixTable cells = MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "confl_region"), "north", "south");
+            MatrixTable assoc = MatrixTable.CreateTableWithElements_A(TableFields.CreateTableFields(md, "note"), "n1", "s1");
+            object[][] ps = { new object[] { 2.0 }, new object[] { 3.0 } };
+            MatrixTable fa = MatrixTable.FunctionRouterA(rps, sub, cond, new[] { times, times }, assoc, false, "ALL", 0, false, ps);
+            MatrixTable fb = MatrixTable.FunctionRouterB(rps, sub, ConditionList.CreateConditionListArray(cells), new[] { times, times }, assoc, false, true, false, ps);
+            MatrixTable fc = MatrixTable.FunctionRouterC(rps, sub, cells, new[] { times, times }, assoc, false, true, false, ps);
+            foreach (MatrixTable r in new[] { fa, fb, fc })
+            {
+                Assert.Equal(new[] { 20.0, 60.0, 60.0, 120.0 }, Col(r, "sales"));
+                Assert.Equal(new[] { "n1", "n1", "s1", "s1" }, r.GetColumnTextAttribute("note").toArray);
+            }
+            TransformSubMatrixFunc_OP share = Share;
+            MatrixTable ma = MatrixTable.MatrixFunctionRouterA(rs, null, TV("sales"), null, TV("share"), cond, new[] { share }, null, false, "ALL", 0, false, new object[] { 100.0 }, new object[] { 1.0 });
+            MatrixTable mb = MatrixTable.MatrixFunctionRouterB(rs, null, TV("sales"), null, TV("share"), ConditionList.CreateConditionListArray(cells), new[] { share, share }, null, false, true, false, new object[] { 100.0 }, new object[] { 1.0 });
+            MatrixTable mc = MatrixTable.MatrixFunctionRouterC(rs, null, TV("sales"), null, TV("share"), cells, new[] { share, share }, assoc, false, true, false, new object[] { 100.0 }, new object[] { 1.0 });
+            foreach (MatrixTable r in new[] { ma, mb, mc })
+                Assert.Equal(new[] { 25.0, 75.0, 20.0 / 60, 40.0 / 60 }, Col(r, "share"));
+            Assert.Equal(new[] { "n1", "n1", "s1", "s1" }, mc.GetColumnTextAttribute("note").toArray);
+        }
+
+        [Fact]
+        public void MatchingFollowsNamesNotFieldOrder()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            md.AddNewField("price", FieldType.KeyFigure);
+            // The second table holds the same attributes in another order.
+            MatrixTable other = t.ReOrderColumns(TableFields.CreateTableFields(md, "product", "region", "shipped", "year", "cost", "sales"));
+            Assert.Equal(new[] { 100.0, 400.0, 900.0, 1600.0 }, Col(t * other, "sales"));
+            Assert.Equal(new[] { 2.0, 4.0, 6.0, 8.0 }, Col(MatrixTable.AddSelectedKeyFigures(t, other, "cost", "cost", "price"), "price"));
+            Assert.Equal(4, MatrixTable.CombineKeyFigures(t.ExcludeColumn("cost"), other.ExcludeColumn("sales"), null, out NumVector m1, out NumVector m2).RowCount);
+            Assert.Equal(new[] { 0, 1, 2, 3 }, m1.toArray);
+        }
     }
 }
