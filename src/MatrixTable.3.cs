@@ -209,7 +209,7 @@ namespace NorviMex
 			// an empty table, every row in group 0, and the unique row 0.
 			if (textAttribMatrix.IsEmpty && numAttribMatrix.IsEmpty) {
 				RowInd1 = new NumVector(new int[RowCount]);
-				RowIndU = new NumVector(new int[] { 0 });
+				RowIndU = new NumVector(new int[Math.Min(RowCount, 1)]);
 				return new MatrixTable();
 			}
 			TextVector Tbl_TextFields;
@@ -224,7 +224,7 @@ namespace NorviMex
 			// call below, only the attribute columns are kept.
 			if (RowCount == 1) {
 				RowInd1 = new NumVector(new int[] { 0 });
-				RowIndU = new NumVector(new int[] { 0 });
+				RowIndU = new NumVector(new int[Math.Min(RowCount, 1)]);
 				return this.SelectColumns(tf);
 			}
 			else if (textAttribMatrix.IsEmpty) outoutMatrix = NumMatrix.NumbersToStringDigits(numAttribMatrix, 0);

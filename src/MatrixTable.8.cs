@@ -472,8 +472,9 @@ namespace NorviMex
 				TextVector rowcolnames = trow.ColumnNames;
 
 				MatrixTable tbl1;
-				// When the row carries only some of the table's fields, the table is narrowed to
-				// those columns. The names must then be equal or matching fails below.
+				// When the row carries only some of the table's fields, or orders them otherwise,
+				// the table is narrowed to those columns in the row's order. The names must then be
+				// equal or matching fails below.
 				if (!this.IfIdenticalFields(trow, false))
 				{
 					tbl1 = this.SelectColumns(rowcolnames);
@@ -604,8 +605,8 @@ namespace NorviMex
 
 					if (!IfIdenticalFields(tbl2, false))
 					{
-						// Columns of this table that tbl2 lacks are dropped, so each tbl2 row is
-						// compared on its own fields only.
+						// Columns of this table that tbl2 lacks are dropped and the rest follow
+						// tbl2's order, so each tbl2 row is compared on its own fields only.
 						tbl1 = this.SelectColumns(tbl2.ColumnNames); // this is redundant but required
 					}
 					else tbl1 = this;

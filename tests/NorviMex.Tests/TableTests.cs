@@ -196,6 +196,7 @@ namespace NorviMex.Tests
 
             MatrixTable sh = t.ShuffleRows(4, 7);
             Assert.True(sh.IsEqual(t));
+            Assert.NotEqual(Col(t, "sales"), Col(sh, "sales"));
             Assert.Equal(new[] { 10.0, 20.0, 30.0, 40.0 }, Col(sh, "sales").OrderBy(x => x));
             Assert.Equal(new[] { 30.0, 10.0, 40.0, 20.0 }, Col(MatrixTable.SortRows(t, "region ASC, sales DESC"), "sales"));
             MatrixTable sorted = t.SortRows();
@@ -463,6 +464,60 @@ namespace NorviMex.Tests
             Assert.Equal(new[] { 2.0, 4.0, 6.0, 8.0 }, Col(MatrixTable.AddSelectedKeyFigures(t, other, "cost", "cost", "price"), "price"));
             Assert.Equal(4, MatrixTable.CombineKeyFigures(t.ExcludeColumn("cost"), other.ExcludeColumn("sales"), null, out NumVector m1, out NumVector m2).RowCount);
             Assert.Equal(new[] { 0, 1, 2, 3 }, m1.toArray);
+        }
+
+        [Fact]
+        public void BadInputIsRefused()
+        {
+            MatrixTable t = Sales(out MetaData md);
+            TableFields f = TableFields.CreateTableFields(md, "region", "sales");
+            // Creation: matrix widths and heights must fit the fields; elements fill whole rows of the right types.
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CreateTableWithMatrices_A(f, new[,] { { "n", "x" } }, new int[0, 0], new[,] { { 1.0 } }));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CreateTableWithMatrices_A(f, new[,] { { "n" }, { "s" } }, new int[0, 0], new[,] { { 1.0 } }));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CreateTableWithElements_A(f, "n", 1.0, "s"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CreateTableWithElements_A(f, "n", 1));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CreateTableWithMatrices_B(md, new[] { "region", "nosuch" }, new[,] { { "n" } }, new int[0, 0], new double[0, 0]));
+            Assert.ThrowsAny<Exception>(() => TableRow.CreateTableRow(f, TV("n", "m"), new NumVector(), new KeyVector(new[] { 1.0 })));
+
+            // Values: unknown field, row out of range, value of the wrong type.
+            Assert.ThrowsAny<Exception>(() => t.GetFieldValue("nosuch", 0));
+            Assert.ThrowsAny<Exception>(() => t.GetFieldValue("sales", 4));
+            Assert.ThrowsAny<Exception>(() => t.SetFieldValue("sales", 0, 5));
+            Assert.ThrowsAny<Exception>(() => TableRow.SetFieldValue(t.GetTableRow(0), "year", "2020"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.AssignValueToField(t, "sales", 5, NV(0)));
+            Assert.Equal(10.0, t.GetKeyFigValue("sales", 0));
+
+            // Selection: unknown or repeated columns, rows out of range; no rows keeps the fields.
+            Assert.ThrowsAny<Exception>(() => t.SelectColumns(TV("region", "nosuch")));
+            Assert.ThrowsAny<Exception>(() => t.SelectColumns(TV("region", "region")));
+            Assert.ThrowsAny<Exception>(() => t.SelectRows(NV(4)));
+            Assert.Equal(6, t.SelectRows(new NumVector()).ColumnCount);
+            Assert.ThrowsAny<Exception>(() => t.ReOrderColumns(f));
+
+            // Combining: one MetaData object, matching fields, equal row counts, no shared columns.
+            MatrixTable alien = Sales(out MetaData md2);
+            Assert.ThrowsAny<Exception>(() => t.AppendRows(alien));
+            Assert.ThrowsAny<Exception>(() => t.AppendRows(t.ExcludeColumn("cost")));
+            Assert.ThrowsAny<Exception>(() => t.AppendColumns(t.SelectColumns(TV("sales"))));
+            Assert.ThrowsAny<Exception>(() => t.SelectColumns(TV("region")).AppendColumns(t.SelectRows(NV(0)).SelectColumns(TV("sales"))));
+            Assert.ThrowsAny<Exception>(() => t + alien);
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CombineTables(t, alien.SelectColumns(TV("region", "sales"))));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CombineTables(t, t.SelectColumns(TV("region", "sales"))));
+            // The second operand must have unique attribute rows.
+            Assert.ThrowsAny<Exception>(() => t * t.SelectColumns(TV("region", "sales")));
+
+            // New columns: known to the metadata, new to the table, of a fitting type.
+            Assert.ThrowsAny<Exception>(() => MatrixTable.InsertNewColumn(t, "nosuch", 1.0));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.InsertNewColumn(t, "sales", 1.0));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateSelectedKeyFigure_A(t, "sales", "cost", AggregateOption.nSum));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateSelectedKeyFigure_B(t, TV("sales"), "sales", "total", AggregateOption.nSum));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.RenameColumn(t, "sales", "region"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.CopyColumnValues(t, "sales", "year"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateTable(t, TV("sales"), null, null, null));
+
+            // Transforms: a row function may not change the fields; a matrix function must fill its outputs.
+            Assert.ThrowsAny<Exception>(() => MatrixTable.TransformRows(t, r => TableRow.CreateTableRowWithElements(f, "n", 1.0)));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.TransformSubMatrices(t.SelectColumns(TV("region", "sales")), null, TV("sales"), null, TV("sales", "cost"), Share, 1.0));
         }
     }
 }
