@@ -203,16 +203,15 @@ namespace NorviMex.Tests
                 try { Click(tw, "button1"); } catch (Exception x) { exported = x; }
                 tw.Close();
             });
-            Assert.StartsWith("Sales", title);
-            Assert.Equal(new[] { "region", "year", "sales" }, columns);
-            Assert.Equal(new object[] { "south", 2021, 20.25 }, lastRow);
-            Assert.True(readOnly);
-
             // The export writes to the temp directory, then hands the file to the desktop's program for
             // .csv; where there is none, that hand-over fails after the file is written.
             string csv = Directory.GetFiles(Path.GetTempPath(), "QUANT_DT_Export_*.csv").Except(before).Single();
             try
             {
+                Assert.StartsWith("Sales", title);
+                Assert.Equal(new[] { "region", "year", "sales" }, columns);
+                Assert.Equal(new object[] { "south", 2021, 20.25 }, lastRow);
+                Assert.True(readOnly);
                 if (exported != null) { Assert.StartsWith("Error in DataTable.FQ_ExportToCSVfile", exported.Message); }
                 DataTable back = new DataTable().FQ_ImportFromCSVfile(md, csv), shown = tbl.ToDataTable();
                 Assert.Equal(shown.Columns.Cast<DataColumn>().Select(c => c.ColumnName), back.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
