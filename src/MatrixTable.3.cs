@@ -224,7 +224,7 @@ namespace NorviMex
 			// call below, only the attribute columns are kept.
 			if (RowCount == 1) {
 				RowInd1 = new NumVector(new int[] { 0 });
-				RowIndU = new NumVector(new int[Math.Min(RowCount, 1)]);
+				RowIndU = new NumVector(new int[] { 0 });
 				return this.SelectColumns(tf);
 			}
 			else if (textAttribMatrix.IsEmpty) outoutMatrix = NumMatrix.NumbersToStringDigits(numAttribMatrix, 0);
