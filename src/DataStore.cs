@@ -168,8 +168,8 @@ namespace NorviMex
         /// </param>
 		public void OpenConnection(string connectionString)
         {
-            // Every other database member uses dbConnection, which is null until this runs, so
-            // they throw NullReferenceException if called before a connection is opened.
+            // Every other database member but IfConnectionOpen uses dbConnection, which is null until
+            // this runs, so they throw NullReferenceException if called before a connection is opened.
             dbConnection = dbFactory.CreateConnection();
             dbConnection.ConnectionString = connectionString;
             dbConnection.Open();
@@ -197,7 +197,7 @@ namespace NorviMex
 			get
             {
                 // Compares the names of the ConnectionState enum values as text.
-                if (ConnectionState == "Open" || ConnectionState == "Executing")
+                if (dbConnection != null && (ConnectionState == "Open" || ConnectionState == "Executing"))
                 {
                     return true;
                 }
@@ -1680,7 +1680,7 @@ namespace NorviMex
 
             string sqlstr = "SELECT read_only FROM " + MasterTableName + " WHERE table_instance = '"
             + EscapeSql(whereStr) + "'";
-            sqlstr = sqlstr + " AND tablename = '" + EscapeSql(TableName) + "'";
+            sqlstr = sqlstr + " AND tablename = '" + EscapeSql(TableName.ToLower()) + "'";
 
             if (network == null)
             {

@@ -340,7 +340,7 @@ namespace NorviMex
 
 							case FieldType.KeyFigure:
 								if (dtable.Rows[r][c] == null || Convert.IsDBNull(dtable.Rows[r][c])) { kff = KeyFigReplaceNull; }
-								else { kff = Convert.ToDouble(dtable.Rows[r][c].ToString()); }
+								else { kff = Convert.ToDouble(dtable.Rows[r][c]); }
 
 								trow.SetKeyFigure(dtable.Columns[c].ColumnName, kff);
 								break;

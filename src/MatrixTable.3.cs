@@ -412,6 +412,7 @@ namespace NorviMex
 			try {
 				if (OldFieldName==null || OldFieldName == "") { throw new Exception(HelpCalcs_Resources.Get("stidRenameColumn")); }
 				if (NewFieldName==null || NewFieldName == "") { throw new Exception(HelpCalcs_Resources.Get("stidRenameColumn_1")); }
+				OldFieldName = OldFieldName.ToLower(); NewFieldName = NewFieldName.ToLower();
 				if (!TextVector.IfValueFoundInSet(OldFieldName, ColumnNames, HelpCalcs_Resources.Get("stidRenameColumn_2")))
 					throw new Exception(HelpCalcs_Resources.Get("stidRenameColumn_3") + OldFieldName + HelpCalcs_Resources.Get("stidRenameColumn_4"));
 				// The new name must not already be a column of this table, but it must be a field

@@ -100,7 +100,7 @@ namespace NorviMex
                     + " \"Field name\" and \"Field type\".");
             }
             string fieldType, fieldName;
-            string expr = @"([a-zA-z_ /-/. ()0-9]+)";
+            string expr = @"([a-zA-z_ /\-. ()0-9]+)";
             MetaData ReturnedValue = new MetaData();
             for (int i = 0; i < DTable.Rows.Count; i++)
             {

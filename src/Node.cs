@@ -1348,8 +1348,10 @@ namespace NorviMex
 
         // This method executes the node once for the calculation instance CalcInstance: it reads the inputs from their
         // sources, validates them, calls the NodeFunction, validates the outputs and writes them, raising the six events in
-        // between. A node whose last execution succeeded, whose specifications did not change since and whose inputs are
-        // older than that execution (IsStale) is skipped. LogTable receives the log rows of the node, in the fields of
+        // between. A node whose last execution succeeded for this same calculation instance, whose specifications did not
+        // change since and whose inputs are older than that execution (IsStale) is skipped. A node with its own data store
+        // opens it with its ConnectionString when it is not open yet, and closes what it opened. The validation functions
+        // see only tables that passed the built-in checks. LogTable receives the log rows of the node, in the fields of
         // the network's log. Returns false if a step failed; the exception message is then in LogTable.
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal bool ExecuteNode (TableRow CalcInstance, out MatrixTable LogTable, int NodeIndex)
@@ -1360,7 +1362,9 @@ namespace NorviMex
 
             LogTable = MatrixTable.CreateEmptyTable (tf);
 
-            calcInstance = CalcInstance;
+            bool sameInstance = calcInstance != null && calcInstance.IsEqual (CalcInstance);
+
+            calcInstance = CalcInstance.Clone ();
 
             // An input fed by another node is as recent as that node's last written output
             foreach (InputSource src in inputSources)
@@ -1373,7 +1377,7 @@ namespace NorviMex
                 }
             }
 
-            if (ifLastExecutionSuccessful == true && all_specifications == false && IsStale ())
+            if (ifLastExecutionSuccessful == true && all_specifications == false && sameInstance && IsStale ())
             {
                 ifLastExecutionWasSkipped = true;
 
@@ -1389,9 +1393,17 @@ namespace NorviMex
 
             LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, "Executing " + node_str + "...");
 
+            bool openedDataStore = false;
+
             try
             {
                 string warnings = "", w;
+
+                if (nodeDataStore != null && connectionString != null && !nodeDataStore.IfConnectionOpen)
+                {
+                    nodeDataStore.OpenConnection (connectionString);
+                    openedDataStore = true;
+                }
 
                 if (BeforeReadingInputs != null) BeforeReadingInputs (this);
 
@@ -1443,15 +1455,17 @@ namespace NorviMex
 
                 for (int i = 0; i < inputMatrices.Length; i++)
                 {
+                    string checkedSoFar = warnings;
+
                     if (!Input_IfValid_General (i, out w)) warnings += w;
 
                     if (!Input_IfValid_InputSpecific (i, out w)) warnings += w;
 
-                    if (inputMap_validationFunc != null && inputMap_validationFunc.ContainsKey (i) && inputMap_validationFunc[i] != null
+                    if (warnings == checkedSoFar && inputMap_validationFunc != null && inputMap_validationFunc.ContainsKey (i) && inputMap_validationFunc[i] != null
                         && !inputMap_validationFunc[i] (inputMatrices[i], CalcInstance, out w, this)) warnings += "\n" + w;
                 }
 
-                if (allInputs_validationFunc != null && !allInputs_validationFunc (inputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
+                if (warnings == "" && allInputs_validationFunc != null && !allInputs_validationFunc (inputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
 
                 if (warnings != "") throw new Exception ("The inputs do not meet the node's rules:" + warnings);
 
@@ -1467,15 +1481,17 @@ namespace NorviMex
 
                 for (int i = 0; i < outputMatrices.Length; i++)
                 {
+                    string checkedSoFar = warnings;
+
                     if (!Output_IfValid_General (i, out w)) warnings += w;
 
                     if (!Output_IfValid_OutputSpecific (i, out w)) warnings += w;
 
-                    if (outputMap_validationFunc != null && outputMap_validationFunc.ContainsKey (i) && outputMap_validationFunc[i] != null
+                    if (warnings == checkedSoFar && outputMap_validationFunc != null && outputMap_validationFunc.ContainsKey (i) && outputMap_validationFunc[i] != null
                         && !outputMap_validationFunc[i] (outputMatrices[i], CalcInstance, out w, this)) warnings += "\n" + w;
                 }
 
-                if (allOutputs_validationFunc != null && !allOutputs_validationFunc (outputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
+                if (warnings == "" && allOutputs_validationFunc != null && !allOutputs_validationFunc (outputMatrices, CalcInstance, out w, this)) warnings += "\n" + w;
 
                 if (warnings != "") throw new Exception ("The outputs do not meet the node's rules:" + warnings);
 
@@ -1524,6 +1540,10 @@ namespace NorviMex
                 LogTable = AddLogRow (LogTable, tf, startTimeOfLastExecution, "Exception occured while " + step + " of " + node_str + ". Following is the exception message: " + e.Message);
 
                 return false;
+            }
+            finally
+            {
+                if (openedDataStore) nodeDataStore.CloseConnection ();
             }
 
         } // End of internal bool ExecuteNode (TableRow CalcInstance, out MatrixTable LogTable, int NodeIndex)

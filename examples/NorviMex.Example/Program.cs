@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using NorviMex;
 
 // A caller's use of the library: metadata, a table, one table function, the result printed.
-// Without a licence the first constructor shows the licence form; the library's limits then stay
-// in force.
+// Without a licence every constructor, inside the table functions too, shows the licence form
+// again, as closing it records no licence.
 class Program
 {
     static void Main()

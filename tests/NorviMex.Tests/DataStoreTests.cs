@@ -176,9 +176,9 @@ namespace NorviMex.Tests
             ds.WriteTableInstance(T2, Tbl, Keys("base", 2), null, "NetA", "NodeB");
 
             Assert.Equal(1, ds.LockTableInstance(Tbl, Keys("base", 1), "NetA", "NodeB"));
-            Assert.True(ds.CheckIfTableInstanceIsLocked(Tbl, Keys("base", 1), "NetA", "NodeB"));
+            Assert.True(ds.CheckIfTableInstanceIsLocked("TableDst_Main", Keys("base", 1), "NetA", "NodeB"));
             Assert.False(ds.CheckIfTableInstanceIsLocked(Tbl, Keys("base", 2), "NetA", "NodeB"));
-            Assert.Throws<Exception>(() => ds.WriteTableInstance(T3, Tbl, Keys("base", 1), null, "NetA", "NodeB"));
+            Assert.Throws<Exception>(() => ds.WriteTableInstance(T3, "TableDst_Main", Keys("base", 1), null, "NetA", "NodeB"));
             Assert.True(T1.IsEqual(ds.ReadTableInstance(Tbl, Keys("base", 1), "NetA", "NodeB")));
 
             Assert.Equal(1, ds.UnlockTableInstance(Tbl, Keys("base", 1), "NetA", "NodeB"));

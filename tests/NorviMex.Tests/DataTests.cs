@@ -138,9 +138,9 @@ namespace NorviMex.Tests
             fields.Columns.Add("name", typeof(string));
             fields.Columns.Add("type", typeof(string));
             fields.Rows.Add("Region", "text");
-            fields.Rows.Add("amount", "key figure");
+            fields.Rows.Add("net-amount", "key figure");
             MetaData read = MetaData.ReadFieldsFromDataTable(fields);
-            Assert.Equal(new[] { FieldType.TextAttribute, FieldType.KeyFigure }, new[] { read.GetFieldType("region"), read.GetFieldType("amount") });
+            Assert.Equal(new[] { FieldType.TextAttribute, FieldType.KeyFigure }, new[] { read.GetFieldType("region"), read.GetFieldType("net-amount") });
 
             MatrixTable h = md.GetHierarchyTable(0);
             Assert.Equal(3, h.RowCount);

@@ -207,6 +207,10 @@ namespace NorviMex.Tests
             check(8, 200);
             Assert.Same(net[0], net[1].Get_InputSource(0).FeederNode);
             Assert.Equal(InputMode.DataStore, net[1].Get_InputSource(2).InputSourceType);
+            net[1].dataStore = new DataStore("System.Data.Odbc");     // a store of its own, opened and closed by the node
+            net[1].ConnectionString = Cs;
+            check(8, 200);
+            Assert.False(net[1].dataStore.IfConnectionOpen);
         }
 
         [Fact]
@@ -282,6 +286,9 @@ namespace NorviMex.Tests
         {
             ValidationFunctionSingle few = (MatrixTable t, TableRow c, out string w, Node x) => { w = "too few regions"; return t.RowCount > 3; };
             ValidationFunctionAll refuse = (MatrixTable[] t, TableRow c, out string w, Node x) => { w = "tables refused"; return false; };
+            // Validation functions see only tables that passed the built-in checks.
+            ValidationFunctionSingle unreached = (MatrixTable t, TableRow c, out string w, Node x) => { throw new InvalidOperationException("validated a broken table"); };
+            ValidationFunctionAll unreachedAll = (MatrixTable[] t, TableRow c, out string w, Node x) => { throw new InvalidOperationException("validated broken tables"); };
             var cases = new List<Tuple<Action<Node>, string>>
             {
                 Tuple.Create<Action<Node>, string>(n => n.Set_Input_MinRowCount(0, 4), "Row Count is < MinRowCount = 4"),
@@ -291,9 +298,9 @@ namespace NorviMex.Tests
                 Tuple.Create<Action<Node>, string>(n => n.Set_Input_ValidationFunction(0, few), "too few regions"),
                 Tuple.Create<Action<Node>, string>(n => n.AllInputs_ContainFields = Tv("cost"), "does not contain required columns"),
                 Tuple.Create<Action<Node>, string>(n => n.AllInputs_MaxRowCount = 2, "Row Count is > MaxRowCount = 2"),
-                Tuple.Create<Action<Node>, string>(n => n.AllInputs_IfNullIsPermitted = false, "IfNullPermitted"),
+                Tuple.Create<Action<Node>, string>(n => { n.AllInputs_IfNullIsPermitted = false; n.Set_Input_ValidationFunction(1, unreached); n.AllInputs_ValidationFunc = unreachedAll; }, "IfNullPermitted"),
                 Tuple.Create<Action<Node>, string>(n => n.AllInputs_ValidationFunc = refuse, "tables refused"),
-                Tuple.Create<Action<Node>, string>(n => n.Set_Output_MinColumnCount(0, 4), "Column Count is < MinColumnCount = 4"),
+                Tuple.Create<Action<Node>, string>(n => { n.Set_Output_MinColumnCount(0, 4); n.AllOutputs_ValidationFunc = unreachedAll; }, "Column Count is < MinColumnCount = 4"),
                 Tuple.Create<Action<Node>, string>(n => n.Set_Output_MaxRowCount(0, 2), "Row Count is > MaxRowCount = 2"),
                 Tuple.Create<Action<Node>, string>(n => n.Set_Output_ContainsFields(0, Tv("cost")), "does not contain required columns"),
                 Tuple.Create<Action<Node>, string>(n => n.AllOutputs_ExcludeFields = Tv("amount"), "forbidden columns"),
@@ -371,6 +378,9 @@ namespace NorviMex.Tests
             Assert.True(net[0].IfLastExecutionWasSkipped == true && net[1].IfLastExecutionWasSkipped == true);
             Assert.Equal(start0, net[0].StartTimeOfLastExecution);
             Assert.Contains("Node No. 1 (adder) skipped: its inputs did not change since its last execution...", Messages(log));
+            TableRow high = TableRow.CreateTableRowWithElements(TableFields.CreateTableFields(md, "scenario"), "high");
+            Assert.True(net.ExecuteNetwork(high, out log));             // another calculation instance: both nodes run
+            Assert.True(net[0].IfLastExecutionWasSkipped == false && net[1].IfLastExecutionWasSkipped == false && net[1].CalcInstance.IsEqual(high));
             net[0][0] = Extra();                                         // a new input: both nodes run again
             Assert.True(Run(net));
             Assert.True(net[0].IfLastExecutionWasSkipped == false && net[1].IfLastExecutionWasSkipped == false);
@@ -459,6 +469,11 @@ namespace NorviMex.Tests
             MatrixTable back = net.ReadLogTable_from_Database(Calc());
             Assert.Equal(6, back.RowCount);
             Assert.True(log.IsEqual(back));
+            Network later = Build();                                      // a new network reads the log of that run
+            later.DataStore_Network = new DataStore("System.Data.Odbc");
+            later.ConnectionString = Cs;
+            later.Set_OutputSink_LogTable("TableNode_Log");
+            Assert.True(log.IsEqual(later.ReadLogTable_from_Database(Calc())));
             bool? ok; DateTime? start, end; string error;
             net.ReadLogTableParameters(Calc(), out ok, out start, out end, out error);
             Assert.Equal("", error);

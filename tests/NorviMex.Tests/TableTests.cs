@@ -202,6 +202,8 @@ namespace NorviMex.Tests
             MatrixTable sorted = t.SortRows();
             Assert.Equal(new[] { 10.0, 30.0, 20.0, 40.0 }, Col(sorted, "sales"));
             Assert.Equal(new[] { D1, D3, D2, D4 }, sorted.GetColumnNumericAttribute("shipped").toArray);
+            t["sales", 0] = 1.0 / 3;                                   // sorting keeps every digit
+            Assert.Equal(1.0 / 3, t.SortRows().GetKeyFigValue("sales", 0));
         }
 
         [Fact]
@@ -244,7 +246,7 @@ namespace NorviMex.Tests
             Assert.Equal(new[] { 0.0, 20.0, 30.0, 0.0 }, Col(w, "sales"));
             Assert.Equal(new[] { "z", "a", "z", "b" }, w.GetColumnTextAttribute("product").toArray);
             Assert.Equal(1999, w.GetNumAttribValue("year", 1));
-            MatrixTable.RenameColumn(w, "cost", "price");
+            MatrixTable.RenameColumn(w, "Cost", "Price");
             Assert.Equal(new[] { "sales", "price" }, w.KeyFigureFields_arr);
             MatrixTable.CopyColumnValues(w, "sales", "price");
             Assert.Equal(Col(w, "sales"), Col(w, "price"));
@@ -511,7 +513,7 @@ namespace NorviMex.Tests
             Assert.ThrowsAny<Exception>(() => MatrixTable.InsertNewColumn(t, "sales", 1.0));
             Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateSelectedKeyFigure_A(t, "sales", "cost", AggregateOption.nSum));
             Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateSelectedKeyFigure_B(t, TV("sales"), "sales", "total", AggregateOption.nSum));
-            Assert.ThrowsAny<Exception>(() => MatrixTable.RenameColumn(t, "sales", "region"));
+            Assert.ThrowsAny<Exception>(() => MatrixTable.RenameColumn(t, "sales", "Cost"));
             Assert.ThrowsAny<Exception>(() => MatrixTable.CopyColumnValues(t, "sales", "year"));
             Assert.ThrowsAny<Exception>(() => MatrixTable.AggregateTable(t, TV("sales"), null, null, null));
 
