@@ -161,7 +161,7 @@ namespace NorviMex
             // window stays open. The thread is a foreground thread, so it keeps the process alive
             // until the window closes. Any exception inside the loop is swallowed. The returned
             // form belongs to that thread, so other threads must reach it through Invoke.
-            Thread th = new Thread(new ThreadStart(delegate { try { Application.EnableVisualStyles(); Application.SetCompatibleTextRenderingDefault(false); Application.Run(tw); } catch (Exception) { } }));
+            Thread th = new Thread(new ThreadStart(delegate { try { Application.EnableVisualStyles(); try { Application.SetCompatibleTextRenderingDefault(false); } catch (InvalidOperationException) { } Application.Run(tw); } catch (Exception) { } }));
             th.Start();
             return tw;
         }
@@ -546,6 +546,10 @@ namespace NorviMex
                 // Conversion and layout errors from any line end up here, wrapped with their
                 // message only.
                 throw new Exception("Error in DataTable.FQ_ImportFromTextfile 2: " + Exp2.Message);
+            }
+            finally
+            {
+                StrReader.Close();
             }
 
 

@@ -241,6 +241,8 @@ namespace NorviMex.Tests
 
             MatrixTable.Export_to_CSVfile(tbl, dir + "tbl.csv");
             Assert.True(tbl.IsEqual(MatrixTable.Import_from_CSVfile(md, dir + "tbl.csv"), 0, false, false));
+            // The import lets go of the file, so it can be written again.
+            MatrixTable.Export_to_CSVfile(tbl, dir + "tbl.csv");
         }
 
         [Fact]
