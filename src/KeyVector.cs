@@ -241,17 +241,15 @@ namespace NorviMex
         {
             if (Vin == null || Vin.IsEmpty) { throw new Exception("Vin cannot be null or empty!"); }
             double[] atmp = new double[Vin.nLength];
-            // Each value gets a tiny offset that grows with its index, so equal values sort in
-            // their original index order. With 4 elements the step is 0.000001 / 4 = 0.00000025,
-            // so index 3 gains 0.00000075. The total offset always stays below 0.000001.
-            double atmp2 = 0.000001, atmp3;
-            atmp3 = atmp2 / Vin.nLength;
-            for (int i = 0; i < Vin.nLength; i++) { atmp[i] = Vin[i] + i * atmp3; }
+            // Each value is replaced by its rank, and equal values are ranked in their original
+            // index order, so equal values sort in their original index order and the keys are exact.
+            int[] order = Enumerable.Range(0, Vin.nLength).OrderBy(k => Vin[k]).ThenBy(k => k).ToArray();
+            for (int i = 0; i < Vin.nLength; i++) { atmp[order[i]] = i; }
             Vind = new NumVector(0, 1, Vin.nLength);
             KeyVector temp;
             Vector<double>.QuickSort(ref atmp, ref Vind.V_in, 0, Vin.nLength - 1);
             // Values are read back from a copy of the input through Vind, which the sort reordered
-            // alongside atmp. The tie-break offsets therefore never reach the result.
+            // alongside atmp. The ranks therefore never reach the result.
             temp = new KeyVector(Vin); return (KeyVector.SelectElements(temp, Vind));
         }
 

@@ -281,6 +281,7 @@ namespace NorviMex.Tests
             Assert.Equal(3.5, k.Sum());
             Assert.Equal(new[] { -2, 1.5, 4 }, k.Sort1(out NumVector kind).toArray);
             Assert.Equal(new[] { 1, 0, 2 }, kind.toArray);
+            Assert.Equal(new[] { 1e-7, 2e-7 }, K(2e-7, 1e-7).Sort1(out kind).toArray);
             Assert.Equal(new[] { 1.5, -2, 4, 7 }, KeyVector.Union(k, K(4, 7)).toArray);
             Assert.Equal(new[] { 4.0 }, KeyVector.Intersection(k, K(4, 7)).toArray);
             Assert.Equal(new[] { 1.5, -2 }, KeyVector.SetDifference(k, K(4, 7)).toArray);
