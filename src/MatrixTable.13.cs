@@ -510,9 +510,9 @@ namespace NorviMex
             }
 
 
-            // RefAttribute must be the last field of its hierarchy. A lower level index throws
-            // here instead of returning a warning.
-            if (relatedStagesLevelIndices[0] < Hierarchies[IdxOfTablesAttachedOnKeys[0]].nLength - 1)
+            // The last field of its hierarchy has no field after it to be looked up from, so
+            // unless Tbl already has it, it throws here instead of returning a warning.
+            if (relatedStagesLevelIndices[0] >= Hierarchies[IdxOfTablesAttachedOnKeys[0]].nLength - 1 && !Tbl.IfFieldExists(RefAttribute))
             {
                 throw new System.Exception(RefAttribute + "以下の属性列から参照されている．");
             }

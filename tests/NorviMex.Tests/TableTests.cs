@@ -291,6 +291,12 @@ namespace NorviMex.Tests
             Assert.Equal(new[] { 2.0, 3.0, 2.0, 3.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_A_UserFunc(t.SelectColumns(TV("region", "cost")), "cost", "total", v => v.toArray.Average()), "total"));
             Assert.Equal(new[] { 15.0, 15.0, 35.0, 35.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_B(t, TV("product"), "sales", "mean", AggregateOption.nAvg), "mean"));
             Assert.Equal(new[] { 20.0, 20.0, 40.0, 40.0 }, Col(MatrixTable.AggregateSelectedKeyFigure_B_UserFunc(t, TV("year"), "sales", "top", max), "top"));
+            // AggregateKey_B first looks up an attribute from its hierarchy; one the table has is used as it is.
+            md.AddNewFields(new[] { "country" }, new[] { "text" });
+            md.AddNewHierarchy(TV("country", "region"), MatrixTable.CreateTableWithMatrices_A(TableFields.CreateTableFields(md, "country", "region"),
+                new[,] { { "nordic", "north" }, { "austral", "south" } }, new int[0, 0], new double[0, 0]));
+            Assert.Equal(new[] { 40.0, 60.0, 40.0, 60.0 }, Col(MatrixTable.AggregateKey_B(t, "country", "sales", "total", AggregateOption.nSum, out bool ok, out string msg), "total"));
+            Assert.Equal(new[] { 40.0, 60.0, 40.0, 60.0 }, Col(MatrixTable.AggregateKey_B(t, "region", "sales", "total", AggregateOption.nSum, out ok, out msg), "total"));
 
             // Over no attribute: one total row.
             MatrixTable total = MatrixTable.AggregateTable(t, TV("region", "product"), TV("year", "shipped"), TV("sales", "cost"), null);
