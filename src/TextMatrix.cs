@@ -161,8 +161,8 @@ namespace NorviMex
             // argument of PadLeft.
             int MinElementLength = 15;
             // Ending of each row. In this application, since the elements of the matrix
-            // must have the same length, we use a simple '\t'.
-            string RowEndTag = "\t";
+            // must have the same length, we use a simple '\n'.
+            string RowEndTag = "\n";
             // A null array gives the text "null". A 0x0 array gives an empty string, since
             // GetUpperBound returns -1 for an empty dimension and both loops are skipped.
             if (arr == null) return "null";
@@ -182,8 +182,8 @@ namespace NorviMex
                     // while a value longer than 15 is kept whole and shifts the rest of its row.
                     s += ss;
                 }
-                // Rows are separated by a tab, not a line break, so the whole matrix comes out on
-                // one line.
+                // Rows are separated by a line break, so each matrix row comes out on its own
+                // line.
                 s += RowEndTag;
             }
             return s;
