@@ -110,7 +110,7 @@ namespace NorviMex {
                 }
                 // The casts force a reference comparison, so both tables must hold the same
                 // metaData instance. A separate object with equal content is rejected.
-                if ((object)baseTbl.metaData != (object)CondTbl.metaData) {
+                if (baseTbl.metaData != CondTbl.metaData) {
                     throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(203184));
                 }
                 // Only attributes present in both tables take part. Condition columns absent from
@@ -162,7 +162,7 @@ namespace NorviMex {
                 if (CondTbl == null || CondTbl.IsEmpty || CondTbl.RowCount == 0 || TextVector.Append(CondTbl.TextAttributeFields, CondTbl.NumAttributeFields).nLength == 0) {
                     throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(203782));
                 }
-                if ((object)baseTbl.metaData != (object)CondTbl.metaData) {
+                if (baseTbl.metaData != CondTbl.metaData) {
                     throw new Exception(ef1Bjw6JxXAGX04dxe.eYgJk0MPml23SOq7Fh.eyj01t0av(203966));
                 }
                 TextVector commonAttribs = FindCommonAttributes(baseTbl, CondTbl);

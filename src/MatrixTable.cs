@@ -526,7 +526,7 @@ namespace NorviMex {
         public bool IsEqual(MatrixTable tbl2, double KeyFigTolerance = 1e-6, bool IgnoreFieldOrder = true, bool IgnoreRowOrder = true) {
             MatrixTable tbl1 = this;
             try {
-                if ((object)tbl1 == (object)tbl2) {
+                if (tbl1 == tbl2) {
                     return true;
                 }
                 if (tbl2 == null) {
@@ -534,7 +534,7 @@ namespace NorviMex {
                 }
                 // Metadata is compared by reference. Two tables whose MetaData objects are
                 // separate but hold the same content are never equal.
-                if ((object)tbl1.metaData != (object)tbl2.metaData) {
+                if (tbl1.metaData != tbl2.metaData) {
                     return false;
                 }
                 // Reached only when both tables share one metadata object. Two empty tables are

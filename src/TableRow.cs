@@ -324,13 +324,13 @@ namespace NorviMex
 		{
 			get
 			{
-				TextVector textVector;
-				TextVector textVector2;
-				TextVector textVector3;
-				this.GetFieldNames(out textVector, out textVector2, out textVector3);
+				TextVector textFields;
+				TextVector numFields;
+				TextVector keyFields;
+				this.GetFieldNames(out textFields, out numFields, out keyFields);
 				// A new TableFields is built on each access from the row's own name vectors and
 				// meta data.
-				return (new TableFields(textVector, textVector2, textVector3, this.metaData));
+				return (new TableFields(textFields, numFields, keyFields, this.metaData));
 			}
 		}
 
@@ -341,17 +341,17 @@ namespace NorviMex
 			{
 				return ("Empty Table Row");
 			}
-			string text = "";
-			string[] array = this.ColumnNames.toArray;
-			int num = 0;
-			while (num < array.Length)
+			string result = "";
+			string[] names = this.ColumnNames.toArray;
+			int i = 0;
+			while (i < names.Length)
 			{
-				string text2 = array[num];
+				string name = names[i];
 				// Every entry, including the last, is followed by ", ".
-				text = text + text2 + " = " + this.GetFieldValue(text2).ToString() + ", ";
-				num++;
+				result = result + name + " = " + this.GetFieldValue(name).ToString() + ", ";
+				i++;
 			}
-			return (text);
+			return (result);
 		}
 
 		/// <summary>
@@ -363,69 +363,68 @@ namespace NorviMex
 		/// <returns>true, if this row and the input row are equal</returns>
 		public bool IsEqual(TableRow trow2, double KeyFigTolerance = (1E-06), bool IgnoreFieldOrder = true)
 		{
-			TableRow tableRow = this;
-			if ((object)tableRow == (object)trow2)
+			if (this == trow2)
 			{
 				return (true);
 			}
-			if (((object)trow2 == null))
+			if (trow2 == null)
 			{
 				return (false);
 			}
 			// Meta data is compared by reference. Rows with distinct meta data objects are unequal
 			// even if those objects describe the same fields.
-			if ((object)tableRow.metaData != (object)trow2.metaData)
+			if (this.metaData != trow2.metaData)
 			{
 				return (false);
 			}
 			// This is reached only after the meta data check, so two empty rows are equal only
 			// when they share one meta data object.
-			if (tableRow.IsEmpty && trow2.IsEmpty)
+			if (this.IsEmpty && trow2.IsEmpty)
 			{
 				return (true);
 			}
-			if (tableRow.IsEmpty || trow2.IsEmpty)
+			if (this.IsEmpty || trow2.IsEmpty)
 			{
 				return (false);
 			}
-			if (!tableRow.IfIdenticalFields(trow2, IgnoreFieldOrder))
+			if (!this.IfIdenticalFields(trow2, IgnoreFieldOrder))
 			{
 				return (false);
 			}
 			// Values are read by name, so once the field check passes, field positions do not
 			// affect the result.
-			TextVector textVector = tableRow.TextAttributes;
-			int num = 0;
-			while (num < textVector.nLength)
+			TextVector textFields = this.TextAttributes;
+			int i = 0;
+			while (i < textFields.nLength)
 			{
-				if (tableRow.GetTextAttrib(textVector[num]) != trow2.GetTextAttrib(textVector[num]))
+				if (this.GetTextAttrib(textFields[i]) != trow2.GetTextAttrib(textFields[i]))
 				{
 					return (false);
 				}
-				num++;
+				i++;
 			}
-			TextVector numericAttributes = tableRow.NumericAttributes;
-			int num3 = 0;
-			while (num3 < numericAttributes.nLength)
+			TextVector numericAttributes = this.NumericAttributes;
+			int j = 0;
+			while (j < numericAttributes.nLength)
 			{
-				if (tableRow.GetNumAttrib(numericAttributes[num3]) != trow2.GetNumAttrib(numericAttributes[num3]))
+				if (this.GetNumAttrib(numericAttributes[j]) != trow2.GetNumAttrib(numericAttributes[j]))
 				{
 					return (false);
 				}
-				num3++;
+				j++;
 			}
-			TextVector textVector2 = tableRow.KeyFigures;
-			int num2 = 0;
-			while (num2 < textVector2.nLength)
+			TextVector keyFields = this.KeyFigures;
+			int k = 0;
+			while (k < keyFields.nLength)
 			{
 				// Text and numeric values must match exactly. Only key figures get the tolerance,
 				// and a difference equal to it still counts as equal. Example: with 1E-06, the
 				// values 2.0 and 2.0000005 differ by 5E-07 and are treated as equal.
-				if (System.Math.Abs(tableRow.GetKeyFigure(textVector2[num2]) - trow2.GetKeyFigure(textVector2[num2])) > KeyFigTolerance)
+				if (System.Math.Abs(this.GetKeyFigure(keyFields[k]) - trow2.GetKeyFigure(keyFields[k])) > KeyFigTolerance)
 				{
 					return (false);
 				}
-				num2++;
+				k++;
 			}
 			return (true);
 		}
@@ -481,17 +480,17 @@ namespace NorviMex
 				{
 					return (false);
 				}
-				TextVector textVector;
-				TextVector textVector2;
-				TextVector textVector3;
-				this.GetFieldNames(out textVector, out textVector2, out textVector3);
-				TextVector textVector4;
-				TextVector textVector5;
-				TextVector textVector6;
-				trow2.GetFieldNames(out textVector4, out textVector5, out textVector6);
+				TextVector textFields;
+				TextVector numFields;
+				TextVector keyFields;
+				this.GetFieldNames(out textFields, out numFields, out keyFields);
+				TextVector textFields2;
+				TextVector numFields2;
+				TextVector keyFields2;
+				trow2.GetFieldNames(out textFields2, out numFields2, out keyFields2);
 				// Names are compared per section, so a name that is a text attribute in one row
 				// and a key figure in the other does not match.
-				if (Vector<string>.IsEqual(textVector, textVector4, IgnoreFieldOrder) && Vector<string>.IsEqual(textVector2, textVector5, IgnoreFieldOrder) && Vector<string>.IsEqual(textVector3, textVector6, IgnoreFieldOrder))
+				if (Vector<string>.IsEqual(textFields, textFields2, IgnoreFieldOrder) && Vector<string>.IsEqual(numFields, numFields2, IgnoreFieldOrder) && Vector<string>.IsEqual(keyFields, keyFields2, IgnoreFieldOrder))
 				{
 					return (true);
 				}
@@ -522,15 +521,15 @@ namespace NorviMex
 		{
 			try
 			{
-				if ((object)this == (object)trow2)
+				if (this == trow2)
 				{
 					return (true);
 				}
-				if (((object)trow2 == null))
+				if (trow2 == null)
 				{
 					return (false);
 				}
-				if ((object)this.metaData != (object)trow2.metaData)
+				if (this.metaData != trow2.metaData)
 				{
 					return (false);
 				}
@@ -561,53 +560,53 @@ namespace NorviMex
 					}
 					return (false);
 				}
-				TextVector textVector;
-				TextVector textVector2;
-				TextVector textVector3;
-				TextVector textVector4;
-				TextVector textVector6;
-				this.GetFieldNames(out textVector, out textVector3, out textVector6);
-				TextVector textVector7;
-				trow2.GetFieldNames(out textVector2, out textVector4, out textVector7);
-				NumVector numVector;
-				NumVector numVector2;
-				NumVector numVector3;
-				bool flag;
-				TextVector textVector8;
+				TextVector textFields;
+				TextVector textFields2;
+				TextVector numFields;
+				TextVector numFields2;
+				TextVector keyFields;
+				this.GetFieldNames(out textFields, out numFields, out keyFields);
+				TextVector keyFields2;
+				trow2.GetFieldNames(out textFields2, out numFields2, out keyFields2);
+				NumVector textInd;
+				NumVector numInd;
+				NumVector keyInd;
+				bool found;
+				TextVector textVals2;
 				// This puts trow2's values into this row's name order. Each index is the position
 				// in trow2's names of the matching name in this row. An empty section has nothing
 				// to reorder, so trow2's vector is used as it is.
-				if (!textVector.IsEmpty)
+				if (!textFields.IsEmpty)
 				{
-					Vector<string>.FindIndices(textVector, textVector2, out numVector, out flag);
-					textVector8 = TextVector.SelectElements(trow2.textAttribVals, numVector);
+					Vector<string>.FindIndices(textFields, textFields2, out textInd, out found);
+					textVals2 = TextVector.SelectElements(trow2.textAttribVals, textInd);
 				}
 				else
 				{
-					textVector8 = trow2.textAttribVals;
+					textVals2 = trow2.textAttribVals;
 				}
-				NumVector numVector4;
-				if (!textVector3.IsEmpty)
+				NumVector numVals2;
+				if (!numFields.IsEmpty)
 				{
-					Vector<string>.FindIndices(textVector3, textVector4, out numVector2, out flag);
-					numVector4 = NumVector.SelectElements(trow2.numAttribVals, numVector2);
-				}
-				else
-				{
-					numVector4 = trow2.numAttribVals;
-				}
-				KeyVector keyVector;
-				if (!textVector6.IsEmpty)
-				{
-					Vector<string>.FindIndices(textVector6, textVector7, out numVector3, out flag);
-					keyVector = KeyVector.SelectElements(trow2.keyFigVals, numVector3);
+					Vector<string>.FindIndices(numFields, numFields2, out numInd, out found);
+					numVals2 = NumVector.SelectElements(trow2.numAttribVals, numInd);
 				}
 				else
 				{
-					keyVector = trow2.keyFigVals;
+					numVals2 = trow2.numAttribVals;
+				}
+				KeyVector keyVals2;
+				if (!keyFields.IsEmpty)
+				{
+					Vector<string>.FindIndices(keyFields, keyFields2, out keyInd, out found);
+					keyVals2 = KeyVector.SelectElements(trow2.keyFigVals, keyInd);
+				}
+				else
+				{
+					keyVals2 = trow2.keyFigVals;
 				}
 				// Unlike IsEqual, key figures must be exactly equal.
-				if (Vector<string>.IsEqual(this.textAttribVals, textVector8, false) && Vector<int>.IsEqual(this.numAttribVals, numVector4, false) && Vector<double>.IsEqual(this.keyFigVals, keyVector, false))
+				if (Vector<string>.IsEqual(this.textAttribVals, textVals2, false) && Vector<int>.IsEqual(this.numAttribVals, numVals2, false) && Vector<double>.IsEqual(this.keyFigVals, keyVals2, false))
 				{
 					return (true);
 				}
@@ -640,7 +639,7 @@ namespace NorviMex
 		/// <returns>value of the input attribute/key figure in this table row</returns>
 		public object GetFieldValue(string FieldName)
 		{
-			object obj;
+			object value;
 			FieldType fieldType;
 			if (FieldName == null || FieldName == "")
 			{
@@ -656,25 +655,25 @@ namespace NorviMex
 			{
 				throw (new System.Exception("Field of name " + FieldName + " does not exist in the specified table row."));
 			}
-			obj = null;
+			value = null;
 			fieldType = this.metaData.GetFieldType(FieldName);
 			switch (fieldType)
 			{
 				case FieldType.TextAttribute:
-					obj = TableRow.GetTextAttributeValue(this, FieldName);
+					value = TableRow.GetTextAttributeValue(this, FieldName);
 					break;
 				// Integer and date attributes share the numeric value vector, so both come back as
 				// a boxed int.
 				case FieldType.IntegerAttribute:
 				case FieldType.DateAttribute:
-					obj = TableRow.GetNumAttributeValue(this, FieldName);
+					value = TableRow.GetNumAttributeValue(this, FieldName);
 					break;
 				case FieldType.KeyFigure:
-					obj = TableRow.GetKeyFigureValue(this, FieldName);
+					value = TableRow.GetKeyFigureValue(this, FieldName);
 					break;
 			}
 			// The switch has no default branch, so a field type not listed there returns null.
-			return (obj);
+			return (value);
 		}
 
 		/// <param name="trow">input table row</param>
@@ -762,21 +761,21 @@ namespace NorviMex
 		/// <returns>value of the input text attribute in this table row</returns>
 		internal string GetTextAttrib(string TextAttribName)
 		{
-			bool flag;
+			bool found;
 			// ColumnNames is rebuilt on each access, so every read or write by name joins all
 			// three name vectors before searching.
-			int num = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out flag);
-			if (!flag)
+			int pos = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
 			// Text attributes come first in ColumnNames, so the column index is used directly. A
 			// numeric or key figure name gives an index past the text values and throws.
-			if (num > this.textAttribVals.nLength - 1)
+			if (pos > this.textAttribVals.nLength - 1)
 			{
 				throw (new System.Exception("Error in function FindTextAttributeValue"));
 			}
-			return (this.textAttribVals[num]);
+			return (this.textAttribVals[pos]);
 		}
 
 		/// <param name="trow">input table row</param>
@@ -794,17 +793,17 @@ namespace NorviMex
 		/// <param name="Val">value that we want to set in this table row</param>
 		internal void SetTextAttrib(string TextAttribName, string Val)
 		{
-			bool flag;
-			int num = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out flag);
-			if (!flag)
+			bool found;
+			int pos = Vector<string>.FindElementInSet(TextAttribName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
-			if (num > this.textAttribVals.nLength - 1)
+			if (pos > this.textAttribVals.nLength - 1)
 			{
 				throw (new System.Exception("Error in function FindTextAttributeValue"));
 			}
-			this.textAttribVals[num] = Val;
+			this.textAttribVals[pos] = Val;
 		}
 
 		/// <summary>
@@ -824,23 +823,23 @@ namespace NorviMex
 		/// </returns>
 		internal int GetNumAttrib(string NumAtribName)
 		{
-			bool flag;
-			int num = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out flag);
-			if (!flag)
+			bool found;
+			int pos = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
 			// The bounds come from the value vectors, so this relies on each value vector being as
 			// long as its name vector. A name found in the text or key figure section falls
 			// outside the range and throws here rather than reading a wrong slot.
-			if (((num < this.textAttribVals.nLength)) || (num > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
+			if (((pos < this.textAttribVals.nLength)) || (pos > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
 			{
 				throw (new System.Exception("Error in function FindNumAttributeValue"));
 			}
 			// ColumnNames lists text names first, then numeric names, then key figure names, so a
 			// numeric field's column index is shifted down by the text count. Example: with 2 text
 			// and 3 numeric attributes, column index 3 is numAttribVals[1].
-			return (this.numAttribVals[num - this.textAttribVals.nLength]);
+			return (this.numAttribVals[pos - this.textAttribVals.nLength]);
 		}
 
 		/// <param name="trow">input table row</param>
@@ -857,19 +856,19 @@ namespace NorviMex
 		/// <param name="Val">value that we want to set in this table row</param>
 		internal void SetNumAttrib(string NumAtribName, int Val)
 		{
-			bool flag;
-			int num = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out flag);
-			if (!flag)
+			bool found;
+			int pos = Vector<string>.FindElementInSet(NumAtribName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
 			// Same section check as GetNumAttrib, so only a numeric attribute name can be written
 			// here.
-			if ((num < this.textAttribVals.nLength) || (num > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
+			if ((pos < this.textAttribVals.nLength) || (pos > this.textAttribVals.nLength + this.numAttribVals.nLength - 1))
 			{
 				throw (new System.Exception("Error in function FindNumAttributeValue"));
 			}
-			this.numAttribVals[num - this.textAttribVals.nLength] = Val;
+			this.numAttribVals[pos - this.textAttribVals.nLength] = Val;
 		}
 
 		/// <param name="trow">input table row</param>
@@ -884,20 +883,20 @@ namespace NorviMex
 		/// <returns>value of the input key figure in this table row</returns>
 		internal double GetKeyFigure(string KeyFigName)
 		{
-			bool flag;
-			int num = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out flag);
-			if (!flag)
+			bool found;
+			int pos = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
 			// A text or numeric name passed here falls below the lower bound and throws.
-			if (num < this.textAttribVals.nLength + this.numAttribVals.nLength || num > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
+			if (pos < this.textAttribVals.nLength + this.numAttribVals.nLength || pos > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
 			{
 				throw (new System.Exception("Error in function FindKeyFigureValue"));
 			}
 			// Example: with 2 text, 3 numeric and 1 key figure, the key figure has column index 5
 			// and is read from keyFigVals[5 - (2 + 3)] = keyFigVals[0].
-			return (this.keyFigVals[num - (this.textAttribVals.nLength + this.numAttribVals.nLength)]);
+			return (this.keyFigVals[pos - (this.textAttribVals.nLength + this.numAttribVals.nLength)]);
 		}
 
 		/// <param name="trow">input table row</param>
@@ -912,18 +911,18 @@ namespace NorviMex
 		/// <param name="Val">value that we want to set in this table row</param>
 		internal void SetKeyFigure(string KeyFigName, double Val)
 		{
-			bool flag;
-			int num = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out flag);
-			if (!flag)
+			bool found;
+			int pos = Vector<string>.FindElementInSet(KeyFigName, this.ColumnNames, out found);
+			if (!found)
 			{
 				throw (new FieldNotFoundInTable());
 			}
 			// Same section check as GetKeyFigure, so only a key figure name can be written here.
-			if (num < this.textAttribVals.nLength + this.numAttribVals.nLength || num > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
+			if (pos < this.textAttribVals.nLength + this.numAttribVals.nLength || pos > this.textAttribVals.nLength + this.numAttribVals.nLength + this.keyFigVals.nLength - 1)
 			{
 				throw (new System.Exception("Error in function FindKeyFigureValue"));
 			}
-			this.keyFigVals[num - (this.textAttribVals.nLength + this.numAttribVals.nLength)] = Val;
+			this.keyFigVals[pos - (this.textAttribVals.nLength + this.numAttribVals.nLength)] = Val;
 		}
 
 		/// <param name="trow">input table row</param>
@@ -952,33 +951,33 @@ namespace NorviMex
 					// receives this instance.
 					return (new TableRow(this));
 				}
-				NumVector numVector = null;
-				NumVector numVector2 = null;
-				NumVector numVector3 = null;
-				bool flag;
-				TextVector textVector = new TextVector();
-				NumVector numVector4 = new NumVector();
-				KeyVector keyVector = new KeyVector();
+				NumVector textInd = null;
+				NumVector numInd = null;
+				NumVector keyInd = null;
+				bool found;
+				TextVector textVals = new TextVector();
+				NumVector numVals = new NumVector();
+				KeyVector keyVals = new KeyVector();
 				// Each index is the position in this row of the name that tfields puts at that
 				// place, so selecting with them gives values in tfields' order. Example: this
 				// row's text names [a, b, c] and tfields [c, a, b] give indices [2, 0, 1]. A
 				// section that is empty in tfields keeps its new empty vector.
 				if (!tfields.TextAttributes.IsEmpty)
 				{
-					Vector<string>.FindIndices(tfields.TextAttributes, this.GetTableFields.TextAttributes, out numVector, out flag);
-					textVector = TextVector.SelectElements(this.textAttribVals, numVector);
+					Vector<string>.FindIndices(tfields.TextAttributes, this.GetTableFields.TextAttributes, out textInd, out found);
+					textVals = TextVector.SelectElements(this.textAttribVals, textInd);
 				}
 				if (!tfields.NumAttributes.IsEmpty)
 				{
-					Vector<string>.FindIndices(tfields.NumAttributes, this.GetTableFields.NumAttributes, out numVector2, out flag);
-					numVector4 = NumVector.SelectElements(this.numAttribVals, numVector2);
+					Vector<string>.FindIndices(tfields.NumAttributes, this.GetTableFields.NumAttributes, out numInd, out found);
+					numVals = NumVector.SelectElements(this.numAttribVals, numInd);
 				}
 				if (!tfields.KeyFigures.IsEmpty)
 				{
-					Vector<string>.FindIndices(tfields.KeyFigures, this.GetTableFields.KeyFigures, out numVector3, out flag);
-					keyVector = KeyVector.SelectElements(this.keyFigVals, numVector3);
+					Vector<string>.FindIndices(tfields.KeyFigures, this.GetTableFields.KeyFigures, out keyInd, out found);
+					keyVals = KeyVector.SelectElements(this.keyFigVals, keyInd);
 				}
-				return (new TableRow(tfields, textVector, numVector4, keyVector));
+				return (new TableRow(tfields, textVals, numVals, keyVals));
 			}
 			catch (System.Exception excpn)
 			{
@@ -1001,7 +1000,7 @@ namespace NorviMex
 					throw (new System.Exception("One or both of the input rows to be appended is null."));
 				}
 				// Both rows must share one meta data object, which the joined row also uses.
-				if ((object)row1.metaData != (object)row2.metaData)
+				if (row1.metaData != row2.metaData)
 				{
 					throw (new System.Exception("The two rows being appended have different meta data."));
 				}
@@ -1023,10 +1022,10 @@ namespace NorviMex
 				// Fields are joined section by section, not row after row. Example: row1 [t1, k1]
 				// and row2 [t2, k2] give [t1, t2, k1, k2]. The value vectors are joined the same
 				// way, so names and values stay aligned.
-				TextVector textVector = TextVector.Append(row1.TextAttributes, row2.TextAttributes);
-				TextVector textVector2 = TextVector.Append(row1.NumericAttributes, row2.NumericAttributes);
-				TextVector textVector3 = TextVector.Append(row1.KeyFigures, row2.KeyFigures);
-				TableFields tfields = new TableFields(textVector, textVector2, textVector3, row1.metaData);
+				TextVector textFields = TextVector.Append(row1.TextAttributes, row2.TextAttributes);
+				TextVector numFields = TextVector.Append(row1.NumericAttributes, row2.NumericAttributes);
+				TextVector keyFields = TextVector.Append(row1.KeyFigures, row2.KeyFigures);
+				TableFields tfields = new TableFields(textFields, numFields, keyFields, row1.metaData);
 				return (new TableRow(tfields, TextVector.Append(row1.TextAttribValues, row2.TextAttribValues), NumVector.Append(row1.NumAttribValues, row2.NumAttribValues), KeyVector.Append(row1.KeyFigValues, row2.KeyFigValues)));
 			}
 			catch (System.Exception excpn)
