@@ -77,8 +77,6 @@ namespace NorviMex.Tests
 
         static MatrixTable Both(MatrixTable a, MatrixTable b) { return MatrixTable.AppendRowsToTable(a, b); }
 
-        // ---- Jobs ----
-
         [Fact]
         public void Connect_OpensReportsClosesAndRefusesUnknownProvider()
         {

@@ -43,7 +43,7 @@ namespace NorviMex.Tests
             return rows;
         }
 
-        // ---- job 9: dates
+        // ---- dates
 
         [Fact]
         public void DateFunctionsConvertSplitShiftAndSample()
@@ -112,7 +112,7 @@ namespace NorviMex.Tests
             Assert.ThrowsAny<Exception>(() => MatrixTable.SampleDatesMonthly_A(tbl.SelectColumns(T("booked", "sales")), "booked", "t3", D(1, 1, 2020), D(31, 3, 2020), SearchLogic.Previous, 40, N(-1), null));
         }
 
-        // ---- job 10: metadata and hierarchies
+        // ---- metadata and hierarchies
 
         static MetaData CityMeta()
         {
@@ -215,7 +215,7 @@ namespace NorviMex.Tests
             Assert.False(tf.IsEqual(TableFields.CreateTableFields(CityMeta(), "city")));
         }
 
-        // ---- job 11: conversions
+        // ---- conversions
 
         static MatrixTable Mixed()
         {
@@ -267,7 +267,7 @@ namespace NorviMex.Tests
             Assert.ThrowsAny<Exception>(() => MatrixTable.Import_table_from_XML(tbl.metaData, "missing", dir));
         }
 
-        // ---- job 12: vectors and matrices
+        // ---- vectors and matrices
 
         [Fact]
         public void VectorsCalculateCombineSearchSortAndUnique()
@@ -392,7 +392,7 @@ namespace NorviMex.Tests
             Assert.ThrowsAny<Exception>(() => TextVector.Sort(new TextVector(), SortOrder.Ascending));
         }
 
-        // ---- job 13: rates and intervals
+        // ---- rates and intervals
 
         [Fact]
         public void RatesFindTheirIntervalAndTieredCommission()

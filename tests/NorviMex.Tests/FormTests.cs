@@ -11,7 +11,7 @@ using Xunit;
 
 namespace NorviMex.Tests
 {
-    /// <summary>The windows: each job opens its real form under Xvfb, drives it through its controls
+    /// <summary>The windows: each test opens its real form under Xvfb, drives it through its controls
     /// (found by name) and reads what it shows.</summary>
     [Collection("Licensed")]
     public class FormTests

@@ -123,7 +123,7 @@ namespace NorviMex.Tests
             return ds;
         }
 
-        // ---- Job 1: make nodes and a network ----
+        // ---- make nodes and a network ----
 
         [Fact]
         public void MakeNodesAndNetwork_NamesIndexerCountAndToString()
@@ -164,7 +164,7 @@ namespace NorviMex.Tests
             Assert.Throws<Exception>(() => net.AddNode(new Node(Double), UseNetworkDataStore: true));
         }
 
-        // ---- Job 2: wire inputs ----
+        // ---- wire inputs ----
 
         [Fact]
         public void WireInputs_MemoryFeederReaderAndDatabase_AddAndReplace()
@@ -226,7 +226,7 @@ namespace NorviMex.Tests
             Assert.Throws<Exception>(() => net[0].GetInput(1));
         }
 
-        // ---- Job 3: validation rules ----
+        // ---- validation rules ----
 
         [Fact]
         public void ValidationRules_TablesMeetingThemRun_BreakingOneStopsTheRun()
@@ -320,7 +320,7 @@ namespace NorviMex.Tests
             }
         }
 
-        // ---- Job 4: run a network ----
+        // ---- run a network ----
 
         [Fact]
         public void ExecuteNetwork_RunsInOrder_HandsOutputsOn_RaisesEvents_WritesAndLogs()
@@ -407,7 +407,7 @@ namespace NorviMex.Tests
             Assert.Null(early[0].StartTimeOfLastExecution);
         }
 
-        // ---- Job 5: clone ----
+        // ---- clone ----
 
         [Fact]
         public void Clone_NodeAndNetworkCopiesRunTheSameAndChangeIndependently()
@@ -451,7 +451,7 @@ namespace NorviMex.Tests
             Assert.Equal("sales_net", copy[0].NetworkName);
         }
 
-        // ---- Job 6: log to the database ----
+        // ---- log to the database ----
 
         [Fact]
         public void LogToDatabase_ReadsBackWhatTheRunWrote()
