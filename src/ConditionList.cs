@@ -108,7 +108,7 @@ using System.Text.RegularExpressions;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public static void AddCellToList(ConditionList CondList, params ConditionCell[] CondCells)
+        public static void AddCellToList(ref ConditionList CondList, params ConditionCell[] CondCells)
         { // CondList modified
             if (CondList == null) { CondList = new ConditionList(); }
             CondList.AddCellToList(CondCells);

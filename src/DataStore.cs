@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Data;
 using System.Data.Common;
+using System.Globalization;
 
 namespace NorviMex
 {
@@ -804,11 +805,11 @@ namespace NorviMex
 
                     if (md.GetFieldType(FieldNames[i]) == FieldType.DateAttribute)
                     {
-                        str = DateFunctions.NumberToDate((int)tbl.GetFieldValue(FieldNames[i], j)).ToString("dd.MM.yyyy");
+                        str = DateFunctions.NumberToDate((int)tbl.GetFieldValue(FieldNames[i], j)).ToString("yyyyMMdd");
                     }
                     else
                     {
-                        str = tbl.GetFieldValue(FieldNames[i], j).ToString();
+                        str = Convert.ToString(tbl.GetFieldValue(FieldNames[i], j), CultureInfo.InvariantCulture);
                     }
 
                     sb.Append("'" + EscapeSql(str) + "'");
@@ -943,17 +944,18 @@ namespace NorviMex
                     string str;
 
                     // Date attributes are held as integer numbers in MatrixTable. They are written
-                    // as dd.MM.yyyy text, and reading turns the DateTime back with DateToNumber.
+                    // as yyyyMMdd text, which the database reads whatever its date order, and
+                    // reading turns the DateTime back with DateToNumber.
                     if (md.GetFieldType(FieldNames[i]) == FieldType.DateAttribute)
                     {
-                        str = DateFunctions.NumberToDate((int)tbl.GetFieldValue(FieldNames[i], j)).ToString("dd.MM.yyyy");
+                        str = DateFunctions.NumberToDate((int)tbl.GetFieldValue(FieldNames[i], j)).ToString("yyyyMMdd");
                     }
                     else
                     {
                         // Every value, numbers included, is sent as quoted text, and the database
-                        // converts it to the column type. ToString() formats numbers with the
-                        // current culture.
-                        str = tbl.GetFieldValue(FieldNames[i], j).ToString();
+                        // converts it to the column type. Numbers are formatted with the invariant
+                        // culture, so the decimal separator is always a point.
+                        str = Convert.ToString(tbl.GetFieldValue(FieldNames[i], j), CultureInfo.InvariantCulture);
                     }
 
                     sb.Append("'" + EscapeSql(str) + "'");
@@ -2127,7 +2129,7 @@ namespace NorviMex
                     DbCommand sqlCmd1 = InsertInstanceIntoMasterTableList(TableName, InstanceKeys, InstanceAttributes, network, node, short_description, long_description);
 
                     // Insert instance into database table    
-                    DbCommand sqlCmd2 = InsertInstanceIntoDBTable(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
+                    DbCommand sqlCmd2 = InsertInstanceIntoDBTableInBatches(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
 
                     sqlCmd1.Transaction = transaction;
                     sqlCmd2.Transaction = transaction;
@@ -2182,7 +2184,7 @@ namespace NorviMex
                     DbCommand sqlCmd1 = InsertInstanceIntoMasterTableList(TableName, InstanceKeys, InstanceAttributes, network, node, short_description, long_description);
 
                     // Insert instance into database table    
-                    DbCommand sqlCmd2 = InsertInstanceIntoDBTable(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
+                    DbCommand sqlCmd2 = InsertInstanceIntoDBTableInBatches(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
 
                     sqlCmd1.Transaction = transaction;
                     sqlCmd2.Transaction = transaction;
@@ -2217,23 +2219,25 @@ namespace NorviMex
             // Database table did not exist before, need to create it
             if (table_exists == false)
             {
-                // ======================
-                // BEGIN TRANSACTION  
-                // ======================
-                transaction = dbConnection.BeginTransaction();
-
                 // Create database table
                 DbCommand sqlCmd1 = CreateDBTable(tbl, TableName);
-                // The CREATE runs in the same transaction as the two inserts, so all three commit
-                // together on databases that allow DDL inside a transaction.
-                sqlCmd1.Transaction = transaction;
 
                 // Insert instance into master table of tables
                 DbCommand sqlCmd2 = InsertInstanceIntoMasterTableList(TableName, InstanceKeys, InstanceAttributes, network, node, short_description, long_description);
 
                 // Insert instance into database table    
-                DbCommand sqlCmd3 = InsertInstanceIntoDBTable(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
+                DbCommand sqlCmd3 = InsertInstanceIntoDBTableInBatches(tbl, TableName, InstanceKeys, InstanceAttributes, network, node);
 
+                // ======================
+                // BEGIN TRANSACTION  
+                // ======================
+                // It begins once the commands are built, as CreateDBTable throws for a column name
+                // it refuses and nothing would then end the transaction.
+                transaction = dbConnection.BeginTransaction();
+
+                // The CREATE runs in the same transaction as the two inserts, so all three commit
+                // together on databases that allow DDL inside a transaction.
+                sqlCmd1.Transaction = transaction;
                 sqlCmd2.Transaction = transaction;
                 sqlCmd3.Transaction = transaction;
 
@@ -3160,8 +3164,9 @@ namespace NorviMex
 
 
             // For fields country and year the pattern is "country=% AND year=%": key strings
-            // starting with "country=" and containing " AND year=". Rows come back ordered by the
-            // key text, not by value, so year=10 sorts before year=9.
+            // starting with "country=" and containing " AND year=". A % also spans further pairs,
+            // so keys with more fields than these are passed over when read. Rows come back
+            // ordered by the key text, not by value, so year=10 sorts before year=9.
             string sqlstr = "SELECT * FROM " + MasterTableName + " WHERE table_instance LIKE '"
             + EscapeSql(allFieldsVStr) + "' AND tablename='" + TableName + "'";
 
@@ -3203,6 +3208,7 @@ namespace NorviMex
                 while (reader.Read())
                 {
                     str = reader["table_instance"].ToString();
+                    if (System.Text.RegularExpressions.Regex.Split(str, @"\s+(?:AND|And)\s+").Length != allFieldsV.nLength) { continue; }
                     row = FieldValueStringToRow(str, InstanceKeyFields.metaData);
                     result = result.AddRowToTable(row);
                 }
@@ -3288,7 +3294,8 @@ namespace NorviMex
             // For keys country=de and year=2020 the pattern is "%country=de%year=2020%". It also
             // matches an instance keyed "country=de AND product=x AND year=2020", because the
             // wildcards allow other pairs before, between and after. This is how an aggregate read
-            // collects every instance sharing the given key values.
+            // collects every instance sharing the given key values. It matches "country=denmark"
+            // too, so each given pair must stand whole among the pairs of a key read back.
             string whereStr = "%" + sb2.ToString() + "%";
 
             string sqlstr = "SELECT * FROM " + MasterTableName + " WHERE table_instance LIKE '" + EscapeSql(whereStr)
@@ -3331,6 +3338,13 @@ namespace NorviMex
                 while (reader.Read())
                 {
                     str = reader["table_instance"].ToString();
+                    string[] pairs = System.Text.RegularExpressions.Regex.Split(str, @"\s+(?:AND|And)\s+");
+                    bool whole = true;
+                    for (int i = 0; i < FieldNames.nLength; ++i)
+                    {
+                        whole = whole && Array.IndexOf(pairs, FieldNames[i] + "=" + InstanceKeys.GetFieldValue(FieldNames[i]).ToString()) >= 0;
+                    }
+                    if (!whole) { continue; }
                     row = FieldValueStringToRow(str, InstanceKeys.metaData);
                     result_list.Add(row);
                 }
@@ -3500,10 +3514,10 @@ namespace NorviMex
                 }
 
                 // Use global date format and make sure that the timestamp is treated as a day only ( 31.12.2000 00:00:00 = 31.12.2000 12:00:00 AM)                                                             
-                sb.Append(" AND creation_date >= '" + LowerLimitTimestamp.Date.ToString("dd.MM.yyyy") + "' ");
+                sb.Append(" AND creation_date >= '" + LowerLimitTimestamp.Date.ToString("yyyyMMdd") + "' ");
 
                 // Use global date format and make sure that the timestamp is treated as a day only ( 31.12.2000 00:00:00 = 31.12.2000 12:00:00 AM)                            
-                sb.Append(" AND creation_date <= '" + HigherLimitTimestamp.Date.ToString("dd.MM.yyyy") + "' ");
+                sb.Append(" AND creation_date <= '" + HigherLimitTimestamp.Date.ToString("yyyyMMdd") + "' ");
 
                 if (InstanceAttributesContains != null)
                 {
@@ -3686,10 +3700,10 @@ namespace NorviMex
                 System.Data.DataRow row = GetTableInstanceInfo(TableName, CalcInstance, NetworkName, NodeName);
 
                 // Convert to directory format
-                string timestamp = row.ItemArray[4].ToString();
-                // Index 4 is creation_date, by the column order of MasterTableFields. The text
-                // form of the DateTime must match MM/dd/yyyy HH:mm:ss, or ParseExact throws.
-                return DateTime.ParseExact(timestamp, @"MM/dd/yyyy HH:mm:ss", null);
+                string timestamp = Convert.ToString(row.ItemArray[4], CultureInfo.InvariantCulture);
+                // Index 4 is creation_date, by the column order of MasterTableFields. Its invariant
+                // text form is MM/dd/yyyy HH:mm:ss, which ParseExact reads back to the second.
+                return DateTime.ParseExact(timestamp, @"MM/dd/yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             }
             catch (Exception e)
             {
@@ -4026,12 +4040,12 @@ namespace NorviMex
                     if (md.GetFieldType(dt.Columns[it_cols].ColumnName) == FieldType.DateAttribute)
                     {
                         // Date columns were checked to be DateTime, and their values are written
-                        // as dd.MM.yyyy text.
-                        rowval = ((DateTime)dt.Rows[it_rows][it_cols]).ToString("dd.MM.yyyy");
+                        // as yyyyMMdd text.
+                        rowval = ((DateTime)dt.Rows[it_rows][it_cols]).ToString("yyyyMMdd");
                     }
                     else
                     {
-                        rowval = dt.Rows[it_rows][it_cols].ToString();
+                        rowval = Convert.ToString(dt.Rows[it_rows][it_cols], CultureInfo.InvariantCulture);
                     }
 
                     sb.Append("'" + EscapeSql(rowval) + "'");
@@ -4073,8 +4087,9 @@ namespace NorviMex
             }
             catch (Exception myEx)
             {
-                // Failures are written to the console and not thrown to the caller.
+                // Failures are written to the console and thrown on to the caller.
                 Console.WriteLine(myEx.Message);
+                throw;
             }
             finally { if (sqlCmd != null) ((IDisposable)sqlCmd).Dispose(); }
         }
@@ -4141,11 +4156,11 @@ namespace NorviMex
                 {
                     if (md.GetFieldType(dt.Columns[it_cols].ColumnName) == FieldType.DateAttribute)
                     {
-                        rowval = ((DateTime)dt.Rows[it_rows][it_cols]).ToString("dd.MM.yyyy");
+                        rowval = ((DateTime)dt.Rows[it_rows][it_cols]).ToString("yyyyMMdd");
                     }
                     else
                     {
-                        rowval = dt.Rows[it_rows][it_cols].ToString();
+                        rowval = Convert.ToString(dt.Rows[it_rows][it_cols], CultureInfo.InvariantCulture);
                     }
 
                     sb.Append("'" + EscapeSql(rowval) + "'");
@@ -4180,8 +4195,9 @@ namespace NorviMex
             }
             catch (Exception myEx)
             {
-                // Failures are written to the console and not thrown to the caller.
+                // Failures are written to the console and thrown on to the caller.
                 Console.WriteLine(myEx.Message);
+                throw;
             }
             finally { if (sqlCmd != null) ((IDisposable)sqlCmd).Dispose(); }
         }

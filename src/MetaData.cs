@@ -248,13 +248,14 @@ namespace NorviMex
             if (!flagmatrix) { return false; }
             mFields = new TextVector(FieldNames);
             mFieldsTypes = (FieldType[])typesEnum.Clone();
-            mHierarchies = new TextVector[HierarchyFields.Length];
-            for (int i = 0; i < HierarchyFields.Length; i++)
+            // Both checks accept null arrays, which store no hierarchy.
+            mHierarchies = new TextVector[HierarchyFields?.Length ?? 0];
+            for (int i = 0; i < mHierarchies.Length; i++)
             {
                 mHierarchies[i] = new TextVector(HierarchyFields[i]);
             }
-            hMatrices = new TextMatrix[HierarchyMatrices.Length];
-            for (int i = 0; i < HierarchyMatrices.Length; i++)
+            hMatrices = new TextMatrix[HierarchyMatrices?.Length ?? 0];
+            for (int i = 0; i < hMatrices.Length; i++)
             {
                 hMatrices[i] = new TextMatrix(HierarchyMatrices[i]);
             }
@@ -282,13 +283,13 @@ namespace NorviMex
             }
             mFields = new TextVector(FieldNames);
             mFieldsTypes = (FieldType[])typesEnum.Clone();
-            mHierarchies = new TextVector[HierarchyFields.Length];
-            for (int i = 0; i < HierarchyFields.Length; i++)
+            mHierarchies = new TextVector[HierarchyFields?.Length ?? 0];
+            for (int i = 0; i < mHierarchies.Length; i++)
             {
                 mHierarchies[i] = new TextVector(HierarchyFields[i]);
             }
-            hMatrices = new TextMatrix[HierarchyMatrices.Length];
-            for (int i = 0; i < HierarchyMatrices.Length; i++)
+            hMatrices = new TextMatrix[HierarchyMatrices?.Length ?? 0];
+            for (int i = 0; i < hMatrices.Length; i++)
             {
                 hMatrices[i] = new TextMatrix(HierarchyMatrices[i]);
             }
@@ -2307,11 +2308,12 @@ namespace NorviMex
         }
 
         /// <summary>
-        /// Validates the arguments of SetMetaData and normalizes them in place. Names are trimmed;
-        /// types are trimmed and lowercased, with "txt" read as "text"; hierarchy names are
-        /// trimmed. A problem gives false with Message instead of an exception. Entries are
-        /// rewritten as the loop goes, so a failure can leave earlier entries already changed. On
-        /// success FieldTypesEnum[i] is the type of FieldNames[i].
+        /// Validates the arguments of SetMetaData and normalizes them in place. Names are trimmed
+        /// and lowercased, as every lookup lowercases the name it seeks; types are trimmed and
+        /// lowercased, with "txt" read as "text"; hierarchy names are trimmed and lowercased. A
+        /// problem gives false with Message instead of an exception. Entries are rewritten as the
+        /// loop goes, so a failure can leave earlier entries already changed. On success
+        /// FieldTypesEnum[i] is the type of FieldNames[i].
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool CheckValidityOfAllFields(ref TextVector FieldNames,
@@ -2330,7 +2332,7 @@ namespace NorviMex
                 Message = "Input vectors FieldNames and FieldTypes have different lengths.";
                 return false;
             }
-            if (!TextVector.IsUnique(FieldNames))
+            if (!TextVector.IsUnique(TextVector.ToLowerLetters(FieldNames)))
             {
                 Message = "Input vector FieldNames should contain unique field names.";
                 return false;
@@ -2344,6 +2346,7 @@ namespace NorviMex
                     Message = "Input vector FieldNames constains one or more incorrect field (attribute) names.";
                     return false;
                 }
+                _tempstr = _tempstr.ToLower();
                 // CheckFieldType accepts only text, txt, date and key; any other type string fails
                 // here.
                 if (!CheckFieldType(FieldTypes[i], out string _fT, out FieldType _fT2))
@@ -2381,8 +2384,9 @@ namespace NorviMex
                                 " violates lexical or structural rules constituting correct field name.";
                             return false;
                         }
+                        _tempstr = _tempstr.ToLower();
                         // Hierarchy fields must be base fields of type text. The lookup uses the
-                        // trimmed names, which are not lowercased here.
+                        // trimmed, lowercased names.
                         if (!FieldtoType.ContainsKey(_tempstr))
                         {
                             Message = "One or more field names in Hierarchy fields were not found in basic field names " +
@@ -2623,7 +2627,7 @@ namespace NorviMex
             }
             if (FieldTypeOut == "date")
             {
-                type = FieldType.IntegerAttribute;
+                type = FieldType.DateAttribute;
                 return true;
             }
             if (FieldTypeOut == "key")

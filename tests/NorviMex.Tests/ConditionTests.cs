@@ -123,8 +123,12 @@ namespace NorviMex.Tests
 
             ConditionList list = ConditionList.CreateEmptyList();
             Assert.True(list.IsEmpty);
-            ConditionList.AddCellToList(list, north, null, qty, sales);
+            ConditionList.AddCellToList(ref list, north, null, qty, sales);
             Assert.Equal(3, list.CellCount);
+            // A null list is replaced by a new one, which the caller gets back.
+            ConditionList none = null;
+            ConditionList.AddCellToList(ref none, north);
+            Assert.Equal(1, none.CellCount);
             ConditionList.DeleteCell(ref list, 1);
             Assert.Same(sales, list[1]);
             ConditionList.ReplaceCell(ref list, 0, qty);
@@ -191,11 +195,11 @@ namespace NorviMex.Tests
             ConditionCell qtyPositive = ConditionCell.CreateConditionCell_A(md, "qty", "> 0", ConditionLogic.Exclude);
             ConditionCell sales20 = ConditionCell.CreateConditionCell_A(md, "sales", "20", ConditionLogic.Include);
             ConditionList list = ConditionList.CreateEmptyList();
-            ConditionList.AddCellToList(list, northSouth);
+            ConditionList.AddCellToList(ref list, northSouth);
             Assert.Equal(new[] { 0, 1, 4 }, Rows(tbl.FilterTableC(list)));
-            ConditionList.AddCellToList(list, qtyPositive);
+            ConditionList.AddCellToList(ref list, qtyPositive);
             Assert.Equal(new[] { 0 }, Rows(tbl.FilterTableC(list)));
-            ConditionList.AddCellToList(list, sales20);
+            ConditionList.AddCellToList(ref list, sales20);
             Assert.Equal(new[] { 0, 2 }, Rows(MatrixTable.FilterTableC(tbl, list)));
             // A condition on a field the table lacks keeps every row unless that is an error.
             MatrixTable noQty = tbl.SelectColumns(new TextVector(new[] { "region", "sales" }));

@@ -1,6 +1,8 @@
 using System;
 using System.Data;
 using System.Data.Odbc;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace NorviMex.Tests
@@ -130,6 +132,12 @@ namespace NorviMex.Tests
 
             Assert.True(Both(Both(T1, T2), T3).IsEqual(ds.ReadWholeTable(Tbl, md)));
 
+            // Reads by key keep to whole key values and, for a key field list, to exactly those fields.
+            ds.WriteTableInstance(T3, Tbl, Keys("baseline", 3));
+            ds.WriteTableInstance(T3, Tbl, TableRow.CreateTableRowWithElements(TableFields.CreateTableFields(md, "scenario", "valdate", "version"), "alt", D(2024, 1, 1), 1));
+            Assert.True(Both(T1, T2).IsEqual(ds.ReadAggregateTableInstances(Tbl, baseOnly, out log)));
+            Assert.True(MatrixTable.CreateTableWithElements_A(KeyFields, "alt", 1, "base", 1, "base", 2, "baseline", 3).IsEqual(ds.GetTableInstanceList(Tbl, KeyFields, out log)));
+
             DataTable fr = ds.ReadWholeDBTable(Tbl, "country = 'fr'");
             Assert.Equal(1, fr.Rows.Count);
             Assert.Equal(new DateTime(2021, 1, 15), (DateTime)fr.Rows[0]["valdate"]);
@@ -224,6 +232,34 @@ namespace NorviMex.Tests
             Assert.Equal(2021, (int)fr["year"]);
             Assert.Equal(new DateTime(2021, 1, 15), (DateTime)fr["valdate"]);
             Assert.Equal(-2.25, (double)fr["amount"]);
+
+            // A failing insert reaches the caller: the table has no column scenario.
+            DataTable other = new DataTable("TableDst_Plain");
+            other.Columns.Add("scenario", typeof(string));
+            other.Rows.Add("base");
+            Assert.ThrowsAny<Exception>(() => ds.WriteTable(other, md));
+            Assert.Equal(4, ds.ReadWholeDBTable("tabledst_plain").Rows.Count);
+        }
+
+        [Fact]
+        public void Writes_UnderACommaDecimalCulture_KeepNumbersAndTimestamp()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                ds.WriteTableInstance(T1, Tbl, Keys("base", 1));
+                Assert.True(T1.IsEqual(ds.ReadTableInstance(Tbl, Keys("base", 1))));
+                DateTime stamp = ds.GetTimestampOfInstance(Tbl, Keys("base", 1), null, null);
+                Assert.True(Math.Abs((DateTime.Now - stamp).TotalMinutes) < 60, "creation time " + stamp);
+
+                DataTable dt = new DataTable("TableDst_Plain");
+                dt.Columns.Add("amount", typeof(double));
+                dt.Rows.Add(-2.25);
+                ds.WriteTable(dt, md);
+                Assert.Equal(-2.25, (double)ds.ReadWholeDBTable("tabledst_plain").Rows[0]["amount"]);
+            }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -249,6 +285,11 @@ namespace NorviMex.Tests
         {
             Assert.ThrowsAny<Exception>(() => ds.WriteTableInstance(T1, "fx_rates", Keys("base", 1)));
             Assert.False(ds.CheckIfTableExists("fx_rates"));
+            // A refused column name on the first write leaves the store ready for the next write.
+            md.AddNewField("read_only", FieldType.TextAttribute);
+            MatrixTable reserved = MatrixTable.CreateTableWithElements_B(md, TextVector.CreateVectorWithElements("read_only", "amount"), "x", 1.0);
+            Assert.ThrowsAny<Exception>(() => ds.WriteTableInstance(reserved, "TableDst_Other", Keys("base", 1)));
+            ds.WriteTableInstance(T1, "TableDst_Other", Keys("base", 1));
 
             ds.WriteTableInstance(T1, Tbl, Keys("base", 1), null, "NetA");
             MatrixTable other = MatrixTable.CreateTableWithElements_B(md, TextVector.CreateVectorWithElements("country", "amount"), "de", 1.0);

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Reflection;
 using Xunit;
 
 namespace NorviMex.Tests
@@ -141,6 +142,14 @@ namespace NorviMex.Tests
             fields.Rows.Add("net-amount", "key figure");
             MetaData read = MetaData.ReadFieldsFromDataTable(fields);
             Assert.Equal(new[] { FieldType.TextAttribute, FieldType.KeyFigure }, new[] { read.GetFieldType("region"), read.GetFieldType("net-amount") });
+            // SetMetaData, reached by reflection as nothing calls it yet: names are stored lower case,
+            // "date" gives a date attribute, and no hierarchies are needed.
+            MetaData set = MetaData.CreateEmptyMetaData();
+            typeof(MetaData).GetMethod("SetMetaData", BindingFlags.Instance | BindingFlags.NonPublic, null,
+                new[] { typeof(TextVector), typeof(TextVector), typeof(TextVector[]), typeof(TextMatrix[]) }, null)
+                .Invoke(set, new object[] { T("Region", "Booked"), T("text", "date"), null, null });
+            Assert.Equal(new[] { FieldType.TextAttribute, FieldType.DateAttribute }, new[] { set.GetFieldType("region"), set.GetFieldType("booked") });
+            Assert.Equal(0, set.HierarchyCount);
 
             MatrixTable h = md.GetHierarchyTable(0);
             Assert.Equal(3, h.RowCount);
