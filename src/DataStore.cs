@@ -1252,6 +1252,14 @@ namespace NorviMex
         }
 
         /// <summary>
+        /// Splits a key string as CreateFieldValueString writes it into its name=value pairs.
+        /// </summary>
+        private static string[] SplitFieldValueString(string FieldValueStr)
+        {
+            return System.Text.RegularExpressions.Regex.Split(FieldValueStr, @"\s+(?:AND|And)\s+");
+        }
+
+        /// <summary>
         /// Reads a string indicating a database fieldname including table row value as stored in Master table
         /// and transform it into a proper TableRow
         /// </summary>
@@ -1285,7 +1293,7 @@ namespace NorviMex
             List<string> list_val = new List<string>();
 
             // For "country=de AND year=2020" the split gives "country=de" and "year=2020".
-            string[] strarr = System.Text.RegularExpressions.Regex.Split(FieldValueStr, @"\s+(?:AND|And)\s+");
+            string[] strarr = SplitFieldValueString(FieldValueStr);
             for (int i = 0; i < strarr.Length; i++)
             {
                 string str = strarr[i];
@@ -3208,7 +3216,7 @@ namespace NorviMex
                 while (reader.Read())
                 {
                     str = reader["table_instance"].ToString();
-                    if (System.Text.RegularExpressions.Regex.Split(str, @"\s+(?:AND|And)\s+").Length != allFieldsV.nLength) { continue; }
+                    if (SplitFieldValueString(str).Length != allFieldsV.nLength) { continue; }
                     row = FieldValueStringToRow(str, InstanceKeyFields.metaData);
                     result = result.AddRowToTable(row);
                 }
@@ -3280,11 +3288,13 @@ namespace NorviMex
             // All instances containing the given key values match
             TextVector FieldNames = TextVector.Sort(InstanceKeys.ColumnNames, SortOrder.Ascending);
             StringBuilder sb2 = new StringBuilder();
+            List<string> givenPairs = new List<string>();
             for (int i = 0; i < FieldNames.nLength; ++i)
             {
                 // Values enter the pattern through ToString(), the same way CreateFieldValueString
                 // writes them, so the stored key text and the pattern agree.
-                sb2.Append(FieldNames[i] + "=" + InstanceKeys.GetFieldValue(FieldNames[i]).ToString());
+                givenPairs.Add(FieldNames[i] + "=" + InstanceKeys.GetFieldValue(FieldNames[i]).ToString());
+                sb2.Append(givenPairs[i]);
                 if (i != FieldNames.nLength - 1)
                 {
                     sb2.Append("%");
@@ -3338,13 +3348,8 @@ namespace NorviMex
                 while (reader.Read())
                 {
                     str = reader["table_instance"].ToString();
-                    string[] pairs = System.Text.RegularExpressions.Regex.Split(str, @"\s+(?:AND|And)\s+");
-                    bool whole = true;
-                    for (int i = 0; i < FieldNames.nLength; ++i)
-                    {
-                        whole = whole && Array.IndexOf(pairs, FieldNames[i] + "=" + InstanceKeys.GetFieldValue(FieldNames[i]).ToString()) >= 0;
-                    }
-                    if (!whole) { continue; }
+                    string[] pairs = SplitFieldValueString(str);
+                    if (!givenPairs.TrueForAll(pair => Array.IndexOf(pairs, pair) >= 0)) { continue; }
                     row = FieldValueStringToRow(str, InstanceKeys.metaData);
                     result_list.Add(row);
                 }
